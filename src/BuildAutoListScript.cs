@@ -1,0 +1,7 @@
+/// <summary>
+/// Lists blueprints as build slabs.
+/// </summary>
+public class BuildAutoListScript : DelegateAutoListScript<Blueprint, BuildSlabScript>
+{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Lists survivors for a mission launch.
+/// </summary>
+public class MissionLaunchAutoListScript : DelegateAutoListScript<Survivor, MissionLaunchSlabScript>
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Named anchor positions.
+/// </summary>
+public enum Position
+{
+	Middle,
+	Bottom,
+	Bottom02
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Lists research items.
+/// </summary>
+public class ResearchAutoListScript : DelegateAutoListScript<Research, ResearchSlabScript>
+{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Lists tasks.
+/// </summary>
+public class TasksAutoListScript : DelegateAutoListScript<TaskBase, TaskSlabScript>
+{
+}
