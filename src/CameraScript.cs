@@ -148,7 +148,7 @@ public class CameraScript : MonoBehaviour {
         }
     }
 
-    public void Reposition(MapPosition pos, bool slide) {
+    public void Reposition(MapPosition pos, bool slide = false) {
         Reposition(pos.x, pos.y, slide);
     }
 

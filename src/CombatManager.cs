@@ -142,7 +142,7 @@ public class CombatManager: MonoBehaviour {
         }
     }
     
-    public void InitializeCombat(Region region, IEnumerable<ICombatant> survivors, Dictionary<int, List<ICombatant>> enemyGroups, Action<CombatManager> combatEndedCallback, bool enemiesIdle, bool fogOfWar, Taskforce taskForce) {
+    public void InitializeCombat(Region region, IEnumerable<ICombatant> survivors, Dictionary<int, List<ICombatant>> enemyGroups, Action<CombatManager> combatEndedCallback, bool enemiesIdle = false, bool fogOfWar = false, Taskforce taskForce = null) {
         this.region = region;
         if (region.Id != RegionManager.BaseRegionId) {
             // Every region other than the base gets an all-pairs path calculator for the length of

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AllObjects;
+using static AllObjects;
 
 /// <summary>
 /// Status effects on a single combat unit, timed in combat time, plus the combined multipliers and

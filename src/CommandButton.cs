@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using System;
 using System.Collections.Generic;
 
-public class CommandButton
+public class CommandButton : IIdentifiable
 {
     public readonly string text;
     public readonly List<Sprite> spriteList;
@@ -35,6 +35,24 @@ public class CommandButton
         this.text = text;
         this.action = action;
     }
+
+    /// <summary>
+    /// A button drawn with the named sprite; the hover label may be null.
+    /// </summary>
+    public CommandButton(string spriteName, string hoverLabel, UnityAction action)
+    {
+        this.imagePath = spriteName;
+        this.text = hoverLabel;
+        this.action = action;
+    }
+
+    public string Id { get { return imagePath; } }
+
+    public string SpriteName { get { return imagePath; } }
+
+    public string HoverLabel { get { return text; } }
+
+    public UnityAction Action { get { return action; } }
 
     /// <summary>
     /// This form fills only spriteList and leaves frameTimes null.

@@ -62,7 +62,7 @@ public static class ConfigUtils
         return ParseDictionary<T>(config.GetConfig(parentPath), dictName);
     }
 
-    public static Dictionary<string, T> ParseDictionary<T>(ConfigEntity parentEntity, string dictName)
+    public static Dictionary<string, T> ParseDictionary<T>(this ConfigEntity parentEntity, string dictName)
     {
         Dictionary<string, T> result = new Dictionary<string, T>();
         if (!parentEntity.HasChild(dictName)) return result;
@@ -268,7 +268,7 @@ public static class ConfigUtils
     /// Empty input returns null; otherwise picks uniformly from the expanded array (int
     /// Random.Range excludes the max, so every index is valid).
     /// </summary>
-    public static string GetRandomFromString(string str)
+    public static string GetRandomFromString(this string str)
     {
         if (String.IsNullOrEmpty(str)) return null;
         string[] parts = GetStringArray(str);
@@ -441,7 +441,7 @@ public static class ConfigUtils
     /// base is shared by all channels and a small per-channel offset is added, so the tint stays
     /// near gray. The grayscale sum is not clamped.
     /// </summary>
-    public static Color GenerateRandomColor(string colorOptionsStr)
+    public static Color GenerateRandomColor(this string colorOptionsStr)
     {
         string[] colorsStr = colorOptionsStr.Split('~');
         int startIndex = 0;
@@ -489,7 +489,7 @@ public static class ConfigUtils
     /// Format: groups separated by '~', each group a list of "name,count" pairs. "a,2,b,1" expands
     /// to [a,a,b]. An odd number of items throws IndexOutOfRange, and a count of 0 adds nothing.
     /// </summary>
-    public static List<IEnumerable<string>> ParseEnemies(string str)
+    public static List<IEnumerable<string>> ParseEnemies(this string str)
     {
         List<IEnumerable<string>> groups = new List<IEnumerable<string>>();
         string[] sections = str.Split('~');
@@ -513,7 +513,7 @@ public static class ConfigUtils
     /// Comma-separated list; an item "name~from-to" expands to name+from through name+to inclusive,
     /// e.g. "tree~1-3" gives tree1, tree2, tree3. If from is greater than to, nothing is added.
     /// </summary>
-    public static string[] GetStringArray(string valueStr)
+    public static string[] GetStringArray(this string valueStr)
     {
         string[] elements = valueStr.Split(',');
         List<string> resultList = new List<string>();

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AllObjects;
+using static AllObjects;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 
@@ -236,7 +236,7 @@ public abstract class Creature : GameObjectBase
 		var next = path[0];
 		var prevMapPos = MapPosition;
 		var nextPosWorld = RegionMapScript.ToWorldPosition(next);
-		var vectorFromTarget = nextPosWorld - WorldPosition;
+		var vectorFromTarget = (Vector2)nextPosWorld - WorldPosition;
 		direction = vectorFromTarget.normalized;
 
 		// Half of speed times ease time is the distance covered while slowing from currentSpeed to
@@ -415,7 +415,7 @@ public abstract class Creature : GameObjectBase
 			&& !Utils.AreaVectorsEqual(WorldPosition, RegionMapScript.ToWorldPosition(MapPosition)))
 		{
 			// Logs the squared offset from the tile centre.
-			Debug.Log("Adding current position as path. Distance: " + (WorldPosition - RegionMapScript.ToWorldPosition(MapPosition)).sqrMagnitude);
+			Debug.Log("Adding current position as path. Distance: " + (WorldPosition - (Vector2)RegionMapScript.ToWorldPosition(MapPosition)).sqrMagnitude);
 			newPath.Clear();
 			newPath.Add(MapPosition);
 		}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AllObjects;
+using static AllObjects;
 
 [Serializable]
 public class EffectManager {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
@@ -69,5 +70,45 @@ public static class ExtensionUtils
         return false;
 
     return true;
+  }
+
+  /// <summary>
+  /// A random option that is not among the existing ones; when every option is taken, any option.
+  /// </summary>
+  public static T GetNonRecurringRandom<T>(this IEnumerable<T> options, IEnumerable<T> existing)
+  {
+    HashSet<T> used = new HashSet<T>(existing);
+    List<T> free = options.Where(x => !used.Contains(x)).ToList();
+    if (free.Count == 0)
+      free = options.ToList();
+    return free[UnityEngine.Random.Range(0, free.Count)];
+  }
+
+  public static T GetRandomElement<T>(this T[] array)
+  {
+    return array[UnityEngine.Random.Range(0, array.Length)];
+  }
+
+  /// <summary>
+  /// Drops the points of a tile path that can be skipped by walking straight: from each kept point
+  /// the path goes to the farthest following point still reachable in a straight line. The first
+  /// and last points stay.
+  /// </summary>
+  public static List<MapPosition> SmoothPath(this List<MapPosition> path, System.Func<MapPosition, MapPosition, bool> canWalkBetween)
+  {
+    if (path.Count < 3)
+      return path;
+    List<MapPosition> result = new List<MapPosition> { path[0] };
+    MapPosition anchor = path[0];
+    for (int i = 2; i < path.Count; i++)
+    {
+      if (!canWalkBetween(anchor, path[i]))
+      {
+        anchor = path[i - 1];
+        result.Add(anchor);
+      }
+    }
+    result.Add(path[path.Count - 1]);
+    return result;
   }
 }

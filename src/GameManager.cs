@@ -369,7 +369,7 @@ public class GameManager : MonoBehaviour
 		DisplayRegion(GameState.Instance.regions.BaseRegion);
 		PanelManager.SetupPanels();
 		BuildingPlacer.StopPlacement();
-		mainCamera.Reposition(centerX, centerY, forceCenter: false);
+		mainCamera.Reposition(centerX, centerY, slide: false);
 		// In debug builds, 1000 of every item are given instead of the configured starting items.
 		if (DEBUG)
 		{
@@ -768,7 +768,7 @@ public class GameManager : MonoBehaviour
 		PanelManager.SetupCombatCommands();
 		combatMode = true;
 		combatManager = new GameObject("CombatManager").AddComponent<CombatManager>();
-		combatManager.InitializeCombat(region, alliedCombatants, enemyCombatantGroups, combatEndedInternal2, showTutorial: true, autoAddResources: true, taskforce);
+		combatManager.InitializeCombat(region, alliedCombatants, enemyCombatantGroups, combatEndedInternal2, enemiesIdle: true, fogOfWar: true, taskforce);
 	}
 
 	public void EndCombat()
@@ -782,7 +782,7 @@ public class GameManager : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 	}
 
-	public ItemSelectPanelScript EquipItemInSlot(Survivor survivor, EquipmentSlotType slotType, bool pause)
+	public ItemSelectPanelScript EquipItemInSlot(Survivor survivor, EquipmentSlotType slotType, bool pause = false)
 	{
 		return PanelManager.OpenItemSelect(GameState.Instance.inventory, delegate(ItemType item)
 		{
@@ -1045,7 +1045,7 @@ public class GameManager : MonoBehaviour
 	{
 		AnalyticsManager.Instance.LogGameLost(TimeManager.GameTime);
 		canvas.gameObject.SetActive(value: false);
-		TimeManager.Pause(showUI: false);
+		TimeManager.Pause(systemOriginated: true);
 		InputManager.InterceptClicks();
 		InputManager.InterceptRightClicks();
 		InputManager.InterceptDrags();
@@ -1296,19 +1296,19 @@ public class GameManager : MonoBehaviour
 		}
 		if (!inputManager.KeysIntercepted)
 		{
-			if (InputManager.IsKeyDown(KeyId.Help, includeAlt: true))
+			if (InputManager.IsKeyDown(KeyId.Help, falseWhenIntercepted: true))
 			{
 				PanelManager.DisplayHelpIndex();
 			}
-			if (InputManager.IsKeyDown(KeyId.Pause, includeAlt: true))
+			if (InputManager.IsKeyDown(KeyId.Pause, falseWhenIntercepted: true))
 			{
 				timeManager.TogglePause();
 			}
-			if (InputManager.IsKeyDown(KeyId.Faster, includeAlt: true))
+			if (InputManager.IsKeyDown(KeyId.Faster, falseWhenIntercepted: true))
 			{
 				timeManager.Faster();
 			}
-			if (InputManager.IsKeyDown(KeyId.Slower, includeAlt: true))
+			if (InputManager.IsKeyDown(KeyId.Slower, falseWhenIntercepted: true))
 			{
 				timeManager.Slower();
 			}

@@ -28,7 +28,7 @@ public interface ICombatant : IIdentifiable, IInfoSlab
 	/// <summary>
 	/// The distance argument is how close to the target the unit has to get.
 	/// </summary>
-	bool SetDestination(MapPosition target, int distance);
+	bool SetDestination(MapPosition target, int distance = 0);
 
 	bool SetDestination(MapPosition target, int distance, bool direct);
 

@@ -139,7 +139,7 @@ public class MapParser
         Debug.Log(output);
     }
 
-    public Region GenerateRegion(string regionId, bool visible)
+    public Region GenerateRegion(string regionId, bool visible = false)
     {
         // Region dimensions come from the grid, width by row count.
         return new Region(regionId, map.GetLength(0), map.GetLength(1), visible, string.Empty);
@@ -208,7 +208,7 @@ public class MapParser
     /// Returns random positions of count in a ring at distance away, with no two the same
     /// </summary>
     /// <returns>The player positions.</returns>
-    public MapPosition[] GetPlayerPositions(int count, int distance)
+    public MapPosition[] GetPlayerPositions(int count, int distance = 1)
     {
         return GetPositions(count, playerStarts, distance, new List<MapPosition>(), 0f);
     }

@@ -134,7 +134,7 @@ public class NotificationCenter
         GameState.Instance.notifications.AddNotification (title, message, position, false);
     }
 
-    public static NotificationDisplayPanelScript PopNotification (string title, string message, MapPosition position, bool pause, Action onClose = null)
+    public static NotificationDisplayPanelScript PopNotification (string title, string message, MapPosition position, bool pause = false, Action onClose = null)
     {
         var notification = GameState.Instance.notifications.AddNotification (title, message, position, pause);
         var panel = GameManager.Instance.PanelManager.DisplayNotification (notification, pause);

@@ -199,7 +199,7 @@ public class PanelManager : MonoBehaviour
 	/// <summary>
 	/// reposition is accepted but not used in the body.
 	/// </summary>
-	public CostsPanelScript DisplayCosts(Inventory inventory, string title, string description, string extraReq, bool stationAvailable, bool reposition = false) {
+	public CostsPanelScript DisplayCosts(Inventory inventory, string title, string description, string extraReq = null, bool stationAvailable = true, bool reposition = false) {
         costsPanel.Initialize(inventory, openPanel == null ? null : openPanel.GetComponent<RectTransform>(), title, description, extraReq, stationAvailable);
         return costsPanel;
     }

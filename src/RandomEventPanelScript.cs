@@ -1,4 +1,3 @@
-using ProjectPorcupine.Localization;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -210,7 +210,7 @@ public class Region
 	/// 3x3 box. Without square, tiles are kept only if their weighted distance is within the
 	/// unscaled value.
 	/// </summary>
-	public IEnumerable<RegionTile> GetNeighbours(MapPosition position, int distanceMultiplied, bool includeSelf, bool square)
+	public IEnumerable<RegionTile> GetNeighbours(MapPosition position, int distanceMultiplied, bool includeSelf = false, bool square = false)
 	{
 		int distance = distanceMultiplied / 100;
 		var ret = new List<RegionTile>();

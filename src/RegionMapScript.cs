@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Pathfinding;
 
 /// <summary>
 /// Builds and owns the display objects for one region and converts between tile coordinates and
@@ -112,6 +111,8 @@ public class RegionMapScript : MonoBehaviour {
 		RegionObjectManager.regionObjectAdded += RegionObjectAdded;
 		RegionObjectManager.regionObjectRemoved += RegionObjectRemoved;
 		EventDispatch.onRegionObjectSelected += RegionObjectSelected;
+		TaskforceManager.taskforceAdded += TaskforceAdded;
+		TaskforceManager.taskforceRemoved += TaskforceRemoved;
 		// GameManager and its panel manager must already exist when this component is added.
 		GameManager.Instance.PanelManager.SurvivorCustomization.onSurvivorAppearanceChanged += SurvivorAppearanceChanged;
 	}
@@ -120,6 +121,8 @@ public class RegionMapScript : MonoBehaviour {
 		RegionObjectManager.regionObjectAdded -= RegionObjectAdded;
 		RegionObjectManager.regionObjectRemoved -= RegionObjectRemoved;
 		EventDispatch.onRegionObjectSelected -= RegionObjectSelected;
+		TaskforceManager.taskforceAdded -= TaskforceAdded;
+		TaskforceManager.taskforceRemoved -= TaskforceRemoved;
 		GameManager.Instance.PanelManager.SurvivorCustomization.onSurvivorAppearanceChanged -= SurvivorAppearanceChanged;
 	}
 

@@ -1,4 +1,3 @@
-using ProjectPorcupine.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 

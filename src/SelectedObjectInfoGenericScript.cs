@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ProjectPorcupine.Localization;
 
 /// <summary>
 /// Panel that displays information about selected RegionObject and Survivor skills and attributes.

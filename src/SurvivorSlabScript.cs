@@ -114,7 +114,7 @@ public class SurvivorSlabScript : SlabBase, IPointerEnterHandler, IEventSystemHa
 		GameManager.Instance.PanelManager.SurvivorCustomization.onSurvivorAppearanceChanged -= SurvivorAppearanceChanged;
 	}
 
-	public override void Initialize(object slabContent, UnityActions actions, object[] properties)
+	public override void Initialize(object slabContent, UnityActions actions = null, object[] properties = null)
 	{
 		base.Initialize(slabContent, actions, properties);
 		if (!(slabContent is Survivor))

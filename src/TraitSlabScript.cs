@@ -19,7 +19,7 @@ public class TraitSlabScript : SlabBase, IPointerEnterHandler, IEventSystemHandl
 		}
 	}
 
-	public override void Initialize(object slabContent, UnityActions actions, object[] properties)
+	public override void Initialize(object slabContent, UnityActions actions = null, object[] properties = null)
 	{
 		base.Initialize(slabContent, actions, properties);
 		if (!(slabContent is TraitType))

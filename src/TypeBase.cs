@@ -106,7 +106,7 @@ public abstract class TypeBase : IIdentifiable
 		Achievments = ParseDictionary<float>(typeConfig, ConfigConstants.PropertyAchievements);
 	}
 
-	public string GetPropertyValue(string property, string defaultValue)
+	public string GetPropertyValue(string property, string defaultValue = "")
 	{
 		return !Properties.ContainsKey(property) ? defaultValue : Properties[property];
 	}

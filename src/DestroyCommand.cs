@@ -1,0 +1,38 @@
+/// <summary>
+/// Tile menu command that removes a destructible object or building from the map.
+/// </summary>
+public class DestroyCommand : ContextCommandBase
+{
+	private RegionObject obj;
+
+	public DestroyCommand(RegionObject obj)
+		: base()
+	{
+		this.obj = obj;
+		Id = "destroy";
+		Description = obj.Name;
+	}
+
+	public override string Id { get; protected set; }
+
+	public override string DisplayName { get { return "Destroy " + obj.Name; } protected set { } }
+
+	public override string Sprite { get { return "action_destroy"; } protected set { } }
+
+	public override bool IsAvailable(ISelectable selectedEntity)
+	{
+		return !obj.IsDestoyed && obj.Task == null;
+	}
+
+	public override string GetUnavailableReason(ISelectable selectedEntity)
+	{
+		return IsAvailable(selectedEntity) ? null : "Object is busy";
+	}
+
+	public override void ContextCommandSelected(ISelectable selectedEntity)
+	{
+		obj.DestroyObject();
+		// The map changed, so survivors' paths and tasks are worked out again.
+		GameManager.Instance.TasksChanged();
+	}
+}

@@ -1,0 +1,150 @@
+// Engine-internal: stands in for the scene and prefab data that would fill a script's serialized fields.
+// When a script component is created, each field Unity would serialize (public or [SerializeField], not static,
+// not [NonSerialized]) that is still null is filled as a wired scene would fill it (DESIGN.md):
+//   component type -> an existing one in the loaded scene (else in the object's own hierarchy), else a new child named
+//                     after the field holding that component (engine component types such as Text, Image, Button,
+//                     SpriteRenderer or Transform always get their own new child; Camera, Canvas and EventSystem are
+//                     looked up like script types);
+//   GameObject     -> a new child named after the field;
+//   asset type     -> a blank placeholder named after the field (Sprite, Texture2D, Material, AudioClip, Font, ...);
+//   string -> ""; array or List<> -> empty; [Serializable] plain class -> a new instance (its own fields filled the same way).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Filler
+    {
+        const int MaxDepth = 6;
+        static int depth;
+
+        static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+            if (f.IsPublic) return true;
+            return f.IsDefined(typeof(SerializeField), true);
+        }
+
+        /// <summary>The serialized fields declared by the script's own (non-engine) classes.</summary>
+        internal static IEnumerable<FieldInfo> ScriptFields(Type type)
+        {
+            for (Type t = type; t != null && !IsEngineType(t) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (IsSerialized(f)) yield return f;
+        }
+
+        internal static void Fill(Component c)
+        {
+            if (IsEngineType(c.GetType())) return;
+            if (depth >= MaxDepth) return;
+            depth++;
+            try
+            {
+                FillObject(c, c.GetType(), c.go);
+            }
+            finally { depth--; }
+        }
+
+        static void FillObject(object target, Type type, GameObject owner)
+        {
+            foreach (FieldInfo f in ScriptFields(type))
+            {
+                object current;
+                try { current = f.GetValue(target); }
+                catch { continue; }
+                if (current is Object o ? (object)o != null : current != null) continue;
+                object value = ValueFor(f.FieldType, FieldObjectName(f.Name), owner);
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+
+        static string FieldObjectName(string fieldName)
+        {
+            // Auto-property backing fields: <Name>k__BackingField
+            if (fieldName.StartsWith("<"))
+            {
+                int end = fieldName.IndexOf('>');
+                if (end > 1) return fieldName.Substring(1, end - 1);
+            }
+            return fieldName;
+        }
+
+        static object ValueFor(Type type, string name, GameObject owner)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type == typeof(GameObject)) return NewChild(owner, name).gameObject;
+            if (typeof(Component).IsAssignableFrom(type)) return ComponentFor(type, name, owner);
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                Type concrete = Engine.ConcreteType(type, name);
+                if (concrete == null) return null;
+                Object asset = (Object)Activator.CreateInstance(concrete, true);
+                asset.name = name;
+                return asset;
+            }
+            if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)
+                && !(type.Namespace ?? "").StartsWith("System")
+                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                if (depth >= MaxDepth) return null;
+                object instance = Activator.CreateInstance(type, true);
+                depth++;
+                try { FillObject(instance, type, owner); }
+                finally { depth--; }
+                return instance;
+            }
+            return null;
+        }
+
+        static bool LookedUpInScene(Type type)
+        {
+            if (!IsEngineType(type)) return true;
+            return type == typeof(Camera) || type.Name == "Canvas" || type.Name == "EventSystem";
+        }
+
+        static object ComponentFor(Type type, string name, GameObject owner)
+        {
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                Transform t = NewChild(owner, name);
+                if (type == typeof(RectTransform)) ((RectTransform)t).isRect = true;
+                return t;
+            }
+            if (LookedUpInScene(type))
+            {
+                foreach (Object o in Engine.FindObjects(type)) return o;
+                List<Component> own = new List<Component>();
+                Engine.CollectComponents(owner.transform.root.go, type, own, true, true, true);
+                if (own.Count > 0) return own[0];
+            }
+            Type concrete = Engine.ConcreteType(type, name);
+            if (concrete == null || depth >= MaxDepth) return null;
+            Transform child = NewChild(owner, name);
+            return Engine.AddComponent(child.go, concrete);
+        }
+
+        static Transform NewChild(GameObject owner, string name)
+        {
+            if (owner.isAsset) Engine.assetDepth++;
+            else Engine.dataDepth++;
+            try
+            {
+                GameObject child = new GameObject(name);
+                child.transform.SetParent(owner.transform, false);
+                if (owner.transform is RectTransform rt && rt.isRect) child.rectTransform.isRect = true;
+                return child.transform;
+            }
+            finally
+            {
+                if (owner.isAsset) Engine.assetDepth--;
+                else Engine.dataDepth--;
+            }
+        }
+    }
+}

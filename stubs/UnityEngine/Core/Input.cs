@@ -1,0 +1,109 @@
+// Stand-in for UnityEngine.Input: keys, mouse buttons, mouse position and axes, as set by the host (EngineHost)
+// before each frame. "Down"/"Up" are true for the one frame in which the state changed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+        static readonly bool[] buttons = new bool[3];
+        static readonly bool[] buttonsLastFrame = new bool[3];
+        static readonly bool[] buttonsReleaseAfterFrame = new bool[3];
+        static readonly bool[] buttonsDown = new bool[3];
+        static readonly bool[] buttonsUp = new bool[3];
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static Vector3 _mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+
+        internal static void Reset()
+        {
+            held.Clear(); heldLastFrame.Clear(); releaseAfterFrame.Clear(); down.Clear(); up.Clear();
+            for (int i = 0; i < 3; i++)
+                buttons[i] = buttonsLastFrame[i] = buttonsReleaseAfterFrame[i] = buttonsDown[i] = buttonsUp[i] = false;
+            axes.Clear();
+            _mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); // the pointer starts at the centre of the screen
+        }
+
+        // ---- host side
+
+        internal static void SetKey(KeyCode key, bool pressed, bool oneFrame)
+        {
+            if (pressed) held.Add(key); else held.Remove(key);
+            if (pressed && oneFrame) releaseAfterFrame.Add(key);
+        }
+
+        internal static void SetButton(int button, bool pressed, bool oneFrame)
+        {
+            buttons[button] = pressed;
+            if (pressed && oneFrame) buttonsReleaseAfterFrame[button] = true;
+        }
+
+        internal static void SetMousePosition(Vector3 position) { _mousePosition = position; }
+
+        internal static void SetAxis(string name, float value) { axes[name] = value; }
+
+        internal static void BeginFrame()
+        {
+            down.Clear(); up.Clear();
+            foreach (KeyCode k in held) if (!heldLastFrame.Contains(k)) down.Add(k);
+            foreach (KeyCode k in heldLastFrame) if (!held.Contains(k)) up.Add(k);
+            heldLastFrame.Clear();
+            heldLastFrame.UnionWith(held);
+            for (int i = 0; i < 3; i++)
+            {
+                buttonsDown[i] = buttons[i] && !buttonsLastFrame[i];
+                buttonsUp[i] = !buttons[i] && buttonsLastFrame[i];
+                buttonsLastFrame[i] = buttons[i];
+            }
+        }
+
+        internal static void EndFrame()
+        {
+            foreach (KeyCode k in releaseAfterFrame) held.Remove(k);
+            releaseAfterFrame.Clear();
+            for (int i = 0; i < 3; i++)
+            {
+                if (buttonsReleaseAfterFrame[i]) buttons[i] = false;
+                buttonsReleaseAfterFrame[i] = false;
+            }
+            axes.Clear();
+        }
+
+        // ---- script side
+
+        public static Vector3 mousePosition { get { return _mousePosition; } }
+
+        public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key); }
+
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+
+        public static bool anyKey
+        {
+            get { return heldLastFrame.Count > 0 || buttonsLastFrame[0] || buttonsLastFrame[1] || buttonsLastFrame[2]; }
+        }
+
+        public static bool anyKeyDown
+        {
+            get { return down.Count > 0 || buttonsDown[0] || buttonsDown[1] || buttonsDown[2]; }
+        }
+
+        public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && buttonsLastFrame[button]; }
+
+        public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && buttonsDown[button]; }
+
+        public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && buttonsUp[button]; }
+
+        /// <summary>The value the host set for this frame (e.g. the scroll wheel), else 0.</summary>
+        public static float GetAxis(string axisName)
+        {
+            float v;
+            return axes.TryGetValue(axisName, out v) ? v : 0f;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Screen: a fixed 1920 x 1080 screen.
+namespace UnityEngine
+{
+    public sealed class Screen
+    {
+        public static int width { get { return 1920; } }
+
+        public static int height { get { return 1080; } }
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for UnityEngine.CursorLockMode: whether the cursor is kept in the game window.
+namespace UnityEngine
+{
+	public enum CursorLockMode
+	{
+		None = 0,
+		Locked = 1,
+		Confined = 2
+	}
+}

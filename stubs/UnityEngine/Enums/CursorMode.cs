@@ -1,0 +1,9 @@
+// Stands in for UnityEngine.CursorMode: how Cursor.SetCursor draws the cursor (default Auto).
+namespace UnityEngine
+{
+	public enum CursorMode
+	{
+		Auto = 0,
+		ForceSoftware = 1
+	}
+}
