@@ -19,6 +19,8 @@ namespace UnityEngine
         internal static int messageDepth;
         internal static bool buildingScene;
         static List<Component> deferred = new List<Component>();
+        /// <summary>While a loaded scene's fields are filled: the scripts made by the filling, woken after the builder's.</summary>
+        static List<MonoBehaviour> filledIn;
         internal static int assetDepth;
         internal static int dataDepth;
 
@@ -51,6 +53,7 @@ namespace UnityEngine
             messageDepth = 0;
             buildingScene = false;
             deferred = new List<Component>();
+            filledIn = null;
             assetDepth = 0;
             dataDepth = 0;
             sceneTable.Clear();
@@ -100,11 +103,13 @@ namespace UnityEngine
         }
 
         /// <summary>The concrete type to create for a requested component type (abstract ones and the engine's bases).</summary>
-        internal static Type ConcreteType(Type type, string nameHint)
+        /// <summary>(subclassByName: a concrete type too gives way to a subclass that the name hint names, as a prefab path does.)</summary>
+        internal static Type ConcreteType(Type type, string nameHint, bool subclassByName = false)
         {
             if (type == typeof(Renderer)) return typeof(SpriteRenderer);
             if (type == typeof(Collider2D)) return typeof(BoxCollider2D);
-            if (!type.IsAbstract && !type.IsInterface) return type;
+            bool concrete = !type.IsAbstract && !type.IsInterface;
+            if (concrete && !subclassByName) return type;
             List<Type> candidates = new List<Type>();
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -121,6 +126,7 @@ namespace UnityEngine
                     .OrderByDescending(t => t.Name.Length).FirstOrDefault();
                 if (named != null) return named;
             }
+            if (concrete) return type;
             return candidates.Count == 1 ? candidates[0] : null;
         }
 
@@ -139,7 +145,11 @@ namespace UnityEngine
             if (c == null) return null;
             if (Deferring && !go.isAsset) { deferred.Add(c); return c; }
             Filler.Fill(c);
-            if (c is MonoBehaviour mb && go.activeInHierarchy) Wake(mb);
+            if (c is MonoBehaviour mb && go.activeInHierarchy)
+            {
+                if (filledIn != null && messageDepth == 0) filledIn.Add(mb);
+                else Wake(mb);
+            }
             return c;
         }
 
@@ -203,6 +213,8 @@ namespace UnityEngine
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             if (!allowAdd || !go.isData || !typeof(Component).IsAssignableFrom(type)) return null;
             if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+            // A UI object holds one Selectable (a button is not also an input field).
+            if (typeof(UI.Selectable).IsAssignableFrom(type) && go.components.Exists(c => !c.destroyed && c is UI.Selectable)) return null;
             // The scene or prefab this object stands for would have held the component.
             Type concrete = ConcreteType(type, go.name);
             return concrete == null ? null : AddComponent(go, concrete);
@@ -437,11 +449,17 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
             finally { buildingScene = false; }
             List<Component> built = deferred;
-            foreach (Component c in built)
-                if (!c.destroyed) Filler.Fill(c);
-            deferred = new List<Component>();
-            foreach (Component c in built)
-                if (c is MonoBehaviour mb && !mb.destroyed && mb.go.activeInHierarchy) Wake(mb);
+            filledIn = new List<MonoBehaviour>();
+            try
+            {
+                foreach (Component c in built)
+                    if (!c.destroyed) Filler.Fill(c);
+            }
+            finally { deferred = new List<Component>(); }
+            List<MonoBehaviour> woken = built.OfType<MonoBehaviour>().Concat(filledIn).ToList();
+            filledIn = null;
+            foreach (MonoBehaviour mb in woken)
+                if (!mb.destroyed && mb.go.activeInHierarchy) Wake(mb);
             return true;
         }
 

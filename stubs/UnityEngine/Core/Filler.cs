@@ -51,14 +51,19 @@ namespace UnityEngine
 
         static void FillObject(object target, Type type, GameObject owner)
         {
-            foreach (FieldInfo f in ScriptFields(type))
+            // Objects already held by the target's fields are not reused for another field, and several fields of one
+            // type stand for distinct objects: each gets its own child.
+            List<FieldInfo> fields = new List<FieldInfo>(ScriptFields(type));
+            List<object> used = new List<object>();
+            foreach (FieldInfo f in fields)
             {
                 object current;
                 try { current = f.GetValue(target); }
                 catch { continue; }
-                if (current is Object o ? (object)o != null : current != null) continue;
-                object value = ValueFor(f.FieldType, FieldObjectName(f.Name), owner);
-                if (value != null) f.SetValue(target, value);
+                if (current is Object o ? (object)o != null : current != null) { used.Add(current); continue; }
+                bool shared = fields.FindAll(g => g.FieldType == f.FieldType).Count > 1;
+                object value = ValueFor(f.FieldType, FieldObjectName(f.Name), owner, shared ? null : used);
+                if (value != null) { f.SetValue(target, value); used.Add(value); }
             }
         }
 
@@ -73,13 +78,13 @@ namespace UnityEngine
             return fieldName;
         }
 
-        static object ValueFor(Type type, string name, GameObject owner)
+        static object ValueFor(Type type, string name, GameObject owner, List<object> used = null)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject)) return NewChild(owner, name).gameObject;
-            if (typeof(Component).IsAssignableFrom(type)) return ComponentFor(type, name, owner);
+            if (typeof(Component).IsAssignableFrom(type)) return ComponentFor(type, name, owner, used);
             if (typeof(Object).IsAssignableFrom(type))
             {
                 Type concrete = Engine.ConcreteType(type, name);
@@ -108,7 +113,7 @@ namespace UnityEngine
             return type == typeof(Camera) || type.Name == "Canvas" || type.Name == "EventSystem";
         }
 
-        static object ComponentFor(Type type, string name, GameObject owner)
+        static object ComponentFor(Type type, string name, GameObject owner, List<object> used)
         {
             if (type == typeof(Transform) || type == typeof(RectTransform))
             {
@@ -116,12 +121,14 @@ namespace UnityEngine
                 if (type == typeof(RectTransform)) ((RectTransform)t).isRect = true;
                 return t;
             }
-            if (LookedUpInScene(type))
+            if (LookedUpInScene(type) && used != null)
             {
-                foreach (Object o in Engine.FindObjects(type)) return o;
+                foreach (Object o in Engine.FindObjects(type)) if (!used.Contains(o)) return o;
+                // The object's own children first, then the rest of its hierarchy.
                 List<Component> own = new List<Component>();
-                Engine.CollectComponents(owner.transform.root.go, type, own, true, true, true);
-                if (own.Count > 0) return own[0];
+                Engine.CollectComponents(owner, type, own, true, true, false);
+                Engine.CollectComponents(owner.transform.root.go, type, own, true, true, false);
+                foreach (Component c in own) if (!used.Contains(c)) return c;
             }
             Type concrete = Engine.ConcreteType(type, name);
             if (concrete == null || depth >= MaxDepth) return null;

@@ -115,10 +115,11 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
+            // Scene data is looked up inactive too: the scripts set up closed panels, whose copied prefabs hold the component.
             List<T> result = new List<T>();
-            Engine.CollectComponents(this, typeof(T), result, true, includeInactive, true);
+            Engine.CollectComponents(this, typeof(T), result, true, includeInactive || isData, true);
             if (result.Count > 0) return result[0];
-            if (isData && (includeInactive || activeInHierarchy || isAsset))
+            if (isData)
                 return (T)(object)Engine.GetComponent(this, typeof(T), true);
             return default(T);
         }

@@ -65,7 +65,7 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                Type concrete = type == typeof(GameObject) ? null : Engine.ConcreteType(type, name);
+                Type concrete = type == typeof(GameObject) ? null : Engine.ConcreteType(type, name, true);
                 if (type != typeof(GameObject) && concrete == null) return null;
                 Engine.assetDepth++;
                 try

@@ -128,8 +128,8 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>
-        /// Drags the pressed button to the pointer's current position: the first call begins the drag, and the
-        /// press is then no longer a click.
+        /// Drags the pressed button to the pointer's current position: the first call begins the drag. If the drag
+        /// goes to another object than the press, the pressed one gets its pointer up at once and no click follows.
         /// </summary>
         public static void PointerDrag()
         {
