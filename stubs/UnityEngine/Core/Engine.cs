@@ -50,6 +50,7 @@ namespace UnityEngine
             behaviours.Clear();
             pendingDestroy.Clear();
             Coroutines.Clear();
+            Animator.playing.Clear();
             messageDepth = 0;
             buildingScene = false;
             deferred = new List<Component>();
@@ -481,6 +482,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Messages.Send(mb, "Update");
             Coroutines.Tick();
+            Animator.Tick();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && mb.isActiveAndEnabled && !mb.destroyed && HasEnabledAnimator(mb.go)) Messages.Send(mb, "OnAnimatorMove");
             foreach (MonoBehaviour mb in behaviours.ToArray())
