@@ -18,9 +18,12 @@ public class CommandButton : IIdentifiable
     public Func<bool> activeFunc = () => { return true; };
 
     /// <summary>
-    /// Base buttons return KeyId 0; subclasses override this to bind a key.
+    /// Base buttons return KeyId 0 unless named after a toolbar key ("Command" + name, e.g.
+    /// KeyId.CommandWorld); subclasses override this to bind a key.
     /// </summary>
-    public virtual KeyId Shortcut { get { return 0; } }
+    public virtual KeyId Shortcut { get { return shortcut; } }
+
+    private readonly KeyId shortcut;
 
     public CommandButton(Sprite[] animationSprites, string text, UnityAction action)
     {
@@ -44,6 +47,7 @@ public class CommandButton : IIdentifiable
         this.imagePath = spriteName;
         this.text = hoverLabel;
         this.action = action;
+        Enum.TryParse("Command" + spriteName, out shortcut);
     }
 
     public string Id { get { return imagePath; } }

@@ -229,6 +229,11 @@ public class TaskManager : IContainer<TaskBase>
 		if (survivor.Task == task)
 		{
 			survivor.Task = null;
+			// A survivor still walking to the task stops; the next task starts from idle.
+			if (survivor.StateMachine != null)
+			{
+				survivor.StateMachine.RemoveAllStates();
+			}
 		}
 
 		if (onTaskUnassigned != null)

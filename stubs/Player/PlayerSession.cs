@@ -79,12 +79,18 @@ namespace Player
                     return Hover(Target(args));
                 case "key":
                     return Key(Arg(args, 0, "key names"));
+                case "hold":
+                    return Hold(Arg(args, 0, "key names"), true);
+                case "release":
+                    return Hold(Arg(args, 0, "key names"), false);
                 case "type":
                     return TypeInto(Arg(args, 0, "target"), string.Join(" ", args.Skip(1)));
                 case "mouse":
                     return Mouse(ParseFloat(Arg(args, 0, "x")), ParseFloat(Arg(args, 1, "y")), 0);
                 case "rmouse":
                     return Mouse(ParseFloat(Arg(args, 0, "x")), ParseFloat(Arg(args, 1, "y")), 1);
+                case "uidrag":
+                    return UiDrag(Reachable(FindOrFail(Arg(args, 0, "target"))), ParseFloat(Arg(args, 1, "dx")), ParseFloat(Arg(args, 2, "dy")));
                 case "drag":
                     return Drag(ParseFloat(Arg(args, 0, "x1")), ParseFloat(Arg(args, 1, "y1")),
                         ParseFloat(Arg(args, 2, "x2")), ParseFloat(Arg(args, 3, "y2")));
@@ -130,6 +136,34 @@ namespace Player
 
         private string Key(string names)
         {
+            foreach (KeyCode key in Keys(names))
+            {
+                EngineHost.PressKey(key);
+            }
+            Frames(SettleFrames);
+            return "";
+        }
+
+        // Held keys stay down (e.g. Shift for the clicks that follow) until released.
+        private string Hold(string names, bool down)
+        {
+            foreach (KeyCode key in Keys(names))
+            {
+                if (down)
+                {
+                    EngineHost.HoldKey(key);
+                }
+                else
+                {
+                    EngineHost.ReleaseKey(key);
+                }
+            }
+            Frame();
+            return "";
+        }
+
+        private static List<KeyCode> Keys(string names)
+        {
             List<KeyCode> keys = new List<KeyCode>();
             foreach (string keyName in names.Split('+'))
             {
@@ -140,12 +174,7 @@ namespace Player
                 }
                 keys.Add(key);
             }
-            foreach (KeyCode key in keys)
-            {
-                EngineHost.PressKey(key);
-            }
-            Frames(SettleFrames);
-            return "";
+            return keys;
         }
 
         // Clicking the field selects it and gives it the focus; the text is typed in the next frame and Return is
@@ -186,6 +215,27 @@ namespace Player
             Frame();
             Frames(SettleFrames);
             return "";
+        }
+
+        // A UI object pressed, dragged by (dx, dy) screen pixels and released over itself (it moves with the pointer).
+        private string UiDrag(GameObject target, float dx, float dy)
+        {
+            Vector3 start = Input.mousePosition;
+            EngineHost.MouseButtonDown(0);
+            HostInput.PointerDown(target, PointerEventData.InputButton.Left);
+            Frame();
+            for (int i = 1; i <= DragFrames; i++)
+            {
+                float t = (float)i / DragFrames;
+                EngineHost.SetMousePosition(start + new Vector3(dx * t, dy * t, 0f));
+                HostInput.PointerDrag();
+                Frame();
+            }
+            EngineHost.MouseButtonUp(0);
+            HostInput.PointerUp(target);
+            Frame();
+            Frames(SettleFrames);
+            return "dragged " + PathOf(target);
         }
 
         private string Drag(float x1, float y1, float x2, float y2)

@@ -45,6 +45,16 @@ namespace UnityEngine
             Engine.sceneTable.Add(new Engine.SceneEntry { name = name, build = build, buildIndex = Engine.sceneTable.Count });
         }
 
+        /// <summary>
+        /// What the prefab that Resources.Load gives for <paramref name="path"/> holds besides the component asked for:
+        /// <paramref name="build"/> gets the placeholder prefab and adds its children (they are prefab data, not in the scene).
+        /// A path ending in "/" stands for every prefab in that folder (the prefab is named after the file).
+        /// </summary>
+        public static void RegisterPrefab(string path, Action<GameObject> build)
+        {
+            Resources.prefabContent[path] = build;
+        }
+
         /// <summary>Loads a scene now (the first scene): replaces the loaded one and sends OnApplicationFocus(true). False if not registered.</summary>
         public static bool LoadScene(string name)
         {

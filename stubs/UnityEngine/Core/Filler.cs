@@ -1,11 +1,13 @@
 // Engine-internal: stands in for the scene and prefab data that would fill a script's serialized fields.
 // When a script component is created, each field Unity would serialize (public or [SerializeField], not static,
 // not [NonSerialized]) that is still null is filled as a wired scene would fill it (DESIGN.md):
-//   component type -> an existing one in the loaded scene (else in the object's own hierarchy), else a new child named
+//   component type -> an existing one in the loaded scene (not for a prefab; else in the object's own hierarchy), else a new child named
 //                     after the field holding that component (engine component types such as Text, Image, Button,
 //                     SpriteRenderer or Transform always get their own new child; Camera, Canvas and EventSystem are
 //                     looked up like script types);
 //   GameObject     -> a new child named after the field;
+//   a field named "...prefab" (a GameObject or component passed to Instantiate) -> a placeholder prefab, not in the scene,
+//                     as Resources.Load gives;
 //   asset type     -> a blank placeholder named after the field (Sprite, Texture2D, Material, AudioClip, Font, ...);
 //   string -> ""; array or List<> -> empty; [Serializable] plain class -> a new instance (its own fields filled the same way).
 using System;
@@ -83,6 +85,9 @@ namespace UnityEngine
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            // A prefab field ("...Prefab", passed to Instantiate) references a prefab asset outside the scene.
+            if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                return Resources.Prefab(type, name);
             if (type == typeof(GameObject)) return NewChild(owner, name).gameObject;
             if (typeof(Component).IsAssignableFrom(type)) return ComponentFor(type, name, owner, used);
             if (typeof(Object).IsAssignableFrom(type))
@@ -123,7 +128,10 @@ namespace UnityEngine
             }
             if (LookedUpInScene(type) && used != null)
             {
-                foreach (Object o in Engine.FindObjects(type)) if (!used.Contains(o)) return o;
+                // A prefab asset cannot reference scene objects, only its own hierarchy.
+                if (!owner.isAsset)
+                    // A prefab references nothing in the scene.
+                if (!owner.isAsset) foreach (Object o in Engine.FindObjects(type)) if (!used.Contains(o)) return o;
                 // The object's own children first, then the rest of its hierarchy.
                 List<Component> own = new List<Component>();
                 Engine.CollectComponents(owner, type, own, true, true, false);

@@ -11,11 +11,14 @@ namespace UnityEngine
     public sealed class Resources
     {
         static readonly Dictionary<(Type, string), Object> loaded = new Dictionary<(Type, string), Object>();
+        /// <summary>The host's prefab content by path (EngineHost.RegisterPrefab); a path ending in "/" stands for a folder.</summary>
+        internal static readonly Dictionary<string, Action<GameObject>> prefabContent = new Dictionary<string, Action<GameObject>>();
         static string root;
 
         internal static void Reset()
         {
             loaded.Clear();
+            prefabContent.Clear();
         }
 
         /// <summary>The folder holding "Assets" (or ".git"), walking up from the current folder, then from the program's folder.</summary>
@@ -63,24 +66,32 @@ namespace UnityEngine
                 if (!File.Exists(file)) return null;
                 return new TextAsset(File.ReadAllText(file)) { name = name };
             }
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-            {
-                Type concrete = type == typeof(GameObject) ? null : Engine.ConcreteType(type, name, true);
-                if (type != typeof(GameObject) && concrete == null) return null;
-                Engine.assetDepth++;
-                try
-                {
-                    GameObject prefab = new GameObject(name);
-                    if (concrete == null) return prefab;
-                    return Engine.AddComponent(prefab, concrete);
-                }
-                finally { Engine.assetDepth--; }
-            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return Prefab(type, name, path);
             Type assetType = Engine.ConcreteType(type, name);
             if (assetType == null) return null;
             Object asset = (Object)Activator.CreateInstance(assetType, true);
             asset.name = name;
             return asset;
+        }
+
+        /// <summary>A placeholder prefab (not in the scene) named `name`, holding the component `type` asks for (none for GameObject)
+        /// and what the host registered for its path.</summary>
+        internal static Object Prefab(Type type, string name, string path = null)
+        {
+            Type concrete = type == typeof(GameObject) ? null : Engine.ConcreteType(type, name, true);
+            if (type != typeof(GameObject) && concrete == null) return null;
+            Engine.assetDepth++;
+            try
+            {
+                GameObject prefab = new GameObject(name);
+                Action<GameObject> content;
+                if (path != null && (prefabContent.TryGetValue(path, out content)
+                    || prefabContent.TryGetValue(path.Substring(0, path.Length - name.Length), out content)))
+                    content(prefab);
+                if (concrete == null) return prefab;
+                return Engine.AddComponent(prefab, concrete);
+            }
+            finally { Engine.assetDepth--; }
         }
 
         /// <summary>Every asset of type T in the folder Assets/Resources/<path>: one placeholder per file, by file name.</summary>

@@ -1,6 +1,7 @@
 // Stand-ins for UnityEngine.Physics2D, RaycastHit2D, Collider2D, BoxCollider2D and PolygonCollider2D.
 // There is no physics: a ray hits every enabled collider on an active object whose 2D bounds contain the ray's point.
-// A collider's bounds are its object's sprite bounds (or 1 x 1 world unit without a sprite), scaled by the transform.
+// A collider's bounds are its object's sprite bounds (or 1 x 1 world unit without a sprite), scaled by the transform;
+// a BoxCollider2D whose offset/size were set (prefab data) uses that box.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -46,7 +47,28 @@ namespace UnityEngine
         }
     }
 
-    public sealed class BoxCollider2D : Collider2D { }
+    public sealed class BoxCollider2D : Collider2D
+    {
+        private bool boxSet;
+        private Vector2 boxOffset;
+        private Vector2 boxSize = new Vector2(1f, 1f);
+
+        /// <summary>The box's centre in the object's local space; set (with size) as a prefab sets it, else the sprite's box.</summary>
+        public Vector2 offset { get { return boxOffset; } set { boxOffset = value; boxSet = true; } }
+
+        public Vector2 size { get { return boxSize; } set { boxSize = value; boxSet = true; } }
+
+        internal override void LocalBox(out Vector2 center, out Vector2 size)
+        {
+            if (!boxSet)
+            {
+                base.LocalBox(out center, out size);
+                return;
+            }
+            center = boxOffset;
+            size = boxSize;
+        }
+    }
 
     public sealed class PolygonCollider2D : Collider2D { }
 

@@ -1,0 +1,279 @@
+// The jobs beside play (JOBS.md 37, 38, 40, 42, 44): the debug console and debug keys, achievements, analytics, mods
+// and the cellular automata test scene, each played through the Player's start.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Player;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public class SideJobsTests : GameTest, IDisposable
+{
+    private readonly List<string> logs = new List<string>();
+
+    public SideJobsTests()
+    {
+        EngineHost.Logged += OnLogged;
+    }
+
+    private void OnLogged(LogType type, string message)
+    {
+        logs.Add(message);
+    }
+
+    void IDisposable.Dispose()
+    {
+        EngineHost.Logged -= OnLogged;
+        Dispose();
+    }
+
+    private void NewGame()
+    {
+        Boot();
+        Run("click newButton", "click startButton", "wait 120");
+    }
+
+    /// <summary>Opens the console (Ctrl+`) and types each command with Return.</summary>
+    private void Console(params string[] commands)
+    {
+        Run("key LeftControl+BackQuote");
+        foreach (string command in commands)
+        {
+            Assert.DoesNotContain("error", Run("type commandInput " + command));
+        }
+        Run("key LeftControl+BackQuote");
+    }
+
+    /// <summary>
+    /// Runs <paramref name="body"/> with a test data folder under tests/ModData as the working folder, where the game
+    /// looks for Data/ModConfig.txt and Mods/ (the shipped data stays as it is). The parsed config files are dropped
+    /// before and after, so they are read again with and without the mods.
+    /// </summary>
+    private void WithModData(string name, Action body)
+    {
+        string previous = Directory.GetCurrentDirectory();
+        ClearStatic(typeof(ConfigParser), "_instances");
+        ClearStatic(typeof(ConfigUtils), "cachedValues");
+        Directory.SetCurrentDirectory(Path.Combine(TestsFolder(), "ModData", name));
+        try
+        {
+            body();
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(previous);
+            ClearStatic(typeof(ConfigParser), "_instances");
+            ClearStatic(typeof(ConfigUtils), "cachedValues");
+        }
+    }
+
+    private static string TestsFolder()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            if (Directory.Exists(Path.Combine(d.FullName, "tests", "ModData")))
+            {
+                return Path.Combine(d.FullName, "tests");
+            }
+        }
+        throw new DirectoryNotFoundException("tests/ModData");
+    }
+
+    private static void ClearStatic(Type type, string field)
+    {
+        ((System.Collections.IDictionary)type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+    }
+
+    /// <summary>Analytics are set up once per run of the game; a test that checks them starts from a fresh run.</summary>
+    private static void ResetAnalytics()
+    {
+        typeof(AnalyticsManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+    }
+
+    private static Color[] CellColors()
+    {
+        return UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "cellPrefab(Clone)")
+            .OrderBy(r => r.transform.position.x).ThenBy(r => r.transform.position.y).Select(r => r.color).ToArray();
+    }
+
+    // Job 40
+    [Fact]
+    public void DebugConsoleCommandsChangeTheGame()
+    {
+        NewGame();
+        Inventory inventory = GameState.Instance.inventory;
+        long wood = inventory.GetItemCount("wood");
+        long stone = inventory.GetItemCount("stone");
+        int survivors = GameManager.Instance.DisplayedRegion.survivors.Count;
+
+        Console("add item wood 7", "add item all 3", "spawn survivor man 10 10", "set time 600", "set hud");
+
+        Assert.Equal(wood + 10, inventory.GetItemCount("wood"));
+        Assert.Equal(stone + 3, inventory.GetItemCount("stone"));
+        Assert.Equal(survivors + 1, GameManager.Instance.DisplayedRegion.survivors.Count);
+        Assert.InRange(GameManager.Instance.TimeManager.GameTime, 600f, 610f);
+        Assert.DoesNotContain("Canvas/", Run("screen"));
+    }
+
+    [Fact]
+    public void DebugConsoleRunsTheFirstMatchingPatternAndSkipsWithoutASelectedSurvivor()
+    {
+        NewGame();
+        SurvivorManager survivors = GameManager.Instance.DisplayedRegion.survivors;
+        int count = survivors.Count;
+        List<float> health = survivors.AllSurvivors.Select(s => s.Health).ToList();
+
+        // "spawn preset survivor doctor" is not taken for "spawn survivor": the preset is made.
+        Console("spawn preset survivor doctor 11 11", "set survivor health 5");
+
+        Assert.Equal(count + 1, survivors.Count);
+        // Nothing was selected, so no survivor's health changed.
+        Assert.Equal(health, survivors.AllSurvivors.Take(count).Select(s => s.Health).ToList());
+        Assert.DoesNotContain(survivors.AllSurvivors, s => s.Health == 5f);
+    }
+
+    [Fact]
+    public void DebugKeysWorkOnlyWithDebugInBuild()
+    {
+        NewGame();
+        Run("key F8", "wait 5");
+        Assert.DoesNotContain(logs, l => l.Contains("Launching event: basedefense"));
+
+        WithModData("Game", () =>
+        {
+            NewGame();
+            Assert.True(GameManager.DEBUG);
+            Run("key F8", "wait 5");
+            Assert.Contains(logs, l => l.Contains("Launching event: basedefense"));
+        });
+    }
+
+    // Job 37
+    [Fact]
+    public void DaysSurvivedUnlockAndStoreTheSteamAchievement()
+    {
+        List<string> stored = new List<string>();
+        Callback<UserAchievementStored_t>.Create(a => stored.Add(a.m_rgchAchievementName));
+        NewGame();
+        Console("reset steam stats");
+        bool achieved;
+        SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive1, out achieved);
+        Assert.False(achieved);
+
+        // One game minute before day 8: seven days survived (agoodstart needs 7, weshallnotfall 30).
+        Console("set time 10079");
+        Run("wait 90");
+
+        SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive1, out achieved);
+        Assert.True(achieved);
+        Assert.Contains(AchievementsManager.AchievementIdSurvive1, stored);
+        SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive2, out achieved);
+        Assert.False(achieved);
+    }
+
+    [Fact]
+    public void CraftedItemsAddUpToTheRequiredProgress()
+    {
+        Player.Start();
+        // Managers of earlier games let go of the game events, as before a load.
+        EventDispatch.TriggerCleanupBeforeLoad();
+        new AchievementsManager();
+        Run("wait 5");
+        SteamUserStats.ResetAllStats(true);
+        CraftingType knife = EntityTypeGetter<CraftingType>.GetEntityType("knife");
+        bool achieved;
+
+        // The knife's blueprint counts toward craftmanship (5 required).
+        for (int i = 0; i < 4; i++)
+        {
+            EventDispatch.TriggerItemCrafted(null, knife);
+        }
+        SteamUserStats.GetAchievement("craftmanship", out achieved);
+        Assert.False(achieved);
+
+        EventDispatch.TriggerItemCrafted(null, knife);
+        SteamUserStats.GetAchievement("craftmanship", out achieved);
+        Assert.True(achieved);
+    }
+
+    // Job 38
+    [Fact]
+    public void ScreensAndGameEventsAreSentToAnalytics()
+    {
+        ResetAnalytics();
+        NewGame();
+
+        Assert.Contains("Google Analytics screen view: screen 'Main Menu', dimension 1 'release'", logs);
+        Assert.Contains(logs, l => l.StartsWith("Google Analytics event: category 'New Game', action 'Needs', label 'normal'"));
+        Assert.Contains("Google Analytics screen view: screen 'base', dimension 1 'release'", logs);
+
+        Console("perform research tools");
+        Assert.Contains(logs, l => l.StartsWith("Google Analytics event:") && l.Contains("'tools'"));
+    }
+
+    [Fact]
+    public void AnalyticsSendNothingWithTheDevSerial()
+    {
+        ResetAnalytics();
+        WithModData("Game", () =>
+        {
+            Boot();
+            Assert.Equal("dev", ConfigUtils.Serial);
+        });
+        Assert.True(AnalyticsManager.Instance.Initialized);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Google Analytics"));
+        ResetAnalytics();
+    }
+
+    // Job 42
+    [Fact]
+    public void ModsAddToTheConfigAndBringTheirSprites()
+    {
+        WithModData("Game", () =>
+        {
+            NewGame();
+            Assert.Contains("mod file found: Mods" + Path.DirectorySeparatorChar + "devmod" + Path.DirectorySeparatorChar + "Config.txt", logs);
+
+            // Both mods set the version; the later one (artmod) wins. devmod's debuginbuild gives 1000 of every item.
+            Assert.Contains("Canvas/Version/versionLabel: text \"Version 1.0.1-artmod\"", Run("screen"));
+            Assert.True(GameState.Instance.inventory.GetItemCount("scraps") >= 1000);
+            Sprite sprite = UnityEngine.Object.FindObjectOfType<SpriteManagerScript>().GetSprite("Items/modicon");
+            Assert.NotNull(sprite);
+            Assert.Equal(2, sprite.texture.width);
+            Assert.Equal(3, sprite.texture.height);
+        });
+    }
+
+    [Fact]
+    public void AnOverrideFileReplacesTheBuiltInFile()
+    {
+        WithModData("Automata", () =>
+        {
+            Player.Start(Scenes.CellularAutomataTestScene);
+            Assert.All(CellColors(), c => Assert.Equal(Color.green, c));
+            Run("wait 60");
+            Assert.All(CellColors(), c => Assert.Equal(Color.black, c));
+        });
+    }
+
+    // Job 44
+    [Fact]
+    public void CellularAutomataSceneRunsTheGeneratorRulesAndPausesOnSpace()
+    {
+        Player.Start(Scenes.CellularAutomataTestScene);
+        Color[] start = CellColors();
+        Assert.Equal(50 * 50, start.Length);
+        Assert.Contains(Color.green, start);
+        Assert.All(start, c => Assert.Contains(c, new[] { Color.black, Color.green, Color.white }));
+
+        Run("wait 60");
+        Color[] first = CellColors();
+        Assert.NotEqual(start, first);
+
+        Run("key Space", "wait 130");
+        Assert.Equal(first, CellColors());
+    }
+}
