@@ -31,6 +31,12 @@ public class DestroyCommand : ContextCommandBase
 
 	public override void ContextCommandSelected(ISelectable selectedEntity)
 	{
+		// Whoever uses the object (sleeping in a bed, crafting at a station) has to find another.
+		TaskBase user = obj.AssignedTask;
+		if (user != null && user.AssignedTo != null)
+		{
+			TaskManager.UnassignTask(user, user.AssignedTo);
+		}
 		obj.DestroyObject();
 		// The map changed, so survivors' paths and tasks are worked out again.
 		GameManager.Instance.TasksChanged();

@@ -498,6 +498,7 @@ public class GameManager : MonoBehaviour
 			}
 		}
 		HandleGlobalKeys();
+		if (ConfigUtils.ConfMode) CheckInactive();
 	}
 
 	private void OnApplicationFocus(bool focusStatus)

@@ -1,46 +1,316 @@
+// Jobs 33-36: random events and their choices, costs and step actions; awareness and the attack it brings; the current
+// mission; help pages and tutorials; log, popups, warnings and floating texts. Events are reached through the debug
+// console (Ctrl+` then "start event X"), as DebugConsole offers.
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Text;
+using Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 public class EventJobsTests : GameTest
 {
-    private readonly ITestOutputHelper output;
+    private const string EventPanel = "Canvas/PanelManager/randomEventPanel/";
+    private const string HelpPanel = "Canvas/PanelManager/helpPanel/";
+    private const string OptionButton = "optionsParent/optionPrefab(Clone)/button";
 
-    public EventJobsTests(ITestOutputHelper output)
-    {
-        this.output = output;
-    }
+    private static string Cams() { return string.Join(",", PlayerSession.ActiveObjects().Where(g => g.name.Contains("Camera")).Select(g => PlayerSession.PathOf(g) + ":" + g.tag)) + " main=" + (Camera.main != null); }
 
-    private void StartGame(string seed = "1234")
+    private void StartGame(bool tutorials = false)
     {
         Boot();
-        Run("click newButton", "type seed " + seed, "click startButton", "wait 60");
+        System.Console.WriteLine("C-boot " + Cams());
+        Run("click newButton", "type seed 1234");
+        if (tutorials)
+        {
+            Run("click enableTutorials");
+        }
+        Run("click startButton");
+        System.Console.WriteLine("C-start " + Cams());
+        Run("wait 60");
+        System.Console.WriteLine("C-60 " + Cams());
+    }
+
+    private string Console(string command)
+    {
+        return Run("key LeftControl+BackQuote", "type commandInput " + command, "key LeftControl+BackQuote", "wait 5");
+    }
+
+    private string Screen()
+    {
+        return Run("screen");
+    }
+
+    // The text a screen line shows for the object at the path, or null when it is not on screen.
+    private static string Shown(string screen, string path)
+    {
+        string line = screen.Split('\n').FirstOrDefault(l => l.StartsWith(path + ": text "));
+        return line == null ? null : line.Substring(line.IndexOf("text \"") + 6).TrimEnd('"');
+    }
+
+    private static List<string> Lines(string screen, string part)
+    {
+        return screen.Split('\n').Where(l => l.Contains(part)).ToList();
+    }
+
+    // The event popup's choice buttons, in order (the choices' paths are all alike).
+    private static List<GameObject> OptionButtons()
+    {
+        return PlayerSession.ActiveObjects().Where(go => PlayerSession.PathOf(go).EndsWith(OptionButton)).ToList();
+    }
+
+    // A click on one of several objects that share a path, as the Player's click does it.
+    private void Press(GameObject target)
+    {
+        EngineHost.MouseButtonDown(0);
+        HostInput.PointerDown(target, PointerEventData.InputButton.Left);
+        Run("wait 1");
+        EngineHost.MouseButtonUp(0);
+        HostInput.PointerUp(target);
+        Run("wait 5");
+    }
+
+    private static long Count(string item)
+    {
+        return GameState.Instance.inventory.GetItemCount(item);
+    }
+
+    // ---------------------------------------------------------------- 33: random events
+
+    [Fact]
+    public void EventChoicePaysItsCostsAndLeadsToTheNextStep()
+    {
+        StartGame();
+        long scraps = Count("scraps"), medicine = Count("medicine");
+
+        Console("start event trader");
+        string screen = Screen();
+        Assert.Equal("Trader", Shown(screen, EventPanel + "titleLabel"));
+        Assert.Equal("A trader offers 2 medicine for 5 scraps.", Shown(screen, EventPanel + "messageLabel"));
+        Assert.Equal(new[] { "Trade 5 scraps", "No, thanks" }, Lines(screen, "optionPrefab(Clone)/text").Select(l => l.Substring(l.IndexOf('"')).Trim('"')));
+
+        Run("click " + OptionButton);
+        screen = Screen();
+        Assert.Equal("Trade Done", Shown(screen, EventPanel + "titleLabel"));
+        Assert.Equal((scraps - 5).ToString(), Shown(screen, "Canvas/ResourcesPanel/scrapsSlab/count"));
+        Assert.Equal(medicine + 2, Count("medicine"));
+        Assert.Empty(GameState.Instance.orchestrator.GetActiveEvents(EntityTypeGetter<EventType>.GetEntityType("trader")));
     }
 
     [Fact]
-    public void Scratch()
+    public void UnaffordableChoiceIsDisabledAndAWaitingEventCanBeReopenedFromItsWarning()
     {
         StartGame();
-        foreach (var s in UnityEngine.Object.FindObjectsOfType<MySliderScript>())
+        System.Console.WriteLine("CAM0 " + (Camera.main == null) + " " + string.Join(",", UnityEngine.Object.FindObjectsOfType<Camera>().Select(c => c.name + ":" + c.enabled + ":" + c.tag)));
+        Console("remove item scraps " + (Count("scraps") - 3));
+        System.Console.WriteLine("CAM1 " + (Camera.main == null));
+        long medicine = Count("medicine");
+
+        Console("start event trader");
+        Assert.Contains(EventPanel + OptionButton + ": button (not interactable)", Screen());
+        Run("click " + OptionButton);
+        Assert.Equal("Trader", Shown(Screen(), EventPanel + "titleLabel"));
+
+        // Closed without an answer, the event waits; its warning icon shows the popup again.
+        Run("click " + EventPanel + "closeButton");
+        EventType trader = EntityTypeGetter<EventType>.GetEntityType("trader");
+        Assert.True(trader.IsActive());
+        System.Console.WriteLine("CAM " + (Camera.main == null) + " SM " + (GameManager.Instance.SoundManager == null));
+        Run("wait 60");
+        string warning = Lines(Screen(), "iconImage: image warning_randomevent").Single();
+        System.Console.WriteLine(Run("click " + warning.Substring(0, warning.IndexOf("/iconImage")) + "/button"));
+        System.Console.WriteLine(Screen());
+        Assert.Equal("Trader", Shown(Screen(), EventPanel + "titleLabel"));
+
+        Press(OptionButtons()[1]);
+        Assert.Equal("Trader Leaves", Shown(Screen(), EventPanel + "titleLabel"));
+        Assert.Equal(3, Count("scraps"));
+        Assert.Equal(medicine, Count("medicine"));
+    }
+
+    [Theory]
+    [InlineData("supplydrop")]
+    [InlineData("sickness")]
+    [InlineData("ruins")]
+    [InlineData("debrisfall")]
+    [InlineData("stranger")]
+    public void EventStepActionsChangeTheGame(string eventId)
+    {
+        StartGame();
+        long water = Count("water");
+        int towns = GameState.Instance.regions.WorldRegion.objects.GetObjectsOfType("town").Count;
+        int debris = GameState.Instance.regions.BaseRegion.objects.GetObjectsOfType("debris").Count;
+
+        Console("start event " + eventId);
+        string message = Shown(Screen(), EventPanel + "messageLabel");
+        Assert.False(string.IsNullOrEmpty(message));
+
+        switch (eventId)
         {
-            var p = s.transform; string path = ""; for (; p != null; p = p.parent) path = p.name + "/" + path;
-            output.WriteLine(path);
+            case "supplydrop":
+                Assert.Equal(water + 5, Count("water"));
+                break;
+            case "sickness":
+                Assert.NotNull(GameState.Instance.effectManager.GetEffect("sickness"));
+                break;
+            case "ruins":
+                Assert.Equal(towns + 1, GameState.Instance.regions.WorldRegion.objects.GetObjectsOfType("town").Count);
+                break;
+            case "debrisfall":
+                Assert.True(GameState.Instance.regions.BaseRegion.objects.GetObjectsOfType("debris").Count > debris);
+                break;
+            case "stranger":
+                // The variable step picked a survivor whose name the next step's text shows.
+                var names = GameState.Instance.allObjects.GetAllObjectsOfType<Survivor>(AllObjects.GameObjectType.Creature).Select(s => s.Name);
+                Assert.Contains(names, n => message.StartsWith(n + " meets"));
+                break;
         }
-        var meter = UnityEngine.Object.FindObjectOfType<AwarenessMeterScript>();
-        var f = typeof(AwarenessMeterScript).GetField("slider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var sl = (MySliderScript)f.GetValue(meter);
-        output.WriteLine("meter slider id " + sl.GetHashCode() + " value " + sl.Value);
-        output.WriteLine(Run("screen").Split('\n').Where(l => l.Contains("awareness")).Aggregate("", (a, b) => a + b + "\n"));
-        Run("wait 100");
-        output.WriteLine("after value " + sl.Value);
-        output.WriteLine(Run("screen").Split('\n').Where(l => l.Contains("awareness")).Aggregate("", (a, b) => a + b + "\n"));
-        foreach (var c in UnityEngine.Object.FindObjectsOfType<SurvivorSlabScript>())
-        {
-            var g = typeof(SurvivorSlabScript).GetField("healthSlider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            output.WriteLine("slab slider " + ((MySliderScript)g.GetValue(c)).GetHashCode());
-        }
+    }
+
+    [Fact]
+    public void AwarenessGrowsAndTheBaseAttackComesAfterItsWarning()
+    {
+        StartGame();
+        float before = GameState.Instance.awareness.AwarenessLevelNormalized;
+        Run("wait 120");
+        Assert.True(GameState.Instance.awareness.AwarenessLevelNormalized > before);
+        Assert.Equal("Awareness growth: 21 per day", Shown(Screen(), "Canvas/PanelManager/awarenessMeter/awarenessGrowthLabel"));
+
+        Console("start event basedefense");
+        string screen = Screen();
+        Assert.Equal("Attack Incoming", Shown(screen, EventPanel + "titleLabel"));
+        Assert.True(GameState.Instance.orchestrator.IsUnderAttack);
+        Assert.Single(Lines(screen, "iconImage: image warning_attacked"));
+
+        // The attack comes once the step's delay (60 game minutes) has passed; the game is saved first.
+        Run("click " + EventPanel + "closeButton", "click Speed8", "wait 500");
+        screen = Screen();
+        Assert.Equal("Attacked!", Shown(screen, EventPanel + "titleLabel"));
+        Assert.Equal(0f, GameState.Instance.awareness.AwarenessLevelNormalized);
+        Assert.True(GameManager.Instance.TimeManager.IsPaused);
+    }
+
+    [Fact]
+    public void FormulasAndConditionsOfTheEventData()
+    {
+        var numbers = new Dictionary<string, float> { { "steptime", 61 }, { "delay", 60 }, { "day", 5 } };
+        var texts = new Dictionary<string, string> { { "selectedoption", "trade" } };
+
+        Assert.Equal(1f, FormulaUtils.CalculateFormula("0.5 + day / 10", numbers));
+        Assert.Equal(11f, FormulaUtils.CalculateFormula("(1 + 1) * day + 1", numbers));
+        Assert.True(FormulaUtils.CalculateCondition("steptime > delay", numbers, texts));
+        Assert.False(FormulaUtils.CalculateCondition("steptime < delay", numbers, texts));
+        Assert.True(FormulaUtils.CalculateCondition("[selectedoption] = \"trade\"", numbers, texts));
+        Assert.False(FormulaUtils.CalculateCondition("[selectedoption] = \"decline\"", numbers, texts));
+        // No choice made yet: the comparison fails.
+        Assert.False(FormulaUtils.CalculateCondition("[selectedoption] = \"trade\"", numbers, null));
+        // & binds tighter than |.
+        Assert.True(FormulaUtils.CalculateCondition("day > 9 | day > 4 & delay = 60", numbers, texts));
+        Assert.False(FormulaUtils.CalculateCondition("day > 9 & day > 4 | delay = 61", numbers, texts));
+        // A formula that cannot be parsed gives 0, a condition false.
+        Assert.Equal(0f, FormulaUtils.CalculateFormula("-", numbers));
+        Assert.False(FormulaUtils.CalculateCondition("day > 1 &", numbers, texts));
+    }
+
+    // ---------------------------------------------------------------- 34: current mission
+
+    [Fact]
+    public void MissionButtonShowsTheScenarioMission()
+    {
+        StartGame();
+        const string popup = "Canvas/PanelManager/notificationDisplayPanel/";
+        string screen = Screen();
+        Assert.Equal("Keep your survivors alive and destroy the hellgate.", Shown(screen, "Canvas/CurrentMissionPanel/missionDescriptionLabel"));
+        Assert.Null(Shown(screen, popup + "titleLabel"));
+
+        Run("click MainButtonSlabPrefab (Mission)");
+        screen = Screen();
+        Assert.Equal("Survive", Shown(screen, popup + "titleLabel"));
+        Assert.StartsWith("Demons pour out of a hellgate", Shown(screen, popup + "messageLabel"));
+
+        // Mission again closes it; the panel's help button opens it too.
+        Run("key N");
+        Assert.Null(Shown(Screen(), popup + "titleLabel"));
+        Run("click CurrentMissionPanel/helpButton");
+        Assert.Equal("Survive", Shown(Screen(), popup + "titleLabel"));
+    }
+
+    // ---------------------------------------------------------------- 35: help and tutorials
+
+    [Fact]
+    public void HelpIndexPagesAndBack()
+    {
+        StartGame();
+        Run("key H");
+        string screen = Screen();
+        Assert.Equal("Help", Shown(screen, HelpPanel + "titleLabel"));
+        List<string> topics = Lines(screen, "HelpTextElementPrefab(Clone)/text");
+        Assert.Equal(HelpType.AllTypes.Length, topics.Count);
+        Assert.Contains(topics, l => l.EndsWith("\"Healing\""));
+
+        Run("click Combat");
+        screen = Screen();
+        Assert.Equal("Combat", Shown(screen, HelpPanel + "titleLabel"));
+        Assert.StartsWith("Select your survivors", Shown(screen, HelpPanel + "leftPage/pagePrefab(Clone)/elementsContainer/HelpTextElementPrefab(Clone)/text"));
+        Assert.Contains(HelpPanel + "leftPage/pagePrefab(Clone)/elementsContainer/HelpImageElementPrefab(Clone)/image: image help_combat1", screen);
+        Assert.NotNull(Shown(screen, HelpPanel + "rightPage/pagePrefab(Clone)/elementsContainer/HelpTextElementPrefab(Clone)/text"));
+
+        Run("key Backspace");
+        Assert.Equal("Help", Shown(Screen(), HelpPanel + "titleLabel"));
+        Run("click Healing", "click " + HelpPanel + "backButton");
+        Assert.Equal("Help", Shown(Screen(), HelpPanel + "titleLabel"));
+
+        Run("key Escape");
+        Assert.Null(Shown(Screen(), HelpPanel + "titleLabel"));
+        Run("click GameMenuButton/button", "click Help");
+        Assert.Equal("Help", Shown(Screen(), HelpPanel + "titleLabel"));
+    }
+
+    [Fact]
+    public void TutorialIsShownOnceOnTheFirstOpening()
+    {
+        StartGame(tutorials: true);
+        Run("key B");
+        Assert.Equal("Building", Shown(Screen(), HelpPanel + "titleLabel"));
+        Assert.True(GameManager.Instance.TimeManager.IsPaused);
+
+        Run("key Escape", "key Escape", "key B");
+        string screen = Screen();
+        Assert.Equal("Build", Shown(screen, "Canvas/PanelManager/buildPanel/titleLabel"));
+        Assert.Null(Shown(screen, HelpPanel + "titleLabel"));
+    }
+
+    [Fact]
+    public void NoTutorialsWithoutTheNewGameToggle()
+    {
+        StartGame();
+        Run("key B");
+        Assert.Null(Shown(Screen(), HelpPanel + "titleLabel"));
+    }
+
+    // ---------------------------------------------------------------- 36: log, popups, warnings, floating texts
+
+    [Fact]
+    public void LogWarningsAndFloatingTexts()
+    {
+        StartGame();
+        Console("perform research tools");
+        Assert.Contains(Lines(Screen(), "Canvas/LogPanel/LogMessagePrefab(Clone): text"), l => l.EndsWith(": Tools researched\""));
+
+        // A hungry survivor eats from the stock: a floating text over the survivor, and the food warning comes on.
+        Survivor survivor = GameState.Instance.allObjects.GetAllObjectsOfType<Survivor>(AllObjects.GameObjectType.Creature).First();
+        survivor.Nutrition = 0;
+        long food = Count("cannedfood");
+        Run("wait 60");
+        Assert.True(Count("cannedfood") < food);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<IconFeedbackScript>(), f => f.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "-" + (food - Count("cannedfood"))));
+
+        Console("remove item cannedfood " + Count("cannedfood"));
+        Run("wait 60");
+        Assert.NotEmpty(Lines(Screen(), "iconImage: image warning_lowfood"));
+
+        Console("clear log");
+        Assert.Empty(Lines(Screen(), "Canvas/LogPanel/LogMessagePrefab(Clone)"));
     }
 }

@@ -20,36 +20,39 @@ public class WorldJobsTests : GameTest
         Run("click newButton", "type seed " + seed, "click startButton", "wait 60");
     }
 
+    private string Grep(string key)
+    {
+        return string.Join("\n", Run("screen").Split('\n').Where(l => l.Contains(key)));
+    }
+
+    private void Console(string command)
+    {
+        Run("key LeftControl+BackQuote", "type commandInput " + command, "key LeftControl+BackQuote");
+    }
+
+    private void Mission(int x, int y, string mission)
+    {
+        Run("mouse " + (x + 0.2f) + " " + (y + 0.2f), "wait 2");
+        var sel = GameManager.Instance.SelectionManager.SelectedEntity;
+        output.WriteLine(Run("at " + (x + 0.2f) + " " + (y + 0.2f)) + " pointer " + UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject() + " mouse " + Camera.main.ScreenToWorldPoint(Input.mousePosition) + " handlers " + string.Join(",", GameManager.Instance.InputManager.GetObjectsOfTypeAtMousePosition<IClickHandler>().Select(h => h.ToString())) + " vis " + GameState.Instance.regions.WorldRegion.GetTile(x, y).VisibleOrSeen);
+        sel.Commands.First(c => c.DisplayName == mission).ContextCommandSelected(sel);
+        Run("wait 2");
+    }
+
     [Fact]
     public void Scratch()
     {
         StartGame();
-        Run("key M", "wait 5");
-        Region region = GameState.Instance.regions.WorldRegion;
-        StringBuilder sb = new StringBuilder();
-        for (int y = region.SizeY - 1; y >= 0; y--)
-        {
-            for (int x = 0; x < region.SizeX; x++)
-            {
-                RegionTile t = region.GetTile(x, y);
-                char c = t.VisibleOrSeen ? '.' : '?';
-                if (t.WorldObject != null && t.WorldObject.Type.Id != "openfield") c = t.WorldObject.Type.Id[0];
-                sb.Append(c);
-            }
-            sb.Append('\n');
-        }
-        output.WriteLine(sb.ToString());
-        var rts = UnityEngine.Object.FindObjectsOfType<RegionTileScript>();
-        output.WriteLine("tiles " + rts.Length);
-        foreach (var r in rts.Take(3)) output.WriteLine(r.name + " " + r.transform.position + " " + r.gameObject.activeInHierarchy + " " + string.Join(",", r.GetComponents<Component>().Select(c => c.GetType().Name)));
-        output.WriteLine(region.GetTile(10,10).WorldObject + " " + region.GetTile(10,10).RegionObject);
-        foreach (var col in UnityEngine.Object.FindObjectsOfType<Collider2D>().Take(5)) output.WriteLine(col.gameObject.name + " " + col.transform.position + " " + col.enabled);
-        var t10 = GameObject.Find("Tile (10,10)");
-        output.WriteLine("t10 " + t10.transform.position + " " + t10.transform.lossyScale + " " + t10.GetComponent<Collider2D>().enabled + " " + t10.activeInHierarchy);
-        Run("mouse 11.2 10.2", "wait 2");
-        var sel = GameManager.Instance.SelectionManager.SelectedEntity;
-        sel.Commands.First(c => c.DisplayName == "Scout").ContextCommandSelected(sel);
-        Run("wait 2");
-        output.WriteLine(string.Join("\n", Run("screen").Split('\n').Where(l => l.Contains("missionLaunch"))));
+        Console("add item pistol 3");
+        Run("key M", "wait 60");
+        Mission(8, 10, "Scavenge");
+        Run("click \"MissionLaunchSlabPrefab (681)/selectionToggle\"", "click \"MissionLaunchSlabPrefab (681)/weaponSlab\"", "click \"ItemSlabPrefab (pistol)\"");
+        Run("click \"MissionLaunchSlabPrefab (682)/selectionToggle\"", "click \"MissionLaunchSlabPrefab (682)/weaponSlab\"", "click \"ItemSlabPrefab (pistol)\"");
+        output.WriteLine(Run("click doneButton", "wait 5"));
+        var tf = GameState.Instance.regions.WorldRegion.taskforces.Contents.First();
+        output.WriteLine("enemies " + string.Join("|", GameState.Instance.regions.WorldRegion.GetTile(8, 10).Enemies.Select(g => string.Join(",", g))));
+        for (int i = 0; i < 10 && !GameManager.Instance.IsCombatMode; i++) Run("wait 100");
+        output.WriteLine("combat " + GameManager.Instance.IsCombatMode + " tf " + tf.WorldPosition);
+        output.WriteLine(Run("wait 60", "screen"));
     }
 }

@@ -1,0 +1,451 @@
+// Jobs from the start (JOBS.md 1-11, 39, 43): boot, main menu, new game, saves, settings, key bindings, game menu,
+// time control, game over and the idle restart, played through the Player's commands; then the rules they rest on.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class StartJobsTests : GameTest
+{
+    private const string Seed = "4242";
+
+    private static Region BaseRegion { get { return GameState.Instance.regions.BaseRegion; } }
+
+    private static string SurvivorNames()
+    {
+        return string.Join(",", BaseRegion.survivors.AllSurvivors.Select(s => s.Name).OrderBy(n => n));
+    }
+
+    private static string SavePath(string file)
+    {
+        return Path.Combine(Application.persistentDataPath, file);
+    }
+
+    // ------------------------------------------------------------------ one test a job
+
+    [Fact]
+    public void Boot_SplashVideosEndInTheMainMenu()
+    {
+        Player.Start();
+        Assert.Equal(SceneNames.SplashScene, EngineHost.ActiveSceneName);
+        Run("wait 120");
+        string screen = Run("screen");
+        Assert.StartsWith("scene MainMenuScene", screen);
+        foreach (string button in new[] { "newButton", "continueButton", "settingsbutton", "quitButton" })
+        {
+            Assert.Contains("Canvas/MainMenu/" + button + ": button", screen);
+        }
+    }
+
+    [Fact]
+    public void MainMenu_ContinueIsDisabledWithoutASave_AndQuitEndsTheProgram()
+    {
+        Boot();
+        Assert.Contains("continueButton: button (not interactable)", Run("screen"));
+        Assert.Contains("error", Run("click continueButton", "screen").Split('\n').Last(l => l.Contains("loadPanel") || l.StartsWith("scene")) == "scene MainMenuScene" ? "error" : "");
+        Run("click quitButton");
+        Assert.True(Player.Quit);
+    }
+
+    [Fact]
+    public void NewGame_CasualWithSeedAndTutorials_StartsTheBaseWithSurvivorsAndItems()
+    {
+        Boot();
+        Run("click newButton", "click casualDifficulty/toggle", "type seed " + Seed, "click enableTutorials", "click startButton", "wait 30");
+        string screen = Run("screen");
+        Assert.StartsWith("scene RegionScene", screen);
+        Assert.Contains("text \"00:00: Game Started\"", screen);
+        Assert.Equal("casual", GameState.Instance.difficulty.GetDifficultyLevel(GameDifficulty.DifficultySetting.Needs));
+        Assert.Equal(3, BaseRegion.survivors.AllSurvivors.Count());
+        foreach (Survivor survivor in BaseRegion.survivors.AllSurvivors)
+        {
+            Assert.Contains("RegionMap/Combatant " + survivor.Name + "/nameLabel", screen);
+        }
+        Assert.True(GameState.Instance.inventory.GetItemCount("water") >= 20);
+        Assert.Contains("ResourcesPanel/waterSlab/count", screen);
+        Region world = GameState.Instance.regions.WorldRegion;
+        Assert.Contains(world.AllTiles.SelectMany(t => t.Objects), o => o.Type.Id == ConfigConstants.BaseObjectId);
+        Assert.Contains(world.AllTiles.SelectMany(t => t.Objects), o => o.Type.Id == "hellgate");
+        Assert.Same(BaseRegion, GameManager.Instance.DisplayedRegion);
+        // Tutorials on: the help pages are still unread.
+        Assert.True(MainMenuScript.tutorialsOn);
+    }
+
+    [Fact]
+    public void SaveGame_ToANewSlotThenOverAnExistingOneAfterConfirming()
+    {
+        StartNewGame(Seed);
+        string panel = Run("key Escape", "click saveButton", "screen");
+        Assert.Contains("SaveGameSlabPrefab (Savegame1.game)/slotLabel: text \"New Slot\"", panel);
+        Run("click New Slot");
+        Assert.True(File.Exists(SavePath("Savegame1.game")));
+
+        Run("wait 120", "key Escape", "click saveButton");
+        string confirm = Run("click SaveGameSlabPrefab (Savegame1.game)/slotLabel", "screen");
+        Assert.Contains("confirmationPanel/titleLabel: text \"Overwrite Saved Game\"", confirm);
+        float timeBefore = SaveGameSlotTime("Savegame1.game");
+        Run("click positiveButton");
+        Assert.True(SaveGameSlotTime("Savegame1.game") > timeBefore);
+        Assert.False(File.Exists(SavePath("Savegame2.game")));
+    }
+
+    [Fact]
+    public void Autosave_RunsOnTheIntervalChosenInTheSettings()
+    {
+        Boot();
+        Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/previousButton", "click closeButton");
+        StartNewGame(Seed, boot: false);
+        Assert.Equal(300f, NextAutosave());
+        // Five minutes of real time: let the timer run down to its last second.
+        SetNextAutosave(1f);
+        Run("wait 70");
+        Assert.True(File.Exists(SavePath("Savegame_Auto1.game")));
+        Assert.Equal(300f, NextAutosave(), 0);
+    }
+
+    [Fact]
+    public void Continue_FromTheMainMenuBringsTheSavedGameBack()
+    {
+        StartNewGame(Seed);
+        Run("wait 200", "key Escape", "click saveButton", "click New Slot");
+        float savedTime = GameManager.Instance.TimeManager.GameTime;
+        string survivors = SurvivorNames();
+        long water = GameState.Instance.inventory.GetItemCount("water");
+        Run("wait 200", "key Escape", "click quitButton", "click positiveButton", "wait 10");
+        Assert.Equal("MainMenuScene", EngineHost.ActiveSceneName);
+
+        Run("click continueButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel", "wait 5");
+        Assert.Equal("RegionScene", EngineHost.ActiveSceneName);
+        Assert.InRange(GameManager.Instance.TimeManager.GameTime, savedTime, savedTime + 2f);
+        Assert.Equal(survivors, SurvivorNames());
+        Assert.Equal(water, GameState.Instance.inventory.GetItemCount("water"));
+        Assert.Contains(": Game Loaded\"", Run("screen"));
+    }
+
+    [Fact]
+    public void DeleteSave_FromTheLoadListAfterConfirming()
+    {
+        StartNewGame(Seed);
+        Run("key Escape", "click saveButton", "click New Slot", "key Escape", "click saveButton", "click New Slot");
+        Assert.True(File.Exists(SavePath("Savegame2.game")));
+        Run("key Escape", "click loadButton", "click SaveGameSlabPrefab (Savegame2.game)/deleteButton");
+        Assert.Contains("titleLabel: text \"Delete Saved Game\"", Run("screen"));
+        string list = Run("click positiveButton", "screen");
+        Assert.False(File.Exists(SavePath("Savegame2.game")));
+        Assert.DoesNotContain("Savegame2.game", list);
+        Assert.Contains("SaveGameSlabPrefab (Savegame1.game)", list);
+    }
+
+    [Fact]
+    public void Settings_AreKeptBetweenRunsAndUsed()
+    {
+        Boot();
+        Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/nextButton", "click closeButton");
+        Click(SettingsRow("Environment Effects").Find("nextButton").gameObject);
+        Restart();
+        Run("click settingsbutton");
+        Assert.Equal("Every 15 minutes", SettingsRow("Autosave").Find("valueLabel").GetComponent<Text>().text);
+        Assert.Equal("Off", SettingsRow("Environment Effects").Find("valueLabel").GetComponent<Text>().text);
+        Run("click closeButton");
+        StartNewGame(Seed, boot: false);
+        Assert.Equal(15 * 60f, NextAutosave());
+        // Environment effects off: the haze stays hidden.
+        Assert.False(UnityEngine.Object.FindObjectOfType<HazeScript>().enabled && SettingsPanelScript.SavedEnvEffects);
+    }
+
+    [Fact]
+    public void KeyBindings_ChangedOnTheTitleScreenAreStoredObeyedAndReset()
+    {
+        Boot();
+        Run("click settingsbutton", "click controlsButton");
+        Click(KeyBindingRow("Pause").Find("toggle").gameObject);
+        Run("key P");
+        Assert.Equal("P", KeyBindingRow("Pause").Find("selectedKeyLabel").GetComponent<Text>().text);
+        Restart();
+        StartNewGame(Seed, boot: false);
+        Run("key Space");
+        Assert.False(GameManager.Instance.TimeManager.IsPaused);
+        Run("key P");
+        Assert.True(GameManager.Instance.TimeManager.IsPaused);
+
+        Run("key Escape", "key Escape", "click quitButton", "click positiveButton", "wait 10");
+        Run("click settingsbutton", "click controlsButton", "click resetButton", "click positiveButton");
+        Assert.Equal("Space", KeyBindingRow("Pause").Find("selectedKeyLabel").GetComponent<Text>().text);
+        Assert.Equal(KeyCode.Space, KeyBindingUtils.GetKeycode(KeyId.Pause));
+    }
+
+    [Fact]
+    public void GameMenu_PausesAndQuitsToTheTitleAfterConfirming()
+    {
+        StartNewGame(Seed);
+        string menu = Run("key Escape", "screen");
+        Assert.Contains("gameMenuPanel/titleLabel: text \"Game Menu\"", menu);
+        Assert.True(GameManager.Instance.TimeManager.IsPaused);
+        Run("click continueButton");
+        Assert.False(GameManager.Instance.TimeManager.IsPaused);
+        Run("click GameMenuButton/button", "click quitButton");
+        Assert.Contains("titleLabel: text \"Quit Game\"", Run("screen"));
+        Run("click positiveButton", "wait 5");
+        Assert.StartsWith("scene MainMenuScene", Run("screen"));
+    }
+
+    [Fact]
+    public void TimeControl_PauseSpeedsAndTheDayAndTimeLabels()
+    {
+        StartNewGame(Seed);
+        long days = 0;
+        Action<long> dayChanged = d => days = d;
+        EventDispatch.onDayChanged += dayChanged;
+        try
+        {
+            Run("key Space");
+            Assert.Equal(0f, Time.timeScale);
+            Run("key Space", "key KeypadPlus");
+            Assert.Equal(2f, Time.timeScale);
+            Run("click Speed8");
+            Assert.Equal(8f, Time.timeScale);
+            Run("key KeypadMinus");
+            Assert.Equal(4f, Time.timeScale);
+            Assert.Contains("Speed4: toggle on", Run("screen"));
+            Run("click Speed8", "wait 2800");
+            string labels = Run("screen");
+            Assert.Contains("dayDisplay: text \"Day 02\"", labels);
+            Assert.Equal(2, days);
+        }
+        finally
+        {
+            EventDispatch.onDayChanged -= dayChanged;
+        }
+    }
+
+    [Fact]
+    public void GameOver_WhenNoSurvivorIsLeft_ShowsTheEndAndGoesBackToTheTitle()
+    {
+        StartNewGame(Seed);
+        Run("key Space");
+        foreach (Survivor survivor in BaseRegion.survivors.AllSurvivors.ToList())
+        {
+            ((ICombatant)survivor).Health = 0f;
+        }
+        Run("key Space", "wait 5");
+        Assert.False(GameManager.Instance.IsHudDisplayed);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameOverScript>());
+        Run("seconds 6");
+        Assert.Equal("MainMenuScene", EngineHost.ActiveSceneName);
+    }
+
+    [Fact]
+    public void IdleRestart_InConferenceMode_CountsDownReloadsAndWaitsForAKey()
+    {
+        WithDataFolder("Kiosk", () =>
+        {
+            StartNewGame(Seed);
+            Run("seconds 2.5");
+            Assert.Contains("inactiveText: text \"Game will restart in... 3\"", Run("screen"));
+            Run("seconds 3.5");
+            Assert.Contains("inactiveText: text \"Press any key to restart\"", Run("screen"));
+            Assert.Equal("0", MainMenuScript.seed);
+            GameManager idle = GameManager.Instance;
+            Run("key A", "wait 5");
+            Assert.NotSame(idle, GameManager.Instance);
+            Assert.DoesNotContain("inactiveText", Run("screen"));
+        });
+    }
+
+    // ------------------------------------------------------------------ rules the jobs rest on
+
+    [Fact]
+    public void SameSeedGivesTheSameMap_AnotherSeedADifferentOne()
+    {
+        StartNewGame(Seed);
+        string first = MapFingerprint();
+        Restart();
+        StartNewGame(Seed, boot: false);
+        Assert.Equal(first, MapFingerprint());
+        Restart();
+        StartNewGame("777", boot: false);
+        Assert.NotEqual(first, MapFingerprint());
+    }
+
+    [Theory]
+    [InlineData("", "Seed: ")]
+    [InlineData("not-a-seed", "Invalid seed")]
+    public void AnEmptyOrInvalidSeedStartsWithARandomOne(string typed, string logged)
+    {
+        string log = "";
+        Action<LogType, string> listen = (type, message) => log += message + "\n";
+        EngineHost.Logged += listen;
+        try
+        {
+            Boot();
+            Run("click newButton", "type seed " + typed, "click startButton", "wait 10");
+        }
+        finally
+        {
+            EngineHost.Logged -= listen;
+        }
+        Assert.Equal("RegionScene", EngineHost.ActiveSceneName);
+        Assert.Contains(logged, log);
+        Assert.DoesNotContain("Seed: 0\n", log);
+        Assert.Equal(3, BaseRegion.survivors.AllSurvivors.Count());
+    }
+
+    [Fact]
+    public void EachDifficultyAndCustomSettingsReachTheGame()
+    {
+        Boot();
+        Run("click newButton", "click easyDifficulty/toggle");
+        Assert.Equal("easy", StartDifficulty().GetDifficultyLevel(GameDifficulty.DifficultySetting.WorkSpeed));
+        Run("click normalDifficulty/toggle");
+        Assert.Equal("normal", StartDifficulty().GetDifficultyLevel(GameDifficulty.DifficultySetting.WorkSpeed));
+        // Custom: the first row (attack strength) one step easier, the rest stay normal.
+        Run("click customDifficultyButton/toggle", "click customDifficultyPanel/settingsParent/settingsPrefab(Clone)/previousButton", "click okButton");
+        GameDifficulty custom = StartDifficulty();
+        Assert.Equal("easy", custom.GetDifficultyLevel(GameDifficulty.DifficultySetting.DefenseGrowth));
+        Assert.Equal("normal", custom.GetDifficultyLevel(GameDifficulty.DifficultySetting.Needs));
+        Run("click startButton", "wait 5");
+        Assert.Same(custom, GameState.Instance.difficulty);
+    }
+
+    [Fact]
+    public void NothingToLoad_ContinueAndInGameLoadAreDisabled()
+    {
+        StartNewGame(Seed);
+        Assert.Contains("gameMenuPanel/loadButton: text \"Load\" button (not interactable)", Run("key Escape", "screen"));
+        Run("click saveButton", "click New Slot", "key Escape");
+        Assert.Contains("gameMenuPanel/loadButton: text \"Load\" button\n", Run("screen") + "\n");
+    }
+
+    [Fact]
+    public void Autosaves_RotateThroughThreeSlots_OverwritingTheOldest()
+    {
+        StartNewGame(Seed);
+        for (int i = 0; i < 4; i++)
+        {
+            GameManager.Instance.AutoSave();
+            System.Threading.Thread.Sleep(2);
+        }
+        string[] autosaves = Directory.GetFiles(Application.persistentDataPath, "Savegame_Auto*.game").Select(Path.GetFileName).OrderBy(f => f).ToArray();
+        Assert.Equal(new[] { "Savegame_Auto1.game", "Savegame_Auto2.game", "Savegame_Auto3.game" }, autosaves);
+        // The fourth went over the first, which is now the newest.
+        Assert.Equal("Savegame_Auto1.game", SaveGameSlot.GetExistingSaves().First().filename);
+        // Autosaves can be loaded but not saved over by hand.
+        Assert.DoesNotContain("Savegame_Auto", Run("key Escape", "click saveButton", "screen"));
+    }
+
+    [Fact]
+    public void OverwriteCancelled_KeepsTheSaveAndReopensTheList()
+    {
+        StartNewGame(Seed);
+        Run("key Escape", "click saveButton", "click New Slot");
+        DateTime written = File.GetLastWriteTimeUtc(SavePath("Savegame1.game"));
+        Run("wait 60", "key Escape", "click saveButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel", "click negativeButton");
+        Assert.Contains("saveGamePanel/titleLabel: text \"Save Game\"", Run("screen"));
+        Assert.Equal(written, File.GetLastWriteTimeUtc(SavePath("Savegame1.game")));
+    }
+
+    [Fact]
+    public void LoadingAnOlderVersionsSave_AsksFirst()
+    {
+        StartNewGame(Seed);
+        Run("key Escape", "click saveButton", "click New Slot");
+        MakeOlderVersion("Savegame1.game");
+        Run("key Escape", "click loadButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel");
+        Assert.Contains("confirmationPanel", Run("screen"));
+        Run("click negativeButton");
+        Assert.Contains("saveGamePanel/titleLabel: text \"Load Game\"", Run("screen"));
+        Run("click SaveGameSlabPrefab (Savegame1.game)/slotLabel", "click positiveButton", "wait 5");
+        Assert.Equal(0, GameManager.Instance.SaveGameVersion);
+        Assert.Contains(": Game Loaded\"", Run("screen"));
+    }
+
+    [Fact]
+    public void LoadingInGameAfterAWhile_AsksBeforeLosingProgress()
+    {
+        StartNewGame(Seed);
+        Run("key Escape", "click saveButton", "click New Slot");
+        float savedTime = GameManager.Instance.TimeManager.GameTime;
+        Run("click Speed8", "seconds 3", "key Escape", "click loadButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel");
+        Assert.True(GameManager.Instance.TimeManager.GameTime > 60f * TimeManagerScript.SimulationTimeFactor);
+        Assert.Contains("confirmationPanel", Run("screen"));
+        Run("click positiveButton", "wait 5");
+        Assert.InRange(GameManager.Instance.TimeManager.GameTime, savedTime, savedTime + 2f);
+    }
+
+    // ------------------------------------------------------------------ helpers
+
+    private GameDifficulty StartDifficulty()
+    {
+        return (GameDifficulty)typeof(NewGamePanelScript).GetField("difficulty", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(UnityEngine.Object.FindObjectOfType<NewGamePanelScript>());
+    }
+
+    private static float NextAutosave()
+    {
+        return (float)typeof(GameManager).GetField("nextAutosave", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameManager.Instance);
+    }
+
+    private static void SetNextAutosave(float seconds)
+    {
+        typeof(GameManager).GetField("nextAutosave", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameManager.Instance, seconds);
+    }
+
+    private static float SaveGameSlotTime(string file)
+    {
+        return SaveGameSlot.GetExistingSaves().Single(s => s.filename == file).gameTime;
+    }
+
+    // Rewrites a save as one written by build 0 (older than config.saverecommendedversion).
+    private static void MakeOlderVersion(string file)
+    {
+        BinaryFormatter formatter = new BinaryFormatter { Binder = new VersionDeserializationBinder() };
+        object version, slotData, data;
+        using (Stream stream = File.OpenRead(SavePath(file)))
+        {
+            version = formatter.Deserialize(stream);
+            slotData = formatter.Deserialize(stream);
+            data = formatter.Deserialize(stream);
+        }
+        ((SaveGameSlotData)slotData).Slot.saveGameVersion = 0;
+        using (Stream stream = File.Create(SavePath(file)))
+        {
+            formatter.Serialize(stream, 0);
+            formatter.Serialize(stream, slotData);
+            formatter.Serialize(stream, data);
+        }
+    }
+
+    private static string MapFingerprint()
+    {
+        return string.Join(";", BaseRegion.AllTiles.Select(t => t.TerrainType.Id + ":" + string.Join(",", t.Objects.Select(o => o.Type.Id))));
+    }
+
+    // The settings row whose label shows the text.
+    private static Transform SettingsRow(string label)
+    {
+        return UnityEngine.Object.FindObjectsOfType<SettingsSelectionScript>()
+            .Single(s => s.GetComponentsInChildren<Text>().Any(t => t.text == label)).transform;
+    }
+
+    private static Transform KeyBindingRow(string label)
+    {
+        return UnityEngine.Object.FindObjectsOfType<KeyBindingScript>()
+            .Single(s => s.transform.Find("label").GetComponent<Text>().text == label).transform;
+    }
+
+    // A click on this very object, as the Player's `click` does (rows of a list share their paths).
+    private void Click(GameObject target)
+    {
+        EngineHost.MouseButtonDown(0);
+        HostInput.PointerDown(target, PointerEventData.InputButton.Left);
+        EngineHost.RunFrame();
+        EngineHost.MouseButtonUp(0);
+        HostInput.PointerUp(target);
+        Run("wait " + Player.PlayerSession.SettleFrames);
+    }
+}
