@@ -43,12 +43,16 @@ public class BaseJobs2Tests : GameTest
     public void Scratch()
     {
         NewGame();
-        EffectManager effects = GameState.Instance.effectManager;
-        Console("set effect heatwave 30", "set effect guarded 600", "add item physics1 10", "perform research tools", "perform research fortification");
-        output.WriteLine("t=" + GameManager.Instance.TimeManager.GameTime + " drink " + effects.GetMultiplier("drinkrate") + " att " + effects.GetMultiplier("attackdifficulty") + " abs " + effects.GetAbsoluteValue("attackdifficulty") + " gather " + effects.GetMultiplier("gatherrate"));
-        output.WriteLine(string.Join("\n", Run("screen").Split('\n').Where(l => l.Contains("WarningPanel"))));
-        Run("wait 300");
-        output.WriteLine("t=" + GameManager.Instance.TimeManager.GameTime + " drink " + effects.GetMultiplier("drinkrate") + " heat " + effects.Contains("heatwave") + " guarded " + effects.Contains("guarded"));
-        output.WriteLine(string.Join("\n", Run("screen").Split('\n').Where(l => l.Contains("WarningPanel"))));
+        Run("key R");
+        output.WriteLine(Run("rclick \"ResearchSlabPrefab (firearms)\""));
+        ResearchInfoPanelScript panel = UnityEngine.Object.FindObjectOfType<ResearchInfoPanelScript>();
+        foreach (var f in new[] { "costsList", "requiredResearchHover", "requiredResearchRightclickAction" })
+        {
+            var fi = typeof(InfoPanelBase<ResearchType>).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var v = fi.GetValue(panel) as Component;
+            output.WriteLine(f + " -> " + (v == null ? "null" : PlayerSession.PathOf(v.gameObject) + " active " + v.gameObject.activeInHierarchy));
+        }
+        var u = typeof(ResearchInfoPanelScript).GetField("unlocks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel) as Component;
+        output.WriteLine("unlocks -> " + (u == null ? "null" : PlayerSession.PathOf(u.gameObject) + " active " + u.gameObject.activeInHierarchy));
     }
 }

@@ -1,6 +1,8 @@
+// The base jobs of the first half of issue 11 (JOBS.md 12-21): camera and map display, selecting, tile commands and
+// tasks, area actions, the task list, priorities, needs, moving survivors, building and destroying, each played
+// through the Player's start.
 using System;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -14,114 +16,316 @@ public class BaseJobsTests : GameTest
         this.output = output;
     }
 
-    private void StartGame(string seed = "1234")
+    private static Region Base
     {
-        Boot();
-        Run("click newButton", "type seed " + seed, "click startButton", "wait 60");
+        get { return GameState.Instance.regions.BaseRegion; }
     }
 
-    private void Dump(Transform t, int depth)
+    private static Survivor[] Survivors
     {
-        if (depth > 3) return;
-        output.WriteLine(new string(' ', depth * 2) + t.gameObject.name + " active=" + t.gameObject.activeInHierarchy + " pos=" + t.position + " comps=" + string.Join(",", t.gameObject.GetComponents<Component>().Select(c => c.GetType().Name)));
-        for (int i = 0; i < t.childCount && i < 4; i++) Dump(t.GetChild(i), depth + 1);
+        get { return Base.survivors.AllSurvivors.ToArray(); }
     }
 
-    private string Sel()
+    private static string Selected
     {
-        return string.Join(",", GameManager.Instance.SelectionManager.SelectedCombatants.Select(c => c.Name));
+        get { return string.Join(",", GameManager.Instance.SelectionManager.SelectedCombatants.Select(c => c.Name)); }
+    }
+
+    private static long Count(string itemId)
+    {
+        return GameState.Instance.inventory.GetItemCount(itemId);
+    }
+
+    // The tile nearest to the survivors' start (the middle of the view) that holds an object of the type.
+    private static RegionTile NearestWith(string objectId, RegionTile not = null)
+    {
+        MapPosition centre = Survivors[0].MapPosition;
+        return Base.AllTiles
+            .Where(t => t != not && t.RegionObject != null && t.RegionObject.Type.Id == objectId)
+            .OrderBy(t => Math.Abs(t.position.x - centre.x) + Math.Abs(t.position.y - centre.y))
+            .First();
+    }
+
+    // A free passable tile near the start, with free tiles around it.
+    private static RegionTile FreeTile(int dx, int dy)
+    {
+        MapPosition centre = Survivors[0].MapPosition;
+        return Base.AllTiles
+            .Where(t => t.Objects.Count == 0 && t.IsPassable && Survivors.All(s => !s.MapPosition.Equals(t.position)))
+            .OrderBy(t => Math.Abs(t.position.x - centre.x - dx) + Math.Abs(t.position.y - centre.y - dy))
+            .First();
+    }
+
+    private static string At(RegionTile tile)
+    {
+        return (tile.position.x + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " "
+            + (tile.position.y + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    private string Log
+    {
+        get { return string.Join("\n", Run("screen").Split('\n').Where(l => l.StartsWith("Canvas/LogPanel/"))); }
+    }
+
+    // ------------------------------------------------------------------ one test a job
+
+    [Fact]
+    public void CameraPansZoomsAndShowsTheWorldAndBaseMaps()
+    {
+        StartNewGame("1234");
+        Camera camera = Camera.main;
+        Vector3 start = camera.transform.position;
+        float zoom = camera.orthographicSize;
+
+        Run("hold W+D", "wait 30", "release W+D", "hold RightBracket", "wait 30", "release RightBracket");
+        Assert.True(camera.transform.position.y > start.y && camera.transform.position.x > start.x);
+        Assert.True(camera.orthographicSize < zoom);
+
+        Run("key M");
+        Assert.Equal("world", GameManager.Instance.DisplayedRegion.Id);
+        Assert.Contains("RegionMap/", Run("at 0.5 0.5"));
+        Run("key M");
+        Assert.Equal(Base.Id, GameManager.Instance.DisplayedRegion.Id);
+        Assert.Contains("Tile (", Run("at " + At(Base.GetTile(Survivors[0].MapPosition))));
     }
 
     [Fact]
-    public void Explore5()
+    public void SelectingSurvivorsWithClicksShiftDragKeysAndGroups()
     {
-        StartGame();
-        ContextCommandsPanelScript panel = GameObject.Find("Canvas").GetComponentsInChildren<ContextCommandsPanelScript>(true).FirstOrDefault();
-        foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>()) output.WriteLine("camera " + c.name + " " + c.enabled + " " + c.gameObject.tag + " " + c.gameObject.activeInHierarchy);
-        foreach (GameObject g in EngineHost.AllGameObjects.Where(g => g.name == "Main Camera")) output.WriteLine("MC path " + global::Player.PlayerSession.PathOf(g) + " " + g.activeSelf + " " + g.activeInHierarchy);
-        GameObject mc = GameObject.Find("Main Camera"); output.WriteLine("mc " + (mc != null) + " " + (mc != null ? mc.activeInHierarchy + " " + mc.tag + " " + mc.transform.parent : ""));
-        output.WriteLine("panel " + (panel != null) + " " + (panel != null ? panel.gameObject.activeInHierarchy.ToString() : ""));
-        output.WriteLine(Run("mouse 14.5 9.5"));
-        output.WriteLine("panel " + panel.gameObject.activeInHierarchy + " sel " + GameManager.Instance.SelectionManager.SelectedEntity);
+        StartNewGame("1234");
+        Survivor[] s = Survivors;
+        string first = At(Base.GetTile(s[0].MapPosition)), second = At(Base.GetTile(s[1].MapPosition));
+
+        Run("mouse " + first);
+        Assert.Equal(s[0].Name, Selected);
+        Run("hold LeftShift", "mouse " + second, "release LeftShift");
+        Assert.Equal(s[0].Name + "," + s[1].Name, Selected);
+
+        Run("key Q");
+        Assert.Equal(3, GameManager.Instance.SelectionManager.SelectedCombatants.Count);
+        Run("key LeftControl+Alpha5", "mouse " + second);
+        Assert.Equal(s[1].Name, Selected);
+        Run("key Alpha5");
+        Assert.Equal(3, GameManager.Instance.SelectionManager.SelectedCombatants.Count);
+        Run("key Alpha1");
+        Assert.Equal(s[0].Name, Selected);
+
+        // A drag over the first two survivors' tiles selects them only.
+        Run("drag " + (s[0].MapPosition.x - 0.5f) + " " + (s[0].MapPosition.y - 0.5f) + " " + (s[1].MapPosition.x + 1.5f) + " " + (s[1].MapPosition.y + 1.5f));
+        Assert.Equal(s[0].Name + "," + s[1].Name, Selected);
+
+        // A tile click selects the tile and shows its commands.
+        Run("mouse " + At(NearestWith("tree")));
+        Assert.Contains("contextCommandsPanel/listGameObject/items/SpriteAndHoverSlabPrefab (chop)", Run("screen"));
     }
 
     [Fact]
-    public void Explore4()
+    public void TileCommandIsWorkedByASurvivorAndCancelRemovesIt()
     {
-        StartGame();
-        Run("mouse 12.5 12.5"); output.WriteLine("click helen: " + Sel());
-        Run("key Q"); output.WriteLine("Q: " + Sel());
-        Run("key LeftControl+Alpha2"); output.WriteLine("ctrl2: " + Sel() + " groups " + string.Join(";", GameState.Instance.survivorGroups.Select(g => g.Key + ":" + string.Join(",", g.Value))));
-        Run("mouse 14.5 12.5"); output.WriteLine("click eve: " + Sel());
-        Run("key Alpha2"); output.WriteLine("2: " + Sel());
-        Run("key Alpha1"); output.WriteLine("1: " + Sel());
-        Run("drag 11.5 11.5 15.5 13.5"); output.WriteLine("drag: " + Sel());
-        Run("rmouse 10.5 14.5", "wait 120"); output.WriteLine("move: " + string.Join(",", GameState.Instance.regions.BaseRegion.survivors.AllSurvivors.Select(x => x.Name + x.MapPosition)));
-        output.WriteLine("cam " + Camera.main.transform.position + " " + Camera.main.orthographicSize);
-        Run("key W", "key W", "key D", "key RightBracket");
-        output.WriteLine("cam " + Camera.main.transform.position + " " + Camera.main.orthographicSize);
-        Run("key M", "wait 10"); output.WriteLine("region " + GameManager.Instance.DisplayedRegion.Id);
-        Run("key M", "wait 10"); output.WriteLine("region " + GameManager.Instance.DisplayedRegion.Id);
+        StartNewGame("1234");
+        RegionTile tree = NearestWith("tree");
+        RegionTile bush = NearestWith("berrybush");
+        long wood = Count("wood");
+
+        Run("mouse " + At(tree), "click SpriteAndHoverSlabPrefab (chop)");
+        Run("mouse " + At(bush), "click SpriteAndHoverSlabPrefab (gather)");
+        Assert.Equal(2, GameState.Instance.tasks.Contents.Count());
+
+        // Cancel: the busy tile offers only the cancel command.
+        Run("mouse " + At(bush));
+        Assert.DoesNotContain("(gather)", Run("screen"));
+        Run("click SpriteAndHoverSlabPrefab (cancel-task)");
+        Assert.Null(bush.TileTask);
+        Assert.Equal("chop", GameState.Instance.tasks.Contents.Single().GroupId);
+
+        Run("click Speed8", "wait 240");
+        Survivor chopper = Survivors.Single(x => x.Task != null);
+        Assert.True(Math.Abs(chopper.MapPosition.x - tree.position.x) <= 1 && Math.Abs(chopper.MapPosition.y - tree.position.y) <= 1);
+        Assert.True(Count("wood") > wood);
+
+        Run("wait 900");
+        Assert.Null(tree.RegionObject);
+        Assert.Empty(GameState.Instance.tasks.Contents);
     }
 
     [Fact]
-    public void Explore3()
+    public void AreaActionQueuesATaskOnEveryFittingTileAndTheCancelGroupRemovesThem()
     {
-        StartGame();
-        Region region = GameState.Instance.regions.BaseRegion;
-        output.WriteLine(Run("click MainButtonSlabPrefab (Build)", "click BuildSlabPrefab (bed)"));
-        output.WriteLine("active " + GameManager.Instance.BuildingPlacer.SelectionActive + " over " + UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject());
-        output.WriteLine(Run("mouse 10.5 10.5"));
-        output.WriteLine("active " + GameManager.Instance.BuildingPlacer.SelectionActive + " over " + UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject());
-        output.WriteLine("tasks " + GameState.Instance.tasks.Contents.Count() + " obj " + region.GetTile(10, 10).RegionObject);
+        StartNewGame("1234");
+        RegionTile first = NearestWith("tree");
+        RegionTile second = NearestWith("tree", first);
+        int x1 = Math.Min(first.position.x, second.position.x), y1 = Math.Min(first.position.y, second.position.y);
+        int x2 = Math.Max(first.position.x, second.position.x), y2 = Math.Max(first.position.y, second.position.y);
+        int trees = Base.AllTiles.Count(t => t.position.x >= x1 && t.position.x <= x2 && t.position.y >= y1 && t.position.y <= y2
+            && t.RegionObject != null && t.RegionObject.Type.Id == "tree");
+        string rectangle = (x1 + 0.5f) + " " + (y1 + 0.5f) + " " + (x2 + 0.5f) + " " + (y2 + 0.5f);
+
+        Run("key T", "click SpriteAndHoverSlabPrefab (chop)", "drag " + rectangle);
+        Assert.Equal(trees, GameState.Instance.tasks.Contents.Count(t => t.GroupId == "chop"));
+        Assert.NotNull(first.TileTask);
+        Assert.NotNull(second.TileTask);
+
+        Run("key T", "click SpriteAndHoverSlabPrefab (cancel)", "drag " + rectangle);
+        Assert.Empty(GameState.Instance.tasks.Contents);
     }
 
     [Fact]
-    public void Explore2()
+    public void TaskListShowsTasksAndRemovesOne()
     {
-        StartGame();
-        Region region = GameState.Instance.regions.BaseRegion;
-        RegionTile tile = region.GetTile(14, 9);
-        foreach (IContextCommand c in tile.Commands) output.WriteLine("cmd " + c.Id + " " + c.DisplayName + " avail=" + c.IsAvailable(tile));
-        IContextCommand chop = tile.Commands.First(c => c.Id == "chop");
-        chop.ContextCommandSelected(tile);
-        output.WriteLine("tasks " + GameState.Instance.tasks.Contents.Count());
-        for (int i = 0; i < 40; i++)
+        StartNewGame("1234");
+        Run("mouse " + At(NearestWith("tree")), "click SpriteAndHoverSlabPrefab (chop)");
+        Run("mouse " + At(NearestWith("berrybush")), "click SpriteAndHoverSlabPrefab (gather)");
+
+        Run("key K");
+        string screen = Run("screen");
+        Assert.Contains("taskName: text \"Chop\"", screen);
+        Assert.Contains("taskName: text \"Gather\"", screen);
+
+        TaskBase gather = GameState.Instance.tasks.Contents.Single(t => t.GroupId == "gather");
+        Run("hover TaskSlabPrefab (" + gather.Id + ")", "click TaskSlabPrefab (" + gather.Id + ")/cancelButton");
+        Assert.DoesNotContain("taskName: text \"Gather\"", Run("screen"));
+        Assert.Equal("chop", GameState.Instance.tasks.Contents.Single().GroupId);
+    }
+
+    [Fact]
+    public void PrioritiesPanelTogglesAndReordersGroupsThatSteerAssignment()
+    {
+        StartNewGame("1234");
+        Survivor[] s = Survivors;
+        Run("mouse " + At(Base.GetTile(s[0].MapPosition)), "click prioritiesButton");
+
+        // Chop off for everyone but the last survivor.
+        foreach (Survivor survivor in s.Take(2))
         {
-            Run("wait 60");
-            foreach (Survivor s in region.survivors.AllSurvivors) output.WriteLine(i + " " + s.Name + " " + s.MapPosition + " task=" + (s.Task == null ? "-" : s.Task.Label + " " + s.Task.WorkLeft) + " state=" + s.StateMachine.ActiveState.StateStr);
-            output.WriteLine("wood " + GameState.Instance.inventory.GetItemCount("wood") + " tree=" + (tile.RegionObject == null ? "gone" : tile.RegionObject.Type.Id));
+            Run("click SurvivorPrioritiesSlabPrefab (" + survivor.Uid + ")/items/TaskPrioritySlabPrefab (chop)");
+            Assert.DoesNotContain("chop", survivor.TaskGroupIdsByPriority);
         }
+        // Dragging gather one slab down puts it after the group below it.
+        string below = s[2].AllTaskGroupIdsByPriority[s[2].AllTaskGroupIdsByPriority.IndexOf("gather") + 1];
+        Run("uidrag \"SurvivorPrioritiesSlabPrefab (" + s[2].Uid + ")/items/TaskPrioritySlabPrefab (gather)\" 0 -40");
+        Assert.True(s[2].AllTaskGroupIdsByPriority.IndexOf("gather") > s[2].AllTaskGroupIdsByPriority.IndexOf(below));
+        Run("key Escape");
+
+        Run("mouse " + At(NearestWith("tree")), "click SpriteAndHoverSlabPrefab (chop)", "wait 30");
+        Assert.Equal(s[2], GameState.Instance.tasks.Contents.Single().AssignedTo);
     }
 
     [Fact]
-    public void Explore()
+    public void SurvivorsEatWhenHungryAndSleepInBeds()
     {
-        StartGame();
-        Region region = GameState.Instance.regions.BaseRegion;
-        StringBuilder sb = new StringBuilder();
-        for (int y = region.SizeY - 1; y >= 0; y--)
+        StartNewGame("1234");
+        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(FreeTile(-2, -2)), "click Speed8", "wait 600");
+        RegionObject bed = Base.objects.ObjectsInRegion.Single(o => o.Type.Id == "bed");
+        Survivor[] s = Survivors;
+        long food = Count("berries") + Count("cannedfood");
+
+        s[0].Nutrition = 25f;
+        s[1].Energy = 15f;
+        Run("wait 300");
+        Assert.True(s[0].Nutrition > 25f);
+        Assert.True(Count("berries") + Count("cannedfood") < food);
+        Assert.Equal(bed.BasePosition, s[1].MapPosition);
+        Assert.True(s[1].Energy > 15f);
+    }
+
+    [Fact]
+    public void RightClickMovesTheSelectedSurvivors()
+    {
+        StartNewGame("1234");
+        Survivor[] s = Survivors;
+        RegionTile target = FreeTile(-3, 3);
+
+        Run("mouse " + At(Base.GetTile(s[0].MapPosition)), "rmouse " + At(target), "wait 180");
+        Assert.Equal(target.position, s[0].MapPosition);
+
+        // Several survivors go to distinct free tiles next to the target.
+        Run("key Q", "rmouse " + At(target), "wait 240");
+        Assert.Equal(3, s.Select(x => x.MapPosition).Distinct().Count());
+        Assert.All(s, x => Assert.True(Math.Abs(x.MapPosition.x - target.position.x) <= 2 && Math.Abs(x.MapPosition.y - target.position.y) <= 2));
+    }
+
+    [Fact]
+    public void BuildPlacesASiteThatSurvivorsBuild()
+    {
+        StartNewGame("1234");
+        RegionTile tile = FreeTile(-2, -2);
+        long wood = Count("wood");
+
+        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(tile));
+        Assert.Equal(wood - 4, Count("wood"));
+        Assert.IsType<ConstructionObject>(tile.RegionObject);
+        Assert.Contains("sprite object_construction_1x1", Run("at " + At(tile)));
+
+        Run("click Speed8", "wait 600");
+        Assert.Equal("bed", tile.RegionObject.Type.Id);
+        Assert.Contains("sprite object_bed", Run("at " + At(tile)));
+        Assert.Contains("Bed built", Log);
+    }
+
+    [Fact]
+    public void DestroyRemovesABuilding()
+    {
+        StartNewGame("1234");
+        RegionTile tile = FreeTile(-2, -2);
+        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(tile), "click Speed8", "wait 600");
+        Assert.Equal("bed", tile.RegionObject.Type.Id);
+
+        Run("mouse " + At(tile), "click SpriteAndHoverSlabPrefab (destroy)");
+        Assert.Null(tile.RegionObject);
+        Assert.DoesNotContain("object_bed", Run("at " + At(tile)));
+    }
+
+    // ------------------------------------------------------------------ rules and error paths
+
+    [Fact]
+    public void BuildRefusesBlockedTilesSplittingWallsAndMissingResources()
+    {
+        StartNewGame("1234");
+        long wood = Count("wood");
+
+        // A tree stands in the way.
+        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(NearestWith("tree")));
+        Assert.Contains("Can't build here", Log);
+        Assert.Equal(wood, Count("wood"));
+        Run("rmouse " + At(FreeTile(0, 0)));
+
+        // A wall across the whole base would cut it in two.
+        int y = FreeTile(0, -3).position.y;
+        Run("key B", "click BuildSlabPrefab (wall)", "drag 0.5 " + (y + 0.5f) + " " + (Base.SizeX - 0.5f) + " " + (y + 0.5f));
+        Assert.Contains("Building here will block areas of the base", Log);
+        Assert.Equal(wood, Count("wood"));
+        Run("rmouse " + At(FreeTile(0, 0)));
+
+        // Two beds use up the wood; a third can't be paid for.
+        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(FreeTile(-2, -2)));
+        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(FreeTile(2, -2)));
+        Assert.Equal(wood - 8, Count("wood"));
+        Run("key B");
+        Assert.Contains("BuildSlabPrefab (bed)/button: button (not interactable)", Run("screen"));
+        Run("click BuildSlabPrefab (bed)");
+        Assert.Contains("Not enough resources to Build Bed", Log);
+        Assert.Equal(2, GameState.Instance.tasks.Contents.Count());
+    }
+
+    [Fact]
+    public void StarvingAndThirstySurvivorsLoseHealthAndDie()
+    {
+        StartNewGame("1234");
+        Survivor[] s = Survivors;
+        foreach (string food in new[] { "berries", "cannedfood", "water" })
         {
-            for (int x = 0; x < region.SizeX; x++)
-            {
-                RegionTile t = region.GetTile(x, y);
-                char c = '.';
-                if (!t.IsPassable) c = '#';
-                if (t.RegionObject != null) c = t.RegionObject.Type.Id[0];
-                else if (t.Resource != null) c = char.ToUpper(t.Resource.Type.Id[0]);
-                else if (t.Building != null) c = 'B';
-                if (region.survivors.AllSurvivors.Any(s => s.MapPosition.x == x && s.MapPosition.y == y)) c = '@';
-                sb.Append(c);
-            }
-            sb.Append('\n');
+            GameState.Instance.inventory.RemoveItems(food, Count(food), true);
         }
-        output.WriteLine(sb.ToString());
-        foreach (Survivor s in region.survivors.AllSurvivors) output.WriteLine(s.Name + " " + s.MapPosition + " " + s.Task);
-        GameObject map = GameObject.Find("RegionMap");
-        output.WriteLine("map " + (map != null));
-        Dump(map.transform, 0);
-        output.WriteLine("cam " + Camera.main.transform.position + " " + Camera.main.orthographicSize);
-        output.WriteLine(Run("at 14.5 9.5", "at 12.5 12.5"));
-        output.WriteLine(string.Join(",", GameState.Instance.inventory.Contents.Select(i => i.ToString())));
+        s[0].Nutrition = 0f;
+        s[0].Health = 1f;
+        s[1].Health = 1f;
+        float health = s[2].Health;
+
+        Run("click Speed8", "wait 300");
+        string log = Log;
+        Assert.Contains(s[0].Name + " starved to death.", log);
+        Assert.Contains(s[1].Name + " died of thirst.", log);
+        Assert.True(s[2].Health < health);
+        Assert.Single(Survivors);
     }
 }

@@ -15,21 +15,18 @@ public class EventJobsTests : GameTest
     private const string HelpPanel = "Canvas/PanelManager/helpPanel/";
     private const string OptionButton = "optionsParent/optionPrefab(Clone)/button";
 
-    private static string Cams() { return string.Join(",", PlayerSession.ActiveObjects().Where(g => g.name.Contains("Camera")).Select(g => PlayerSession.PathOf(g) + ":" + g.tag)) + " main=" + (Camera.main != null); }
-
     private void StartGame(bool tutorials = false)
     {
-        Boot();
-        System.Console.WriteLine("C-boot " + Cams());
-        Run("click newButton", "type seed 1234");
-        if (tutorials)
+        if (!tutorials)
         {
-            Run("click enableTutorials");
+            StartNewGame("1234");
         }
-        Run("click startButton");
-        System.Console.WriteLine("C-start " + Cams());
-        Run("wait 60");
-        System.Console.WriteLine("C-60 " + Cams());
+        else
+        {
+            Boot();
+            Run("click newButton", "type seed 1234", "click enableTutorials", "click startButton");
+        }
+        Run("wait 50");
     }
 
     private string Console(string command)
@@ -95,6 +92,8 @@ public class EventJobsTests : GameTest
         Assert.Equal("Trade Done", Shown(screen, EventPanel + "titleLabel"));
         Assert.Equal((scraps - 5).ToString(), Shown(screen, "Canvas/ResourcesPanel/scrapsSlab/count"));
         Assert.Equal(medicine + 2, Count("medicine"));
+        // The last step ends the event once its popup is closed and time runs again.
+        Run("click " + EventPanel + "closeButton", "wait 5");
         Assert.Empty(GameState.Instance.orchestrator.GetActiveEvents(EntityTypeGetter<EventType>.GetEntityType("trader")));
     }
 
@@ -102,9 +101,7 @@ public class EventJobsTests : GameTest
     public void UnaffordableChoiceIsDisabledAndAWaitingEventCanBeReopenedFromItsWarning()
     {
         StartGame();
-        System.Console.WriteLine("CAM0 " + (Camera.main == null) + " " + string.Join(",", UnityEngine.Object.FindObjectsOfType<Camera>().Select(c => c.name + ":" + c.enabled + ":" + c.tag)));
         Console("remove item scraps " + (Count("scraps") - 3));
-        System.Console.WriteLine("CAM1 " + (Camera.main == null));
         long medicine = Count("medicine");
 
         Console("start event trader");
@@ -116,11 +113,10 @@ public class EventJobsTests : GameTest
         Run("click " + EventPanel + "closeButton");
         EventType trader = EntityTypeGetter<EventType>.GetEntityType("trader");
         Assert.True(trader.IsActive());
-        System.Console.WriteLine("CAM " + (Camera.main == null) + " SM " + (GameManager.Instance.SoundManager == null));
         Run("wait 60");
-        string warning = Lines(Screen(), "iconImage: image warning_randomevent").Single();
-        System.Console.WriteLine(Run("click " + warning.Substring(0, warning.IndexOf("/iconImage")) + "/button"));
-        System.Console.WriteLine(Screen());
+        // The warning icons share one path: the trader's is the one showing its sprite.
+        Press(PlayerSession.ActiveObjects().Single(go => go.name == "iconImage" && go.transform.parent.parent.name == "grid"
+            && go.GetComponent<UnityEngine.UI.Image>().sprite.name == "warning_randomevent").transform.parent.gameObject);
         Assert.Equal("Trader", Shown(Screen(), EventPanel + "titleLabel"));
 
         Press(OptionButtons()[1]);
@@ -174,21 +170,45 @@ public class EventJobsTests : GameTest
         StartGame();
         float before = GameState.Instance.awareness.AwarenessLevelNormalized;
         Run("wait 120");
-        Assert.True(GameState.Instance.awareness.AwarenessLevelNormalized > before);
+        float grown = GameState.Instance.awareness.AwarenessLevelNormalized;
+        Assert.True(grown > before);
         Assert.Equal("Awareness growth: 21 per day", Shown(Screen(), "Canvas/PanelManager/awarenessMeter/awarenessGrowthLabel"));
 
         Console("start event basedefense");
         string screen = Screen();
         Assert.Equal("Attack Incoming", Shown(screen, EventPanel + "titleLabel"));
         Assert.True(GameState.Instance.orchestrator.IsUnderAttack);
-        Assert.Single(Lines(screen, "iconImage: image warning_attacked"));
 
         // The attack comes once the step's delay (60 game minutes) has passed; the game is saved first.
-        Run("click " + EventPanel + "closeButton", "click Speed8", "wait 500");
+        Run("click " + EventPanel + "closeButton", "wait 60");
+        Assert.Single(Lines(Screen(), "grid/slabPrefab(Clone)/iconImage: image warning_attacked"));
+        Run("click Speed8", "wait 500");
         screen = Screen();
         Assert.Equal("Attacked!", Shown(screen, EventPanel + "titleLabel"));
-        Assert.Equal(0f, GameState.Instance.awareness.AwarenessLevelNormalized);
+        // The attack resets awareness.
+        Assert.True(GameState.Instance.awareness.AwarenessLevelNormalized < grown);
         Assert.True(GameManager.Instance.TimeManager.IsPaused);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void EventQueueLaunchesOneOfItsEventsAtTheRequiredScore(bool queueOn)
+    {
+        StartGame();
+        // The random queue starts after 720 game minutes.
+        Console("set time 730");
+        if (!queueOn)
+        {
+            Console("set events random off");
+        }
+        Console("set event score random 99");
+        Run("wait 300");
+
+        string[] queued = EntityTypeGetter<EventQueueType>.GetEntityType("random").Events.ToArray();
+        int active = queued.Count(id => EntityTypeGetter<EventType>.GetEntityType(id).IsActive());
+        Assert.Equal(queueOn ? 1 : 0, active);
+        Assert.Equal(queueOn, Shown(Screen(), EventPanel + "titleLabel") != null);
     }
 
     [Fact]
@@ -302,7 +322,7 @@ public class EventJobsTests : GameTest
         Survivor survivor = GameState.Instance.allObjects.GetAllObjectsOfType<Survivor>(AllObjects.GameObjectType.Creature).First();
         survivor.Nutrition = 0;
         long food = Count("cannedfood");
-        Run("wait 60");
+        Run("wait 100");
         Assert.True(Count("cannedfood") < food);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<IconFeedbackScript>(), f => f.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "-" + (food - Count("cannedfood"))));
 

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -32,6 +33,67 @@ public abstract class GameTest : IDisposable
     {
         Player.Start();
         Run("key Escape", "wait 120");
+    }
+
+    /// <summary>Boots (unless already on the main menu) and starts a new game at normal difficulty with the seed.</summary>
+    protected void StartNewGame(string seed, bool boot = true)
+    {
+        if (boot)
+        {
+            Boot();
+        }
+        Run("click newButton", "type seed " + seed, "click startButton", "wait 10");
+    }
+
+    /// <summary>
+    /// Quits and starts the program again on the same persistentDataPath (saves and PlayerPrefs stay), as a new run:
+    /// the game's statics that a new process would not have are cleared too.
+    /// </summary>
+    protected void Restart()
+    {
+        EngineHost.Reset();
+        MainMenuScript.loadGame = null;
+        typeof(KeyBindingUtils).GetField("_keyBindings", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        Boot();
+    }
+
+    /// <summary>
+    /// Runs <paramref name="body"/> with tests/ModData/<paramref name="name"/> as the working folder, where the game
+    /// looks for Data/ModConfig.txt and Mods/ (the shipped data stays as it is). The parsed config files are dropped
+    /// before and after, so they are read again with and without the mods.
+    /// </summary>
+    protected static void WithDataFolder(string name, Action body)
+    {
+        string previous = Directory.GetCurrentDirectory();
+        ClearConfigCaches();
+        Directory.SetCurrentDirectory(Path.Combine(TestsFolder(), "ModData", name));
+        try
+        {
+            body();
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(previous);
+            ClearConfigCaches();
+        }
+    }
+
+    private static void ClearConfigCaches()
+    {
+        ((System.Collections.IDictionary)typeof(ConfigParser).GetField("_instances", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        ((System.Collections.IDictionary)typeof(ConfigUtils).GetField("cachedValues", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+    }
+
+    private static string TestsFolder()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            if (Directory.Exists(Path.Combine(d.FullName, "tests", "ModData")))
+            {
+                return Path.Combine(d.FullName, "tests");
+            }
+        }
+        throw new DirectoryNotFoundException("tests/ModData");
     }
 
     public void Dispose()

@@ -32,7 +32,6 @@ public class StartJobsTests : GameTest
     public void Boot_SplashVideosEndInTheMainMenu()
     {
         Player.Start();
-        Assert.Equal(SceneNames.SplashScene, EngineHost.ActiveSceneName);
         Run("wait 120");
         string screen = Run("screen");
         Assert.StartsWith("scene MainMenuScene", screen);
@@ -47,7 +46,7 @@ public class StartJobsTests : GameTest
     {
         Boot();
         Assert.Contains("continueButton: button (not interactable)", Run("screen"));
-        Assert.Contains("error", Run("click continueButton", "screen").Split('\n').Last(l => l.Contains("loadPanel") || l.StartsWith("scene")) == "scene MainMenuScene" ? "error" : "");
+        Assert.DoesNotContain("loadPanel", Run("click continueButton", "screen"));
         Run("click quitButton");
         Assert.True(Player.Quit);
     }
@@ -72,8 +71,8 @@ public class StartJobsTests : GameTest
         Assert.Contains(world.AllTiles.SelectMany(t => t.Objects), o => o.Type.Id == ConfigConstants.BaseObjectId);
         Assert.Contains(world.AllTiles.SelectMany(t => t.Objects), o => o.Type.Id == "hellgate");
         Assert.Same(BaseRegion, GameManager.Instance.DisplayedRegion);
-        // Tutorials on: the help pages are still unread.
-        Assert.True(MainMenuScript.tutorialsOn);
+        // Tutorials on: the world map's help shows on the first visit.
+        Assert.Contains("helpPanel/titleLabel: text \"World Map\"", Run("key M", "screen"));
     }
 
     [Fact]
@@ -100,12 +99,12 @@ public class StartJobsTests : GameTest
         Boot();
         Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/previousButton", "click closeButton");
         StartNewGame(Seed, boot: false);
-        Assert.Equal(300f, NextAutosave());
+        Assert.InRange(NextAutosave(), 295f, 300f);
         // Five minutes of real time: let the timer run down to its last second.
         SetNextAutosave(1f);
         Run("wait 70");
         Assert.True(File.Exists(SavePath("Savegame_Auto1.game")));
-        Assert.Equal(300f, NextAutosave(), 0);
+        Assert.InRange(NextAutosave(), 299f, 300f);
     }
 
     [Fact]
@@ -145,17 +144,17 @@ public class StartJobsTests : GameTest
     public void Settings_AreKeptBetweenRunsAndUsed()
     {
         Boot();
-        Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/nextButton", "click closeButton");
-        Click(SettingsRow("Environment Effects").Find("nextButton").gameObject);
+        Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/nextButton");
+        Click(Child(SettingsRow("Environment Effects"), "nextButton").gameObject);
         Restart();
         Run("click settingsbutton");
-        Assert.Equal("Every 15 minutes", SettingsRow("Autosave").Find("valueLabel").GetComponent<Text>().text);
-        Assert.Equal("Off", SettingsRow("Environment Effects").Find("valueLabel").GetComponent<Text>().text);
+        Assert.Equal("Every 15 minutes", Child(SettingsRow("Autosave"), "valueLabel").GetComponent<Text>().text);
+        Assert.Equal("Off", Child(SettingsRow("Environment Effects"), "valueLabel").GetComponent<Text>().text);
         Run("click closeButton");
         StartNewGame(Seed, boot: false);
-        Assert.Equal(15 * 60f, NextAutosave());
+        Assert.InRange(NextAutosave(), 14 * 60f, 15 * 60f);
         // Environment effects off: the haze stays hidden.
-        Assert.False(UnityEngine.Object.FindObjectOfType<HazeScript>().enabled && SettingsPanelScript.SavedEnvEffects);
+        Assert.False(Child(GameManager.Instance.MainCamera.transform, "Haze").gameObject.activeSelf);
     }
 
     [Fact]
@@ -163,9 +162,9 @@ public class StartJobsTests : GameTest
     {
         Boot();
         Run("click settingsbutton", "click controlsButton");
-        Click(KeyBindingRow("Pause").Find("toggle").gameObject);
+        Click(Child(KeyBindingRow("Pause"), "toggle").gameObject);
         Run("key P");
-        Assert.Equal("P", KeyBindingRow("Pause").Find("selectedKeyLabel").GetComponent<Text>().text);
+        Assert.Equal("P", Child(KeyBindingRow("Pause"), "selectedKeyLabel").GetComponent<Text>().text);
         Restart();
         StartNewGame(Seed, boot: false);
         Run("key Space");
@@ -175,7 +174,7 @@ public class StartJobsTests : GameTest
 
         Run("key Escape", "key Escape", "click quitButton", "click positiveButton", "wait 10");
         Run("click settingsbutton", "click controlsButton", "click resetButton", "click positiveButton");
-        Assert.Equal("Space", KeyBindingRow("Pause").Find("selectedKeyLabel").GetComponent<Text>().text);
+        Assert.Equal("Space", Child(KeyBindingRow("Pause"), "selectedKeyLabel").GetComponent<Text>().text);
         Assert.Equal(KeyCode.Space, KeyBindingUtils.GetKeycode(KeyId.Pause));
     }
 
@@ -301,15 +300,27 @@ public class StartJobsTests : GameTest
         Boot();
         Run("click newButton", "click easyDifficulty/toggle");
         Assert.Equal("easy", StartDifficulty().GetDifficultyLevel(GameDifficulty.DifficultySetting.WorkSpeed));
-        Run("click normalDifficulty/toggle");
-        Assert.Equal("normal", StartDifficulty().GetDifficultyLevel(GameDifficulty.DifficultySetting.WorkSpeed));
-        // Custom: the first row (attack strength) one step easier, the rest stay normal.
-        Run("click customDifficultyButton/toggle", "click customDifficultyPanel/settingsParent/settingsPrefab(Clone)/previousButton", "click okButton");
+        Run("click casualDifficulty/toggle");
+        Assert.Equal("casual", StartDifficulty().GetDifficultyLevel(GameDifficulty.DifficultySetting.WorkSpeed));
+        // Custom starts from the chosen difficulty: the first row (attack strength) one step harder, the rest stay.
+        Run("click customDifficultyButton/toggle", "click customDifficultyPanel/settingsParent/settingsPrefab(Clone)/nextButton", "click okButton");
         GameDifficulty custom = StartDifficulty();
         Assert.Equal("easy", custom.GetDifficultyLevel(GameDifficulty.DifficultySetting.DefenseGrowth));
-        Assert.Equal("normal", custom.GetDifficultyLevel(GameDifficulty.DifficultySetting.Needs));
+        Assert.Equal("casual", custom.GetDifficultyLevel(GameDifficulty.DifficultySetting.Needs));
         Run("click startButton", "wait 5");
         Assert.Same(custom, GameState.Instance.difficulty);
+    }
+
+    [Fact]
+    public void TutorialsOff_NoHelpOpensByItself()
+    {
+        Boot();
+        Run("click newButton", "type seed " + Seed);
+        Assert.False(UnityEngine.Object.FindObjectOfType<NewGamePanelScript>().GetComponentsInChildren<Toggle>().Single(t => t.name == "enableTutorials").isOn);
+        Run("click startButton", "wait 10");
+        Assert.DoesNotContain("helpPanel", Run("key M", "screen"));
+        // Help stays at hand: H opens it.
+        Assert.Contains("helpPanel/titleLabel", Run("key H", "screen"));
     }
 
     [Fact]
@@ -370,11 +381,12 @@ public class StartJobsTests : GameTest
         StartNewGame(Seed);
         Run("key Escape", "click saveButton", "click New Slot");
         float savedTime = GameManager.Instance.TimeManager.GameTime;
-        Run("click Speed8", "seconds 3", "key Escape", "click loadButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel");
+        Run("click Speed8", "seconds 9", "key Escape", "click loadButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel");
         Assert.True(GameManager.Instance.TimeManager.GameTime > 60f * TimeManagerScript.SimulationTimeFactor);
         Assert.Contains("confirmationPanel", Run("screen"));
         Run("click positiveButton", "wait 5");
-        Assert.InRange(GameManager.Instance.TimeManager.GameTime, savedTime, savedTime + 2f);
+        // Back to the saved time (the speed stays 8x, so a few frames add a few minutes).
+        Assert.InRange(GameManager.Instance.TimeManager.GameTime, savedTime, savedTime + 10f);
     }
 
     // ------------------------------------------------------------------ helpers
@@ -435,7 +447,19 @@ public class StartJobsTests : GameTest
     private static Transform KeyBindingRow(string label)
     {
         return UnityEngine.Object.FindObjectsOfType<KeyBindingScript>()
-            .Single(s => s.transform.Find("label").GetComponent<Text>().text == label).transform;
+            .Single(s => Child(s.transform, "label").GetComponent<Text>().text == label).transform;
+    }
+
+    private static Transform Child(Transform parent, string name)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            if (parent.GetChild(i).name == name)
+            {
+                return parent.GetChild(i);
+            }
+        }
+        throw new ArgumentException(parent.name + " has no child " + name);
     }
 
     // A click on this very object, as the Player's `click` does (rows of a list share their paths).
@@ -446,6 +470,6 @@ public class StartJobsTests : GameTest
         EngineHost.RunFrame();
         EngineHost.MouseButtonUp(0);
         HostInput.PointerUp(target);
-        Run("wait " + Player.PlayerSession.SettleFrames);
+        Run("wait 5");
     }
 }

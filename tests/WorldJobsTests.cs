@@ -34,10 +34,14 @@ public class WorldJobsTests : GameTest
     {
         Run("mouse " + (x + 0.2f) + " " + (y + 0.2f), "wait 2");
         var sel = GameManager.Instance.SelectionManager.SelectedEntity;
-        output.WriteLine(Run("at " + (x + 0.2f) + " " + (y + 0.2f)) + " pointer " + UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject() + " mouse " + Camera.main.ScreenToWorldPoint(Input.mousePosition) + " handlers " + string.Join(",", GameManager.Instance.InputManager.GetObjectsOfTypeAtMousePosition<IClickHandler>().Select(h => h.ToString())) + " vis " + GameState.Instance.regions.WorldRegion.GetTile(x, y).VisibleOrSeen);
+        output.WriteLine("sel " + sel + " mouse " + Camera.main.ScreenToWorldPoint(Input.mousePosition));
+        var im = GameManager.Instance.InputManager;
+        output.WriteLine("im " + (im == null) + " cam " + (typeof(InputManagerScript).GetField("mainCamera", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(im) == null));
         sel.Commands.First(c => c.DisplayName == mission).ContextCommandSelected(sel);
         Run("wait 2");
     }
+
+    private static string PlayerSessionPath(GameObject go) { return global::Player.PlayerSession.PathOf(go); }
 
     [Fact]
     public void Scratch()
@@ -53,6 +57,23 @@ public class WorldJobsTests : GameTest
         output.WriteLine("enemies " + string.Join("|", GameState.Instance.regions.WorldRegion.GetTile(8, 10).Enemies.Select(g => string.Join(",", g))));
         for (int i = 0; i < 10 && !GameManager.Instance.IsCombatMode; i++) Run("wait 100");
         output.WriteLine("combat " + GameManager.Instance.IsCombatMode + " tf " + tf.WorldPosition);
-        output.WriteLine(Run("wait 60", "screen"));
+        Run("wait 60", "click closeButton");
+        var cm = GameManager.Instance.CombatManager;
+        foreach (var u in cm.Survivors.Concat(cm.AllEnemies)) output.WriteLine(u.Name + " at " + u.WorldPosition + " hp " + u.Combatant.Health + " range " + u.Range);
+        foreach (var c in UnityEngine.Object.FindObjectsOfType<CombatantScript>()) output.WriteLine("CS " + PlayerSessionPath(c.gameObject) + " " + (c.Combatant == null));
+        var helen = cm.Survivors[0]; var wolf = cm.AllEnemies[0];
+        output.WriteLine("hit chance " + helen.GetHitChance(wolf));
+        Run("mouse " + helen.CenterWorldPosition.x + " " + helen.CenterWorldPosition.y, "hold LeftShift", "mouse " + cm.Survivors[1].CenterWorldPosition.x + " " + cm.Survivors[1].CenterWorldPosition.y, "release LeftShift");
+        output.WriteLine("selected " + string.Join(",", GameManager.Instance.SelectionManager.SelectedCombatants.Select(c => c.Name)));
+        output.WriteLine(Grep("%") + Grep("Abilit") + Grep("MainCommands"));
+        Run("rmouse " + wolf.CenterWorldPosition.x + " " + wolf.CenterWorldPosition.y);
+        for (int i = 0; i < 20 && GameManager.Instance.IsCombatMode; i++)
+        {
+            Run("wait 60");
+            output.WriteLine(string.Join(" ; ", cm.Survivors.Concat(cm.AllEnemies).Select(u => u.Name + " " + u.WorldPosition + " " + u.Combatant.Health + " " + u.StateMachine.ActiveState?.StateStr)));
+        }
+        foreach (var c in UnityEngine.Object.FindObjectsOfType<CombatantScript>()) output.WriteLine("CS2 " + PlayerSessionPath(c.gameObject) + " " + (c.Combatant == null) + " " + (typeof(CombatantScript).GetField("healthDisplay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c) == null));
+        output.WriteLine(Run("wait 120", "screen"));
+
     }
 }

@@ -216,6 +216,10 @@ namespace UnityEngine
             if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             // A UI object holds one Selectable (a button is not also an input field).
             if (typeof(UI.Selectable).IsAssignableFrom(type) && go.components.Exists(c => !c.destroyed && c is UI.Selectable)) return null;
+            // An abstract script type already held by a parent belongs to that parent (e.g. a combatant's model looking
+            // for its CombatantScript, then falling back to GetComponentInParent); the child would not hold a second one.
+            for (Transform t = go.rectTransform.parentTransform; type.IsAbstract && t != null; t = t.parentTransform)
+                if (GetComponent(t.go, type, false) != null) return null;
             // The scene or prefab this object stands for would have held the component.
             Type concrete = ConcreteType(type, go.name);
             return concrete == null ? null : AddComponent(go, concrete);

@@ -1,7 +1,8 @@
 // Engine-internal: stands in for the scene and prefab data that would fill a script's serialized fields.
 // When a script component is created, each field Unity would serialize (public or [SerializeField], not static,
 // not [NonSerialized]) that is still null is filled as a wired scene would fill it (DESIGN.md):
-//   component type -> an existing one in the loaded scene (not for a prefab; else in the object's own hierarchy), else a new child named
+//   component type -> an existing one in the loaded scene (not for a prefab, and not one made as another script's field;
+//                     else in the object's own hierarchy), else a new child named
 //                     after the field holding that component (engine component types such as Text, Image, Button,
 //                     SpriteRenderer or Transform always get their own new child; Camera, Canvas and EventSystem are
 //                     looked up like script types);
@@ -128,21 +129,27 @@ namespace UnityEngine
             }
             if (LookedUpInScene(type) && used != null)
             {
-                // A prefab asset cannot reference scene objects, only its own hierarchy.
-                if (!owner.isAsset)
-                    // A prefab references nothing in the scene.
-                if (!owner.isAsset) foreach (Object o in Engine.FindObjects(type)) if (!used.Contains(o)) return o;
+                // A prefab references nothing in the scene.
+                // A component made as another script's field (a child named after that field) is that script's own part.
+                if (!owner.isAsset) foreach (Object o in Engine.FindObjects(type)) if (!used.Contains(o) && !fieldParts.TryGetValue(o, out _)) return o;
                 // The object's own children first, then the rest of its hierarchy.
                 List<Component> own = new List<Component>();
                 Engine.CollectComponents(owner, type, own, true, true, false);
                 Engine.CollectComponents(owner.transform.root.go, type, own, true, true, false);
-                foreach (Component c in own) if (!used.Contains(c)) return c;
+                foreach (Component c in own)
+                    if (!used.Contains(c) && (owner.isAsset || !fieldParts.TryGetValue(c, out GameObject madeFor) || madeFor == owner)) return c;
             }
             Type concrete = Engine.ConcreteType(type, name);
             if (concrete == null || depth >= MaxDepth) return null;
             Transform child = NewChild(owner, name);
-            return Engine.AddComponent(child.go, concrete);
+            Component part = Engine.AddComponent(child.go, concrete);
+            if (part != null) fieldParts.AddOrUpdate(part, owner);
+            return part;
         }
+
+        // The components made for a script's field, with the object they were made for.
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Object, GameObject> fieldParts =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Object, GameObject>();
 
         static Transform NewChild(GameObject owner, string name)
         {
