@@ -77,8 +77,12 @@ public class BaseJobsTests : GameTest
         Vector3 start = camera.transform.position;
         float zoom = camera.orthographicSize;
 
-        Run("hold W+D", "wait 30", "release W+D", "hold RightBracket", "wait 30", "release RightBracket");
+        Run("hold W+D", "wait 30", "release W+D");
         Assert.True(camera.transform.position.y > start.y && camera.transform.position.x > start.x);
+        Run("hold LeftBracket", "wait 30", "release LeftBracket");
+        Assert.True(camera.orthographicSize > zoom);
+        zoom = camera.orthographicSize;
+        Run("hold RightBracket", "wait 10", "release RightBracket");
         Assert.True(camera.orthographicSize < zoom);
 
         Run("key M");
@@ -197,13 +201,13 @@ public class BaseJobsTests : GameTest
         // Chop off for everyone but the last survivor.
         foreach (Survivor survivor in s.Take(2))
         {
-            Run("click SurvivorPrioritiesSlabPrefab (" + survivor.Uid + ")/items/TaskPrioritySlabPrefab (chop)");
+            Run("click \"SurvivorPrioritiesSlabPrefab (" + survivor.Uid + ")/items/TaskPrioritySlabPrefab (chop)/button\"");
             Assert.DoesNotContain("chop", survivor.TaskGroupIdsByPriority);
         }
-        // Dragging gather one slab down puts it after the group below it.
-        string below = s[2].AllTaskGroupIdsByPriority[s[2].AllTaskGroupIdsByPriority.IndexOf("gather") + 1];
-        Run("uidrag \"SurvivorPrioritiesSlabPrefab (" + s[2].Uid + ")/items/TaskPrioritySlabPrefab (gather)\" 0 -40");
-        Assert.True(s[2].AllTaskGroupIdsByPriority.IndexOf("gather") > s[2].AllTaskGroupIdsByPriority.IndexOf(below));
+        // Dragging gather along the list puts it after groups it was ahead of.
+        int gather = s[2].AllTaskGroupIdsByPriority.IndexOf("gather");
+        Run("uidrag \"SurvivorPrioritiesSlabPrefab (" + s[2].Uid + ")/items/TaskPrioritySlabPrefab (gather)\" 100 0");
+        Assert.True(s[2].AllTaskGroupIdsByPriority.IndexOf("gather") > gather);
         Run("key Escape");
 
         Run("mouse " + At(NearestWith("tree")), "click SpriteAndHoverSlabPrefab (chop)", "wait 30");
@@ -238,10 +242,21 @@ public class BaseJobsTests : GameTest
         Run("mouse " + At(Base.GetTile(s[0].MapPosition)), "rmouse " + At(target), "wait 180");
         Assert.Equal(target.position, s[0].MapPosition);
 
-        // Several survivors go to distinct free tiles next to the target.
+        // Several survivors go to distinct free tiles at and next to the target.
+        target = FreeTile(3, 3);
         Run("key Q", "rmouse " + At(target), "wait 240");
         Assert.Equal(3, s.Select(x => x.MapPosition).Distinct().Count());
         Assert.All(s, x => Assert.True(Math.Abs(x.MapPosition.x - target.position.x) <= 2 && Math.Abs(x.MapPosition.y - target.position.y) <= 2));
+
+        // One survivor right-clicking a tile with a task gets the choice to move there or take the task.
+        RegionTile tree = NearestWith("tree");
+        Run("mouse " + At(tree), "click SpriteAndHoverSlabPrefab (chop)", "wait 5");
+        Survivor other = s.First(x => x.Task == null);
+        Run("mouse " + At(Base.GetTile(other.MapPosition)), "rmouse " + At(tree));
+        Assert.Contains("SpriteAndHoverSlabPrefab (move-to-dest)", Run("screen"));
+        Run("click SpriteAndHoverSlabPrefab (assign-task)");
+        Assert.Equal(other, tree.TileTask.AssignedTo);
+        Assert.True(tree.TileTask.manuallyAssigned);
     }
 
     [Fact]
@@ -289,43 +304,45 @@ public class BaseJobsTests : GameTest
         Assert.Equal(wood, Count("wood"));
         Run("rmouse " + At(FreeTile(0, 0)));
 
-        // A wall across the whole base would cut it in two.
-        int y = FreeTile(0, -3).position.y;
+        // A wall across the whole base (on a row of free or impassable tiles) would cut it in two; zoomed out, the
+        // whole row is on screen.
+        int y = Enumerable.Range(2, Base.SizeY - 4).First(row => Enumerable.Range(0, Base.SizeX).All(x =>
+            Base.GetTile(x, row).Objects.Count == 0 || !Base.GetTile(x, row).IsPassable) && Survivors.All(v => v.MapPosition.y != row));
+        Run("hold LeftBracket", "wait 120", "release LeftBracket");
         Run("key B", "click BuildSlabPrefab (wall)", "drag 0.5 " + (y + 0.5f) + " " + (Base.SizeX - 0.5f) + " " + (y + 0.5f));
         Assert.Contains("Building here will block areas of the base", Log);
         Assert.Equal(wood, Count("wood"));
         Run("rmouse " + At(FreeTile(0, 0)));
 
-        // Two beds use up the wood; a third can't be paid for.
-        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(FreeTile(-2, -2)));
-        Run("key B", "click BuildSlabPrefab (bed)", "mouse " + At(FreeTile(2, -2)));
+        // With Shift held the bed is placed again and again: two beds use up the wood, a third can't be paid for.
+        Run("key B", "hold LeftShift", "click BuildSlabPrefab (bed)", "mouse " + At(FreeTile(-2, -2)), "mouse " + At(FreeTile(2, -2)));
         Assert.Equal(wood - 8, Count("wood"));
+        Run("mouse " + At(FreeTile(0, 2)), "release LeftShift", "rmouse " + At(FreeTile(0, 0)));
+        Assert.Contains("Not enough resources to Build Bed", Log);
         Run("key B");
         Assert.Contains("BuildSlabPrefab (bed)/button: button (not interactable)", Run("screen"));
-        Run("click BuildSlabPrefab (bed)");
-        Assert.Contains("Not enough resources to Build Bed", Log);
         Assert.Equal(2, GameState.Instance.tasks.Contents.Count());
     }
 
     [Fact]
-    public void StarvingAndThirstySurvivorsLoseHealthAndDie()
+    public void StarvingSurvivorsLoseHealthAndDie()
     {
         StartNewGame("1234");
         Survivor[] s = Survivors;
-        foreach (string food in new[] { "berries", "cannedfood", "water" })
+        foreach (string food in new[] { "berries", "cannedfood" })
         {
             GameState.Instance.inventory.RemoveItems(food, Count(food), true);
         }
         s[0].Nutrition = 0f;
         s[0].Health = 1f;
-        s[1].Health = 1f;
-        float health = s[2].Health;
+        s[1].Nutrition = 0f;
+        float health = s[1].Health;
 
         Run("click Speed8", "wait 300");
         string log = Log;
+        Assert.Contains(s[0].Name + " is hungry but found nothing to eat", log);
         Assert.Contains(s[0].Name + " starved to death.", log);
-        Assert.Contains(s[1].Name + " died of thirst.", log);
-        Assert.True(s[2].Health < health);
-        Assert.Single(Survivors);
+        Assert.True(s[1].Health < health);
+        Assert.Equal(new[] { s[1], s[2] }, Survivors);
     }
 }

@@ -430,24 +430,27 @@ namespace Player
         /// </summary>
         public GameObject FindTarget(string target)
         {
-            List<GameObject> objects = ActiveObjects().ToList();
-            foreach (GameObject go in objects)
+            // "TARGET#N" picks the N-th match, for objects that share one path (the rows of a list).
+            int hash = target.LastIndexOf('#');
+            int skip = 0;
+            if (hash > 0 && int.TryParse(target.Substring(hash + 1), out int n) && n > 0)
             {
-                string path = PathOf(go);
-                if (path == target || path.EndsWith("/" + target))
-                {
-                    return go;
-                }
+                skip = n - 1;
+                target = target.Substring(0, hash);
+            }
+            List<GameObject> objects = ActiveObjects().ToList();
+            GameObject match = objects.Where(go => PathOf(go) == target || PathOf(go).EndsWith("/" + target)).Skip(skip).FirstOrDefault();
+            if (match != null)
+            {
+                return match;
             }
             foreach (StringComparison comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
             {
-                foreach (GameObject go in objects)
+                match = objects.Where(go => go.GetComponents<Text>().Any(t => t.enabled && string.Equals(t.text.Trim(), target, comparison))
+                    || go.GetComponents<InputField>().Any(f => string.Equals(f.text.Trim(), target, comparison))).Skip(skip).FirstOrDefault();
+                if (match != null)
                 {
-                    if (go.GetComponents<Text>().Any(t => t.enabled && string.Equals(t.text.Trim(), target, comparison))
-                        || go.GetComponents<InputField>().Any(f => string.Equals(f.text.Trim(), target, comparison)))
-                    {
-                        return go;
-                    }
+                    return match;
                 }
             }
             return null;
