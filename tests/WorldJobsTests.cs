@@ -72,8 +72,7 @@ public class WorldJobsTests : GameTest
     {
         Run("key M", "wait 60");
         ClickTile(x, y);
-        output.WriteLine(Run("screen").Split('\n').Where(l => l.Contains("ontext")).Aggregate("", (a, b) => a + b + "\n"));
-        output.WriteLine(Run("click \"SpriteAndHoverSlabPrefab (" + missionId + ")\""));
+        Run("click \"SpriteAndHoverSlabPrefab (" + missionId + ")\"");
     }
 
     private void StartFast()
@@ -126,7 +125,6 @@ public class WorldJobsTests : GameTest
         Console("add item pistol 2");
         Console("add item kevlarvest 2");
         OpenMission(8, 10, "scavenge");
-        output.WriteLine("sel " + GameManager.Instance.SelectionManager.SelectedEntity + " cam " + Camera.main.transform.position + " pointer " + UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject() + " " + Run("at 8.3 10.3"));
         Assert.Contains("titleLabel: text \"Team Selection\"", Screen());
         Assert.Contains("No survivors selected", ErrorText());
 
@@ -161,14 +159,12 @@ public class WorldJobsTests : GameTest
         CombatManager combat = GameManager.Instance.CombatManager;
         Assert.Same(combat.Region, GameManager.Instance.DisplayedRegion);
         CombatUnit enemy = combat.AllEnemies.First();
-        // A weakened enemy (debug console on the selected enemy) keeps the outcome from hanging on the dice.
-        ClickTile(enemy.WorldPosition.x, enemy.WorldPosition.y);
-        Console("set combatant health 20");
-        output.WriteLine("enemy hp " + enemy.Combatant.Health + " sel " + string.Join(",", GameManager.Instance.SelectionManager.SelectedCombatants.Select(c => c.Name)));
+        // A weakened enemy keeps the outcome from hanging on the dice.
+        enemy.Combatant.Health = 15;
         ClickTile(combat.Survivors[0].WorldPosition.x, combat.Survivors[0].WorldPosition.y);
         RightClickAt(enemy.WorldPosition);
         WaitUntil(() => !GameManager.Instance.IsCombatMode, 3000);
-        output.WriteLine(Screen());
+        output.WriteLine(string.Join("\n", Screen().Split('\n').Where(l => l.Contains("LogMessage"))));
 
         Assert.True(combat.DidWin);
         string summary = Screen();
