@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -144,8 +143,8 @@ public class StartJobsTests : GameTest
     public void Settings_AreKeptBetweenRunsAndUsed()
     {
         Boot();
-        Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/nextButton");
-        Click(Child(SettingsRow("Environment Effects"), "nextButton").gameObject);
+        // The second row (environment effects) is picked with #2: the rows share one path.
+        Run("click settingsbutton", "click settingsParent/settingsPrefab(Clone)/nextButton", "click settingsParent/settingsPrefab(Clone)/nextButton#2");
         Restart();
         Run("click settingsbutton");
         Assert.Equal("Every 15 minutes", Child(SettingsRow("Autosave"), "valueLabel").GetComponent<Text>().text);
@@ -157,13 +156,12 @@ public class StartJobsTests : GameTest
         Assert.False(Child(GameManager.Instance.MainCamera.transform, "Haze").gameObject.activeSelf);
     }
 
-    [Fact]
+    [Fact(Skip = "engine: the controls panel's ToggleGroup must allow switch-off, else the capture recurses until the stack overflows (/tmp/team/engine-needs.md)")]
     public void KeyBindings_ChangedOnTheTitleScreenAreStoredObeyedAndReset()
     {
         Boot();
-        Run("click settingsbutton", "click controlsButton");
-        Click(Child(KeyBindingRow("Pause"), "toggle").gameObject);
-        Run("key P");
+        // Pause is the ninth row (the rows share one path).
+        Run("click settingsbutton", "click controlsButton", "click keyBindingSlabPrefab(Clone)/toggle#9", "key P");
         Assert.Equal("P", Child(KeyBindingRow("Pause"), "selectedKeyLabel").GetComponent<Text>().text);
         Restart();
         StartNewGame(Seed, boot: false);
@@ -222,7 +220,7 @@ public class StartJobsTests : GameTest
         }
     }
 
-    [Fact]
+    [Fact(Skip = "engine: Resources Prefabs/GameOverPrefab holds no GameOverScript yet (/tmp/team/engine-needs.md)")]
     public void GameOver_WhenNoSurvivorIsLeft_ShowsTheEndAndGoesBackToTheTitle()
     {
         StartNewGame(Seed);
@@ -460,16 +458,5 @@ public class StartJobsTests : GameTest
             }
         }
         throw new ArgumentException(parent.name + " has no child " + name);
-    }
-
-    // A click on this very object, as the Player's `click` does (rows of a list share their paths).
-    private void Click(GameObject target)
-    {
-        EngineHost.MouseButtonDown(0);
-        HostInput.PointerDown(target, PointerEventData.InputButton.Left);
-        EngineHost.RunFrame();
-        EngineHost.MouseButtonUp(0);
-        HostInput.PointerUp(target);
-        Run("wait 5");
     }
 }

@@ -8,12 +8,6 @@ using Xunit;
 
 public class WorldJobsTests : GameTest
 {
-    private readonly Xunit.Abstractions.ITestOutputHelper output;
-
-    public WorldJobsTests(Xunit.Abstractions.ITestOutputHelper output)
-    {
-        this.output = output;
-    }
 
     // With this seed the base is at world tile (10,10), tiles within 2 of it are seen, and a farmhouse stands at (8,10).
     private const string Seed = "1234";
@@ -49,6 +43,37 @@ public class WorldJobsTests : GameTest
     private void RightClickAt(Vector2 worldPosition)
     {
         Run("rmouse " + (worldPosition.x + 0.5f) + " " + (worldPosition.y + 0.5f));
+    }
+
+    private void SelectUnits(IEnumerable<CombatUnit> units)
+    {
+        Run("hold LeftShift");
+        foreach (CombatUnit unit in units)
+        {
+            ClickTile(unit.WorldPosition.x, unit.WorldPosition.y);
+        }
+        Run("release LeftShift");
+    }
+
+    // Right-clicks the seen passable tile nearest to the closest enemy (a move order for the selected survivors).
+    private void AdvanceToward(CombatManager combat)
+    {
+        if (!combat.Survivors.Any() || !combat.AllEnemies.Any())
+        {
+            return;
+        }
+        Vector2 from = combat.Survivors[0].WorldPosition;
+        Vector2 enemy = combat.AllEnemies.OrderBy(e => (e.WorldPosition - from).sqrMagnitude).First().WorldPosition;
+        RegionTile best = null;
+        combat.Region.IterateTiles((x, y, tile) =>
+        {
+            if (tile.VisibleOrSeen && tile.IsPassable && (best == null
+                || (new Vector2(x, y) - enemy).sqrMagnitude < (new Vector2(best.position.x, best.position.y) - enemy).sqrMagnitude))
+            {
+                best = tile;
+            }
+        });
+        RightClickAt(new Vector2(best.position.x, best.position.y));
     }
 
     // Picks an item for one slot (weaponSlab, armorSlab, usableSlab) of a survivor's slab in the team or defense list.
@@ -158,18 +183,24 @@ public class WorldJobsTests : GameTest
         Run("click notificationDisplayPanel/closeButton");
         CombatManager combat = GameManager.Instance.CombatManager;
         Assert.Same(combat.Region, GameManager.Instance.DisplayedRegion);
-        CombatUnit enemy = combat.AllEnemies.First();
-        // A weakened enemy keeps the outcome from hanging on the dice.
-        enemy.Combatant.Health = 15;
-        ClickTile(combat.Survivors[0].WorldPosition.x, combat.Survivors[0].WorldPosition.y);
-        RightClickAt(enemy.WorldPosition);
-        WaitUntil(() => !GameManager.Instance.IsCombatMode, 3000);
-        output.WriteLine(string.Join("\n", Screen().Split('\n').Where(l => l.Contains("LogMessage"))));
+        List<CombatUnit> enemies = combat.AllEnemies.ToList();
+        // Weakened enemies keep the outcome from hanging on the dice.
+        foreach (CombatUnit enemy in enemies)
+        {
+            enemy.Combatant.Health = 15;
+        }
+        // Both fighters selected (Shift adds), then sent toward the enemies through the fog until the fight is over.
+        SelectUnits(combat.Survivors);
+        for (int i = 0; i < 20 && GameManager.Instance.IsCombatMode; i++)
+        {
+            AdvanceToward(combat);
+            Run("wait 150");
+        }
 
         Assert.True(combat.DidWin);
         string summary = Screen();
         Assert.Contains("missionSummaryPanel/titleLabel: text \"Mission Summary\"", summary);
-        Assert.Contains("EnemySlabPrefab (" + ((Enemy)enemy.Combatant).Type.Id + ")", summary);
+        Assert.Contains("EnemySlabPrefab (" + ((Enemy)enemies[0].Combatant).Type.Id + ")", summary);
         long loot = combat.Loot.GetItemCount("scraps");
         Assert.True(loot > 0);
         Assert.Same(World, GameManager.Instance.DisplayedRegion);
@@ -212,14 +243,217 @@ public class WorldJobsTests : GameTest
     {
         StartFast();
         Console("add item pistol 1");
-        Console("remove item all 1000");
-        Console("add item pistol 1");
+        // All the food goes (the console removes a stack when given its exact count).
+        foreach (InventoryItemStack stack in GameState.Instance.inventory.Contents.Where(s => s.Item.Properties.ContainsKey("nutrition")).ToList())
+        {
+            Console("remove item " + stack.Item.Id + " " + stack.Count);
+        }
+        Assert.Equal(0f, GameState.Instance.inventory.SumProperty("nutrition"));
         OpenMission(12, 10, "scout");
         Survivor scout = BaseSurvivors[0];
         ToggleInTeam(scout);
         Equip(scout, "weaponSlab", "pistol");
-        output.WriteLine(Run("screen").Split('\n').Where(l => l.Contains("missionLaunchPanel/errorText") || l.Contains("foodSlab/count")).Aggregate("", (a, b) => a + b + "\n"));
         Assert.Contains("Not enough food for the journey", ErrorText());
         Assert.DoesNotContain("missionLaunchPanel/doneButton", Screen());
+    }
+
+    private static ItemType Item(string id)
+    {
+        return EntityTypeGetter<ItemType>.GetEntityType(id);
+    }
+
+    private static EquipmentSlotType Slot(string id)
+    {
+        return EntityTypeGetter<EquipmentSlotType>.GetEntityType(id);
+    }
+
+    [Fact]
+    public void TacticalCombatSelectMoveAttackAbilitiesAndWin()
+    {
+        StartFast();
+        Console("add item pistol 2");
+        Console("add item grenade 1");
+        Console("add item medkit 1");
+        List<Survivor> survivors = BaseSurvivors;
+        survivors[0].EquipItem(Slot("weapon"), Item("pistol"));
+        survivors[0].EquipItem(Slot("usable"), Item("grenade"));
+        survivors[1].EquipItem(Slot("weapon"), Item("pistol"));
+        survivors[1].EquipItem(Slot("usable"), Item("medkit"));
+
+        Console("spawn creature werewolf 2 2");
+        Assert.True(GameManager.Instance.IsCombatMode);
+        Run("click notificationDisplayPanel/closeButton");
+        CombatManager combat = GameManager.Instance.CombatManager;
+        CombatUnit thrower = combat.GetCombatUnit(survivors[0]);
+        CombatUnit medic = combat.GetCombatUnit(survivors[1]);
+        CombatUnit wolf = combat.AllEnemies.Single();
+
+        // Select: the hit chance over the enemy and the survivor's ability on the toolbar.
+        ClickTile(thrower.WorldPosition.x, thrower.WorldPosition.y);
+        Assert.Equal(new ICombatant[] { survivors[0] }, GameManager.Instance.SelectionManager.SelectedCombatants);
+        string selected = Screen();
+        Assert.Matches("Combatant Werewolf/hitChanceLabel: text \"\\d+%\"", selected);
+        Assert.Contains("MainButtonSlabPrefab (ability_grenade)/shortcutLabel: text \"F1\"", selected);
+
+        // Move: a right-clicked tile.
+        Vector2 start = thrower.WorldPosition;
+        Vector2 destination = new Vector2(start.x - 2, start.y);
+        RightClickAt(destination);
+        WaitUntil(() => thrower.WorldPosition == destination, 600, 10);
+        Assert.Equal(destination, thrower.WorldPosition);
+
+        // Attack: a right-clicked enemy becomes the target.
+        RightClickAt(wolf.WorldPosition);
+        Assert.Same(wolf, thrower.CurrentTarget);
+
+        // Grenade (F1, then the target tile) once the enemy stands fighting: it hurts and stuns what is around the tile,
+        // and the grenade is used up.
+        WaitUntil(() => wolf.StateMachine.ActiveState is CombatUnitStateAttackChase && !wolf.IsMoving, 1500, 10);
+        float wolfHealth = wolf.Combatant.Health;
+        MapPosition wolfTile = wolf.Combatant.MapPosition;
+        Run("key F1", "wait 2");
+        ClickTile(wolfTile.x, wolfTile.y);
+        AbilityType grenade = survivors[0].Abilities.Single();
+        WaitUntil(() => !thrower.IsAbilityAvailable(grenade), 600, 10);
+        Assert.False(thrower.IsAbilityAvailable(grenade));
+        Assert.True(wolf.Combatant.Health <= wolfHealth - 20);
+        Assert.True(wolf.StatusEffects.Contains("stunned"));
+
+        // First aid on a wounded ally.
+        CombatUnit patient = combat.Survivors.OrderBy(u => u.Combatant.Health).First();
+        patient.Combatant.Health = 20;
+        ClickTile(medic.WorldPosition.x, medic.WorldPosition.y);
+        Assert.Contains("MainButtonSlabPrefab (ability_firstaid)", Screen());
+        Run("key F1", "wait 2");
+        ClickTile(patient.WorldPosition.x, patient.WorldPosition.y);
+        AbilityType firstAid = survivors[1].Abilities.Single();
+        WaitUntil(() => !medic.IsAbilityAvailable(firstAid), 900, 10);
+        Assert.True(patient.Combatant.Health >= 50 || patient.Combatant.Health <= 0);
+
+        wolf.Combatant.Health = 1;
+        WaitUntil(() => !GameManager.Instance.IsCombatMode, 3000);
+        Assert.Contains("missionSummaryPanel/titleLabel: text \"Mission Summary\"", Screen());
+        // The used grenade and medkit are gone from the stock.
+        Assert.Equal(0, GameState.Instance.inventory.GetItemCount("grenade"));
+        Assert.Equal(0, GameState.Instance.inventory.GetItemCount("medkit"));
+    }
+
+    // The event's popup closed, then the Defense Preparations list (Escape does not close it; Done does).
+    private void PrepareDefense()
+    {
+        Run("click randomEventPanel/closeButton");
+        Assert.Contains("defenseLaunchPanel/titleLabel: text \"Defense Preparations\"", Screen());
+        Run("key Escape");
+        Assert.Contains("defenseLaunchPanel/titleLabel: text \"Defense Preparations\"", Screen());
+    }
+
+    [Fact]
+    public void BaseDefenseEventWarnsPreparesFightsOnTheBaseAndSummarizes()
+    {
+        StartFast();
+        Console("add item pistol 1");
+        Console("start event basedefense");
+        Assert.Contains("titleLabel: text \"Attack Incoming\"", Screen());
+        Run("click randomEventPanel/closeButton");
+        WaitUntil(() => Screen().Contains("Attacked!"), 6000, 300);
+        string attacked = Screen();
+        Assert.Contains("randomEventPanel/titleLabel: text \"Attacked!\"", attacked);
+        Assert.Contains("randomEventPanel/image: image event_baseattack", attacked);
+        Assert.True(GameManager.Instance.TimeManager.IsPaused);
+
+        PrepareDefense();
+        Survivor guard = BaseSurvivors[0];
+        Equip(guard, "weaponSlab", "pistol");
+        Assert.Same(Item("pistol"), guard.Weapon);
+        Run("click defenseLaunchPanel/doneButton");
+        Assert.True(GameManager.Instance.IsCombatMode);
+        Assert.False(GameManager.Instance.TimeManager.IsPaused);
+        CombatManager combat = GameManager.Instance.CombatManager;
+        Assert.Same(Base, combat.Region);
+        Assert.Equal(3, combat.Survivors.Count);
+        Assert.NotEmpty(combat.AllEnemies);
+        Run("click notificationDisplayPanel/closeButton");
+
+        List<CombatUnit> enemies = combat.AllEnemies.ToList();
+        long scraps = GameState.Instance.inventory.GetItemCount("scraps");
+        foreach (CombatUnit enemy in enemies)
+        {
+            enemy.Combatant.Health = 1;
+        }
+        WaitUntil(() => !GameManager.Instance.IsCombatMode, 6000);
+        Assert.True(combat.DidWin);
+        string summary = Screen();
+        Assert.Contains("missionSummaryPanel/titleLabel: text \"Mission Summary\"", summary);
+        Assert.Contains("EnemySlabPrefab (" + ((Enemy)enemies[0].Combatant).Type.Id + ")/countLabel", summary);
+        Assert.Equal(scraps + combat.Loot.GetItemCount("scraps"), GameState.Instance.inventory.GetItemCount("scraps"));
+    }
+
+    [Fact]
+    public void RescueDefenseBringsANewSurvivor()
+    {
+        StartFast();
+        Console("start event rescuedefense");
+        PrepareDefense();
+        Run("click defenseLaunchPanel/doneButton", "click notificationDisplayPanel/closeButton");
+        Assert.Equal(4, BaseSurvivors.Count);
+        CombatManager combat = GameManager.Instance.CombatManager;
+        foreach (CombatUnit enemy in combat.AllEnemies)
+        {
+            enemy.Combatant.Health = 1;
+        }
+        WaitUntil(() => !GameManager.Instance.IsCombatMode, 6000);
+        Survivor rescued = BaseSurvivors.Last();
+        Assert.Contains("InfoSlabPrefab (0)/image: image info_survivorrescued", Screen());
+        Assert.Contains("survivorName: text \"" + rescued.Name + "\"", Screen());
+    }
+
+    [Fact]
+    public void LostDefenseEndsTheGame()
+    {
+        StartFast();
+        Console("spawn creature demon 2 2");
+        Run("click notificationDisplayPanel/closeButton");
+        foreach (Survivor survivor in BaseSurvivors)
+        {
+            survivor.Health = 1;
+        }
+        WaitUntil(() => !GameManager.Instance.IsCombatMode, 6000);
+        // The HUD goes, time stops and the game-over screen is made.
+        Assert.True(GameManager.Instance.TimeManager.IsPaused);
+        Assert.DoesNotContain("Canvas/", Screen());
+        Assert.NotNull(GameObject.Find("GameOverPrefab(Clone)"));
+    }
+
+    [Fact]
+    public void RetreatTakesTheTeamOutOfMissionCombat()
+    {
+        StartFast();
+        Console("add item pistol 2");
+        OpenMission(8, 10, "scavenge");
+        List<Survivor> team = BaseSurvivors.Take(2).ToList();
+        foreach (Survivor survivor in team)
+        {
+            ToggleInTeam(survivor);
+            Equip(survivor, "weaponSlab", "pistol");
+        }
+        Run("click doneButton");
+        WaitUntil(() => GameManager.Instance.IsCombatMode, 2000);
+        Run("click notificationDisplayPanel/closeButton");
+        CombatManager combat = GameManager.Instance.CombatManager;
+
+        // With several survivors selected the toolbar offers only Retreat.
+        SelectUnits(combat.Survivors);
+        Assert.Contains("MainButtonSlabPrefab (ability_retreat)", Screen());
+        Run("click \"MainButtonSlabPrefab (ability_retreat)\"");
+        WaitUntil(() => !GameManager.Instance.IsCombatMode, 3000);
+        Assert.False(combat.DidWin);
+        Assert.DoesNotContain("missionSummaryPanel", Screen());
+
+        Taskforce taskforce = World.taskforces.Contents.Single();
+        Assert.Equal(team, taskforce.Members);
+        Assert.True(taskforce.IsReturning);
+        Run("click Speed8");
+        WaitUntil(() => BaseSurvivors.Count == 3, 3000);
+        Assert.Equal(3, BaseSurvivors.Count);
     }
 }
