@@ -111,9 +111,11 @@ namespace Player
         private string Click(GameObject target, PointerEventData.InputButton button)
         {
             int mouseButton = button == PointerEventData.InputButton.Right ? 1 : 0;
+            // The path before the click: a button that loads another scene leaves no object to name.
+            string path = PathOf(target);
             PressOnUi(target, button, mouseButton);
             Frames(SettleFrames);
-            return (button == PointerEventData.InputButton.Right ? "right-clicked " : "clicked ") + PathOf(target);
+            return (button == PointerEventData.InputButton.Right ? "right-clicked " : "clicked ") + path;
         }
 
         // The button goes down over the object in one frame and up in the next, as a real click does.

@@ -9,10 +9,11 @@ namespace UnityEngine.UI
         private readonly List<Toggle> m_Toggles = new List<Toggle>();
         private bool m_AllowSwitchOff = false;
 
-        /// <summary>Whether all toggles may be off; not by default, as in Unity.</summary>
-        internal bool allowSwitchOff
+        /// <summary>Whether all toggles may be off; not by default, as in Unity (the scene sets it).</summary>
+        public bool allowSwitchOff
         {
             get { return m_AllowSwitchOff; }
+            set { m_AllowSwitchOff = value; }
         }
 
         internal void NotifyToggleOn(Toggle toggle)
