@@ -156,7 +156,7 @@ public class StartJobsTests : GameTest
         Assert.False(Child(GameManager.Instance.MainCamera.transform, "Haze").gameObject.activeSelf);
     }
 
-    [Fact(Skip = "engine: the controls panel's ToggleGroup must allow switch-off, else the capture recurses until the stack overflows (/tmp/team/engine-needs.md)")]
+    [Fact]
     public void KeyBindings_ChangedOnTheTitleScreenAreStoredObeyedAndReset()
     {
         Boot();
@@ -170,7 +170,7 @@ public class StartJobsTests : GameTest
         Run("key P");
         Assert.True(GameManager.Instance.TimeManager.IsPaused);
 
-        Run("key Escape", "key Escape", "click quitButton", "click positiveButton", "wait 10");
+        Run("key Escape", "click quitButton", "click positiveButton", "wait 10");
         Run("click settingsbutton", "click controlsButton", "click resetButton", "click positiveButton");
         Assert.Equal("Space", Child(KeyBindingRow("Pause"), "selectedKeyLabel").GetComponent<Text>().text);
         Assert.Equal(KeyCode.Space, KeyBindingUtils.GetKeycode(KeyId.Pause));
@@ -220,7 +220,7 @@ public class StartJobsTests : GameTest
         }
     }
 
-    [Fact(Skip = "engine: Resources Prefabs/GameOverPrefab holds no GameOverScript yet (/tmp/team/engine-needs.md)")]
+    [Fact]
     public void GameOver_WhenNoSurvivorIsLeft_ShowsTheEndAndGoesBackToTheTitle()
     {
         StartNewGame(Seed);

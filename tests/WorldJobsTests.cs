@@ -417,7 +417,8 @@ public class WorldJobsTests : GameTest
         {
             survivor.Health = 1;
         }
-        WaitUntil(() => !GameManager.Instance.IsCombatMode, 6000);
+        // Combat mode stays on (time stops); the game-over screen goes back to the title after a few seconds.
+        WaitUntil(() => GameObject.Find("GameOverPrefab(Clone)") != null, 6000);
         // The HUD goes, time stops and the game-over screen is made.
         Assert.True(GameManager.Instance.TimeManager.IsPaused);
         Assert.DoesNotContain("Canvas/", Screen());
