@@ -135,7 +135,7 @@ public class MainMenuScript : MonoBehaviour
 
     /// <summary>
     /// The confirmation panel takes the place of the load panel, so its close handler builds the
-    /// list again and reopens it, which also drops a deleted slot.
+    /// list again and reopens it; a confirmed delete builds it once more without the deleted slot.
     /// </summary>
     private void DeleteGame(SaveGameSlot slot)
     {
@@ -143,6 +143,8 @@ public class MainMenuScript : MonoBehaviour
             if (confirmed)
             {
                 slot.DeleteGame();
+                loadPanel.InitializeCustomLoad(LoadGame, DeleteGame);
+                loadPanel.Open();
             }
         };
         // Ask for confirmation

@@ -133,7 +133,6 @@ public class SurvivorDisplayHandler {
     // an error if none is found.
 	public void SetClothingModel(Transform placeHolder, string activeName, string textureName, out Renderer renderer) {
 		renderer = null;
-		if (placeHolder == null) return; // already reported by CheckNullPlaceholder
 
 		int clothes = 0;
 		for (int i = 0; i < placeHolder.childCount; i++) {
@@ -289,13 +288,11 @@ public class SurvivorDisplayHandler {
 
     // SetTexture Method. Sets the main texture of the renderer's material.
 	private void SetTexture(Renderer renderer, Texture2D texture) {
-		if (renderer == null) return; // its clothing or placeholder was not found (error logged)
 		renderer.material.mainTexture = texture;
 	}
 
     // SetColor Method. Sets the color of the renderer's material.
 	private void SetColor(Renderer renderer, Color color) {
-		if (renderer == null) return; // its clothing or placeholder was not found (error logged)
 		renderer.material.SetColor("_Color", color);
 	}
 

@@ -151,7 +151,7 @@ public class SurvivorSlabScript : SlabBase, IPointerEnterHandler, IEventSystemHa
 			displayedObj.onInfoDisplayChanged += DisplayChanged;
 			healthSlider.Initialize(0f, displayedObj.MaxHealth, ConfigUtils.RedGreenBarColors);
 		}
-		if (tapeImage != null && tapeImageOptions.Length > 0)
+		if (tapeImage != null)
 		{
 			// The sibling index picks a tape sprite cyclically. For example, index 5 with 3
 			// options gives option 2.

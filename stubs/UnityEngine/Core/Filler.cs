@@ -10,7 +10,7 @@
 //   a field named "...prefab" (a GameObject or component passed to Instantiate) -> a placeholder prefab, not in the scene,
 //                     as Resources.Load gives;
 //   asset type     -> a blank placeholder named after the field (Sprite, Texture2D, Material, AudioClip, Font, ...);
-//   string -> ""; array or List<> -> empty; [Serializable] plain class -> a new instance (its own fields filled the same way).
+//   string -> ""; array of an asset type -> one blank placeholder; other arrays and List<> -> empty; [Serializable] plain class -> a new instance (its own fields filled the same way).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,7 +84,15 @@ namespace UnityEngine
         static object ValueFor(Type type, string name, GameObject owner, List<object> used = null)
         {
             if (type == typeof(string)) return "";
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsArray)
+            {
+                // An array of art (Sprite[], AudioClip[], ...) holds one blank placeholder: missing art is a placeholder.
+                Type element = type.GetElementType();
+                bool art = typeof(Object).IsAssignableFrom(element) && !typeof(Component).IsAssignableFrom(element) && element != typeof(GameObject);
+                Array array = Array.CreateInstance(element, art ? 1 : 0);
+                if (art) array.SetValue(ValueFor(element, name, owner), 0);
+                return array;
+            }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             // A prefab field ("...Prefab", passed to Instantiate) references a prefab asset outside the scene.
             if ((type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
