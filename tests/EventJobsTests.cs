@@ -301,14 +301,6 @@ public class EventJobsTests : GameTest
         Assert.Null(Shown(screen, HelpPanel + "titleLabel"));
     }
 
-    [Fact]
-    public void NoTutorialsWithoutTheNewGameToggle()
-    {
-        StartGame();
-        Run("key B");
-        Assert.Null(Shown(Screen(), HelpPanel + "titleLabel"));
-    }
-
     // ---------------------------------------------------------------- 36: log, popups, warnings, floating texts
 
     [Fact]

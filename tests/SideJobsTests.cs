@@ -47,46 +47,6 @@ public class SideJobsTests : GameTest, IDisposable
         Run("key LeftControl+BackQuote");
     }
 
-    /// <summary>
-    /// Runs <paramref name="body"/> with a test data folder under tests/ModData as the working folder, where the game
-    /// looks for Data/ModConfig.txt and Mods/ (the shipped data stays as it is). The parsed config files are dropped
-    /// before and after, so they are read again with and without the mods.
-    /// </summary>
-    private void WithModData(string name, Action body)
-    {
-        string previous = Directory.GetCurrentDirectory();
-        ClearStatic(typeof(ConfigParser), "_instances");
-        ClearStatic(typeof(ConfigUtils), "cachedValues");
-        Directory.SetCurrentDirectory(Path.Combine(TestsFolder(), "ModData", name));
-        try
-        {
-            body();
-        }
-        finally
-        {
-            Directory.SetCurrentDirectory(previous);
-            ClearStatic(typeof(ConfigParser), "_instances");
-            ClearStatic(typeof(ConfigUtils), "cachedValues");
-        }
-    }
-
-    private static string TestsFolder()
-    {
-        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-        {
-            if (Directory.Exists(Path.Combine(d.FullName, "tests", "ModData")))
-            {
-                return Path.Combine(d.FullName, "tests");
-            }
-        }
-        throw new DirectoryNotFoundException("tests/ModData");
-    }
-
-    private static void ClearStatic(Type type, string field)
-    {
-        ((System.Collections.IDictionary)type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-    }
-
     /// <summary>Analytics are set up once per run of the game; a test that checks them starts from a fresh run.</summary>
     private static void ResetAnalytics()
     {
@@ -142,7 +102,7 @@ public class SideJobsTests : GameTest, IDisposable
         Run("key F8", "wait 5");
         Assert.DoesNotContain(logs, l => l.Contains("Launching event: basedefense"));
 
-        WithModData("Game", () =>
+        WithDataFolder("Game", () =>
         {
             NewGame();
             Assert.True(GameManager.DEBUG);
@@ -218,7 +178,7 @@ public class SideJobsTests : GameTest, IDisposable
     public void AnalyticsSendNothingWithTheDevSerial()
     {
         ResetAnalytics();
-        WithModData("Game", () =>
+        WithDataFolder("Game", () =>
         {
             Boot();
             Assert.Equal("dev", ConfigUtils.Serial);
@@ -232,7 +192,7 @@ public class SideJobsTests : GameTest, IDisposable
     [Fact]
     public void ModsAddToTheConfigAndBringTheirSprites()
     {
-        WithModData("Game", () =>
+        WithDataFolder("Game", () =>
         {
             NewGame();
             Assert.Contains("mod file found: Mods" + Path.DirectorySeparatorChar + "devmod" + Path.DirectorySeparatorChar + "Config.txt", logs);
@@ -250,7 +210,7 @@ public class SideJobsTests : GameTest, IDisposable
     [Fact]
     public void AnOverrideFileReplacesTheBuiltInFile()
     {
-        WithModData("Automata", () =>
+        WithDataFolder("Automata", () =>
         {
             Player.Start(Scenes.CellularAutomataTestScene);
             Assert.All(CellColors(), c => Assert.Equal(Color.green, c));
