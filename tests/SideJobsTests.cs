@@ -76,6 +76,18 @@ public class SideJobsTests : GameTest, IDisposable
         Assert.Equal(survivors + 1, GameManager.Instance.DisplayedRegion.survivors.Count);
         Assert.InRange(GameManager.Instance.TimeManager.GameTime, 600f, 610f);
         Assert.DoesNotContain("Canvas/", Run("screen"));
+
+        // In a fight (HUD back on, the popup closed): the one selected combatant's health, and a status effect on the
+        // selected units.
+        Console("set hud", "spawn creature werewolf 2 2");
+        Run("click notificationDisplayPanel/closeButton");
+        Survivor survivor = GameManager.Instance.DisplayedRegion.survivors.AllSurvivors.First();
+        Vector2 at = GameManager.Instance.CombatManager.GetCombatUnit(survivor).WorldPosition;
+        Run("mouse " + (at.x + 0.3f) + " " + (at.y + 0.3f));
+        Assert.Equal(new ICombatant[] { survivor }, GameManager.Instance.SelectionManager.SelectedCombatants);
+        Console("set combatant health 33", "add statuseffect bleeding 30");
+        Assert.Equal(33f, survivor.Health);
+        Assert.True(GameManager.Instance.CombatManager.GetCombatUnit(survivor).StatusEffects.Contains("bleeding"));
     }
 
     [Fact]

@@ -338,6 +338,46 @@ public class WorldJobsTests : GameTest
         Assert.Equal(0, GameState.Instance.inventory.GetItemCount("medkit"));
     }
 
+    [Fact]
+    public void WatchtowerTakesOnlyARangedSurvivorAndGivesItsBonuses()
+    {
+        StartFast();
+        Console("add item pistol 2");
+        List<Survivor> survivors = BaseSurvivors;
+        survivors[0].EquipItem(Slot("weapon"), Item("pistol"));
+        survivors[2].EquipItem(Slot("weapon"), Item("pistol"));
+        Console("spawn object watchtower 14 16");
+        Console("spawn creature werewolf 2 2");
+        Run("click notificationDisplayPanel/closeButton");
+        CombatManager combat = GameManager.Instance.CombatManager;
+        TowerRegionObject tower = (TowerRegionObject)Base.GetTile(MapPosition.Position(14, 16)).RegionObject;
+        CombatUnit guard = combat.GetCombatUnit(survivors[0]);
+        CombatUnit unarmed = combat.GetCombatUnit(survivors[1]);
+        CombatUnit shooter = combat.GetCombatUnit(survivors[2]);
+
+        // Without a ranged weapon the order to the tower is refused with a log line.
+        Vector2 unarmedAt = unarmed.WorldPosition;
+        ClickTile(unarmedAt.x, unarmedAt.y);
+        RightClickAt(new Vector2(14, 16));
+        Run("wait 30");
+        Assert.Contains("No ranged weapon equiped.", Screen());
+        Assert.Null(tower.Occupant);
+        Assert.Equal(unarmedAt, unarmed.WorldPosition);
+
+        // With a pistol the survivor climbs in: hidden, on the tower, its range and cover raised by the tower's bonus.
+        float range = survivors[0].Range;
+        ClickTile(guard.WorldPosition.x, guard.WorldPosition.y);
+        RightClickAt(new Vector2(14, 16));
+        WaitUntil(() => tower.Occupant != null, 600, 10);
+        Assert.Same(survivors[0], tower.Occupant);
+        Assert.Same(tower, survivors[0].OccupyingTower);
+        Assert.False(survivors[0].IsVisible);
+        Assert.Equal(MapPosition.Position(14, 16), survivors[0].MapPosition);
+        Assert.Equal(range + tower.TowerType.BonusRange, survivors[0].Range);
+        CombatStatusEffects effects = CombatUnit.GetSpecialStatusEffects(shooter, guard, survivors[2].MapPosition, survivors[0].MapPosition, Base);
+        Assert.Equal(Formulas.GetHitChance(shooter, guard, tower.TowerType.BonusCover, 0, false, effects), shooter.GetHitChance(guard), 4);
+    }
+
     // The event's popup closed, then the Defense Preparations list (Escape does not close it; Done does).
     private void PrepareDefense()
     {
