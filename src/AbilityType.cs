@@ -24,10 +24,6 @@ public class AbilityType : TypeBase, IIdentifiable, IDisplayName
 	{
 	}
 
-	public static string[] AllTypes {
-		get { return GetItemTypes<AbilityType> (); }
-	}
-
 	protected override string TypesConfigPath {
 		get { return ConfigConstants.AbilitiesEntity + ".entity"; }
 	}

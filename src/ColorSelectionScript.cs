@@ -63,7 +63,7 @@ public class ColorSelectionScript : MonoBehaviour
     private void SliderChanged(float unused)
     {
         float saturation = minS + saturationSlider.value * (maxS - minS);
-        Color color = HSVUtil.ConvertHsvToRgb(hueSlider.value * 360.0, saturation, brightnessSlider.value, alpha);
+        Color color = new HSBColor(hueSlider.value, saturation, brightnessSlider.value, alpha);
         preview.color = color;
         onColorChanged(color);
     }

@@ -1,21 +1,11 @@
-using System;
-
 /// <summary>
 /// A toolbar button that opens its panel, or closes it when it is already open. Its key is the
 /// KeyId named "Command" + the button name, e.g. "Inventory" uses KeyId.CommandInventory.
 /// </summary>
 public class CommandButtonPanelToggle : CommandButton
 {
-    private readonly string name;
-
     public CommandButtonPanelToggle(string name, string hoverText, PanelBaseScript panel)
         : base(name, hoverText, () => GameManager.Instance.PanelManager.TogglePanel(panel))
     {
-        this.name = name;
-    }
-
-    public override KeyId Shortcut
-    {
-        get { return (KeyId)Enum.Parse(typeof(KeyId), "Command" + name); }
     }
 }

@@ -1,19 +1,18 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// One craft of a crafting type, worked at one of its stations in the base (anywhere when it
 /// needs none). The crafting manager takes the costs when the task is made, and adds the items
-/// or refunds the costs when it completes or is cancelled.
+/// (Craft) or refunds the costs (CraftCancelled) when it completes or is cancelled.
 /// </summary>
 [Serializable]
-public class CraftingTask : TaskBase
+public class CraftingTask : GenericTask
 {
 	private string craftingTypeId;
-	private float workDone;
 
-	public CraftingTask(CraftingType craftingType) : base(ConfigConstants.SkillCrafting, craftingType.Verb)
+	public CraftingTask(CraftingType craftingType)
+		: base(ConfigConstants.SkillCrafting, new TaskAction("Craft"), new TaskAction("CraftCancelled"), craftingType.WorkCost, craftingType.Verb, new Dictionary<string, string>(), craftingType.Sprite)
 	{
 		craftingTypeId = craftingType.Id;
 	}
@@ -23,27 +22,12 @@ public class CraftingTask : TaskBase
 		get { return EntityTypeGetter<CraftingType>.GetEntityType(craftingTypeId); }
 	}
 
-	public override string Sprite
-	{
-		get { return CraftingType.Sprite; }
-	}
-
 	public override bool LimitOneTaskOnObject
 	{
 		get { return CraftingType.CraftingStations != null; }
 	}
 
 	#region implemented abstract members of TaskBase
-
-	public override float WorkLeft
-	{
-		get { return CraftingType.WorkCost - workDone; }
-	}
-
-	public override float PercentComplete
-	{
-		get { return workDone / CraftingType.WorkCost; }
-	}
 
 	public override object PerformObject
 	{
@@ -76,28 +60,5 @@ public class CraftingTask : TaskBase
 		return positions;
 	}
 
-	public override bool PerformWork(Survivor doer, float work)
-	{
-		float doneWork = doer.GetSkillModifiedWorkDone(work, Skillset);
-		workDone += doneWork;
-		GainSkill(doer, doneWork);
-
-		GameState.Instance.tasks.TaskUpdated();
-
-		if (WorkLeft <= 0)
-		{
-			GameState.Instance.craftingManager.CraftingTaskCompleted(this, doer);
-			TaskComplete();
-			return true;
-		}
-		return false;
-	}
-
 	#endregion
-
-	public override void TaskCancelled()
-	{
-		base.TaskCancelled();
-		GameState.Instance.craftingManager.CraftingTaskCancelled(this);
-	}
 }

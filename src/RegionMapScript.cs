@@ -111,8 +111,6 @@ public class RegionMapScript : MonoBehaviour {
 		RegionObjectManager.regionObjectAdded += RegionObjectAdded;
 		RegionObjectManager.regionObjectRemoved += RegionObjectRemoved;
 		EventDispatch.onRegionObjectSelected += RegionObjectSelected;
-		TaskforceManager.taskforceAdded += TaskforceAdded;
-		TaskforceManager.taskforceRemoved += TaskforceRemoved;
 		// GameManager and its panel manager must already exist when this component is added.
 		GameManager.Instance.PanelManager.SurvivorCustomization.onSurvivorAppearanceChanged += SurvivorAppearanceChanged;
 	}
@@ -121,8 +119,6 @@ public class RegionMapScript : MonoBehaviour {
 		RegionObjectManager.regionObjectAdded -= RegionObjectAdded;
 		RegionObjectManager.regionObjectRemoved -= RegionObjectRemoved;
 		EventDispatch.onRegionObjectSelected -= RegionObjectSelected;
-		TaskforceManager.taskforceAdded -= TaskforceAdded;
-		TaskforceManager.taskforceRemoved -= TaskforceRemoved;
 		GameManager.Instance.PanelManager.SurvivorCustomization.onSurvivorAppearanceChanged -= SurvivorAppearanceChanged;
 	}
 

@@ -51,14 +51,13 @@ public class ResearchGraph : IContainer<Research>
         }
 
         SizeX = positions.Count == 0 ? 0 : positions.Values.Max(p => p.Key) + 1;
-        SizeY = rowCount;
 
-        var grid = new Research[SizeY, SizeX];
+        var grid = new Research[rowCount, SizeX];
         foreach (var position in positions)
         {
             grid[position.Value.Value, position.Value.Key] = position.Key;
         }
-        for (int y = 0; y < SizeY; y++)
+        for (int y = 0; y < rowCount; y++)
         {
             for (int x = 0; x < SizeX; x++)
             {
@@ -71,11 +70,6 @@ public class ResearchGraph : IContainer<Research>
     /// The number of grid columns.
     /// </summary>
     public int SizeX { get; private set; }
-
-    /// <summary>
-    /// The number of grid rows.
-    /// </summary>
-    public int SizeY { get; private set; }
 
     public IEnumerable<Research> Contents
     {

@@ -114,10 +114,7 @@ public class SettingsPanelScript : WindowPanelBaseScript
     private void EnvEffectsSelected(string on)
     {
         SavedEnvEffects = bool.Parse(on);
-        if (GameManager.Instance != null)
-        {
-            EventDispatch.TriggerGraphicsChanged();
-        }
+        EventDispatch.TriggerGraphicsChanged();
     }
 
     private void OpenControls()

@@ -46,7 +46,7 @@ public abstract class SlabBase : MonoBehaviour, ISlab, IPointerDownHandler, IPoi
 		}
 	}
 
-	public virtual void Initialize(object obj, UnityActions actions = null, params object[] properties)
+	public virtual void Initialize(object obj, UnityActions actions, params object[] properties)
 	{
 		// actions is never null after Initialize, so handlers can read its fields directly.
 		this.actions = actions == null ? new UnityActions() : actions;

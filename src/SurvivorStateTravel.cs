@@ -17,11 +17,6 @@ public class SurvivorStateTravel : State<Survivor>
 		this.distance = distance;
 	}
 
-	public MapPosition Destination
-	{
-		get { return destination; }
-	}
-
 	public override void Execute(float deltaTime)
 	{
 		if (Obj.Path == null || Obj.MoveTowardsTarget(deltaTime))

@@ -245,7 +245,7 @@ public class TaskAssignmentCalculator
         return !assignment.Task.LimitOneTaskOnObject || !usedRegionObjects.Contains(assignment.UsedRegionObject);
     }
 
-    private bool IsSurvivorAvailableForTasks(Survivor survivor)
+    internal static bool IsSurvivorAvailableForTasks(Survivor survivor)
     {
         // Directly controlled survivors are never reassigned.
         if (survivor.IsCurrentlyDirectControl)

@@ -11,11 +11,6 @@ using UnityEngine;
 [Serializable]
 public abstract class TaskBase : IIdentifiable, IDisplayName
 {
-	/// <summary>
-	/// A survivor whose task has more work left than this may be moved to another task.
-	/// </summary>
-	private static float ReassignWorkLeft = 60f;
-
 	private long uid;
 	private string groupId;
 	private string label;
@@ -113,31 +108,14 @@ public abstract class TaskBase : IIdentifiable, IDisplayName
 
 	/// <summary>
 	/// Whether the task may be handed out in an assignment pass: free tasks, and tasks whose
-	/// survivor may still be moved to other work (the rule of TaskAssignmentCalculator's survivor
-	/// check), so that a survivor who keeps working is not robbed of the task.
+	/// survivor may still be moved to other work (TaskAssignmentCalculator's survivor check), so that a survivor who keeps working is not robbed of the task.
 	/// </summary>
 	public virtual bool Available
 	{
 		get
 		{
 			Survivor doer = AssignedTo;
-			if (doer == null || doer.Task != this)
-			{
-				return true;
-			}
-			if (doer.IsCurrentlyDirectControl)
-			{
-				return false;
-			}
-			if (manuallyAssigned && !doer.Hungry && !doer.Tired)
-			{
-				return false;
-			}
-			if (doer.recalcTaskOnce || WorkLeft > ReassignWorkLeft)
-			{
-				return true;
-			}
-			return !isStarted;
+			return doer == null || doer.Task != this || TaskAssignmentCalculator.IsSurvivorAvailableForTasks(doer);
 		}
 	}
 

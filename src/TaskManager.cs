@@ -111,11 +111,9 @@ public class TaskManager : IContainer<TaskBase>
 	/// <summary>
 	/// The crafting costs have already been taken by the crafting manager.
 	/// </summary>
-	public CraftingTask CreateCraftingTask(CraftingType craftingType)
+	public void CreateCraftingTask(CraftingType craftingType)
 	{
-		CraftingTask task = new CraftingTask(craftingType);
-		AddTask(task);
-		return task;
+		AddTask(new CraftingTask(craftingType));
 	}
 
 	#endregion

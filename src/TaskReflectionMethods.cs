@@ -60,29 +60,20 @@ public static class TaskReflectionMethods
 	}
 
 	/// <summary>
-	/// "DestroyObject": removes the object.
+	/// Crafting finished: the crafting manager makes the items.
 	/// </summary>
-	public static bool DestroyObject(RegionObject obj, Survivor doer, TaskBase task)
+	public static bool Craft(RegionObject station, Survivor doer, TaskBase task)
 	{
-		obj.DestroyObject();
+		GameState.Instance.craftingManager.CraftingTaskCompleted((CraftingTask)task, doer);
 		return true;
 	}
 
 	/// <summary>
-	/// "SetAttribute~attribute~value": sets (or with "na" removes) an attribute of the object.
+	/// Crafting cancelled: the crafting manager refunds the costs.
 	/// </summary>
-	public static bool SetAttribute(RegionObject obj, Survivor doer, TaskBase task, string attribute, string value)
+	public static bool CraftCancelled(RegionObject station, Survivor doer, TaskBase task)
 	{
-		obj.SetAttribute(attribute, value);
-		return true;
-	}
-
-	/// <summary>
-	/// "ReplaceObject~newObjectId": the object is replaced in place by an object of another type.
-	/// </summary>
-	public static bool ReplaceObject(RegionObject obj, Survivor doer, TaskBase task, string newObjectId)
-	{
-		obj.Region.objects.ReplaceRegionObject(obj, newObjectId, obj.BasePosition);
+		GameState.Instance.craftingManager.CraftingTaskCancelled((CraftingTask)task);
 		return true;
 	}
 
@@ -108,39 +99,6 @@ public static class TaskReflectionMethods
 	{
 		string convertAttributesStr = string.Join("~", Array.ConvertAll(convertAttributes, x => x.ToString()));
 		return obj.ConvertOnAttribute(convertAttributesStr, time, newObjectId, attribute, condition);
-	}
-
-	/// <summary>
-	/// "DestroyIfOlderThan~lifetime": the object is removed once it has existed that long.
-	/// </summary>
-	public static Action DestroyIfOlderThan(RegionObject obj, UpdateAction update, float time, string lifetime)
-	{
-		// Deferred like the conversions, so objects are not removed while the others update.
-		return delegate
-		{
-			if (!obj.IsDestoyed)
-			{
-				obj.DestroyIfOlderThan(float.Parse(lifetime));
-			}
-		};
-	}
-
-	/// <summary>
-	/// "UpdateAttribute~attribute~value": sets (or with "na" removes) an attribute of the object.
-	/// </summary>
-	public static Action UpdateAttribute(RegionObject obj, UpdateAction update, float time, string attribute, string value)
-	{
-		obj.SetAttribute(attribute, value);
-		return null;
-	}
-
-	/// <summary>
-	/// "ResetInventory": the object's stock is generated again from its harvest amounts.
-	/// </summary>
-	public static Action ResetInventory(RegionObject obj, UpdateAction update, float time)
-	{
-		((RectangulareRegionObject)obj).ResetInventory();
-		return null;
 	}
 
 	#endregion

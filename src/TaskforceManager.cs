@@ -6,11 +6,6 @@ using System.Collections.Generic;
 [Serializable]
 public class TaskforceManager
 {
-	// Raised with the taskforce and the id of the region it is on. The events are static and shared by every region,
-	// so each handler ignores other regions' taskforces (see RegionMapScript).
-	public static event Action<Taskforce, string> taskforceAdded;
-	public static event Action<Taskforce, string> taskforceRemoved;
-
 	private string regionId;
 	private List<Taskforce> taskforces = new List<Taskforce>();
 	private long nextId = 1;
@@ -42,9 +37,9 @@ public class TaskforceManager
 		taskforces.Add(taskforce);
 		NotificationCenter.InfoLog(string.Format("Taskforce {0} sent on {1}", taskforce.Id, mission.DisplayName), target);
 
-		if (taskforceAdded != null)
+		if (GameManager.Instance.RegionMapScript != null)
 		{
-			taskforceAdded(taskforce, regionId);
+			GameManager.Instance.RegionMapScript.TaskforceAdded(taskforce, regionId);
 		}
 	}
 
@@ -66,9 +61,9 @@ public class TaskforceManager
 		taskforces.Remove(taskforce);
 		taskforce.Disband();
 
-		if (taskforceRemoved != null)
+		if (GameManager.Instance.RegionMapScript != null)
 		{
-			taskforceRemoved(taskforce, regionId);
+			GameManager.Instance.RegionMapScript.TaskforceRemoved(taskforce, regionId);
 		}
 	}
 }

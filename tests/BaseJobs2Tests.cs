@@ -8,24 +8,8 @@ public class BaseJobs2Tests : GameTest
 {
     private void NewGame()
     {
-        Boot();
-        Run("click newButton", "type seed 12345", "click startButton", "wait 60");
-    }
-
-    /// <summary>Opens the console (Ctrl+`) and types each command with Return.</summary>
-    private void Console(params string[] commands)
-    {
-        Run("key LeftControl+BackQuote");
-        foreach (string command in commands)
-        {
-            Assert.DoesNotContain("error", Run("type commandInput " + command));
-        }
-        Run("key LeftControl+BackQuote");
-    }
-
-    private static long Count(string itemId)
-    {
-        return GameState.Instance.inventory.GetItemCount(itemId);
+        StartNewGame("12345");
+        Run("wait 50");
     }
 
     private static Survivor Survivor(string name)

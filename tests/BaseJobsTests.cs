@@ -5,17 +5,9 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BaseJobsTests : GameTest
 {
-    private readonly ITestOutputHelper output;
-
-    public BaseJobsTests(ITestOutputHelper output)
-    {
-        this.output = output;
-    }
-
     private static Region Base
     {
         get { return GameState.Instance.regions.BaseRegion; }
@@ -29,11 +21,6 @@ public class BaseJobsTests : GameTest
     private static string Selected
     {
         get { return string.Join(",", GameManager.Instance.SelectionManager.SelectedCombatants.Select(c => c.Name)); }
-    }
-
-    private static long Count(string itemId)
-    {
-        return GameState.Instance.inventory.GetItemCount(itemId);
     }
 
     // The tile nearest to the survivors' start (the middle of the view) that holds an object of the type.

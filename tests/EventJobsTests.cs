@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Player;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class EventJobsTests : GameTest
@@ -29,16 +28,6 @@ public class EventJobsTests : GameTest
         Run("wait 50");
     }
 
-    private string Console(string command)
-    {
-        return Run("key LeftControl+BackQuote", "type commandInput " + command, "key LeftControl+BackQuote", "wait 5");
-    }
-
-    private string Screen()
-    {
-        return Run("screen");
-    }
-
     // The text a screen line shows for the object at the path, or null when it is not on screen.
     private static string Shown(string screen, string path)
     {
@@ -51,26 +40,12 @@ public class EventJobsTests : GameTest
         return screen.Split('\n').Where(l => l.Contains(part)).ToList();
     }
 
-    // The event popup's choice buttons, in order (the choices' paths are all alike).
-    private static List<GameObject> OptionButtons()
+    // A click on one of several objects that share a path: the Player's "#N" picks the N-th.
+    private void Click(GameObject target)
     {
-        return PlayerSession.ActiveObjects().Where(go => PlayerSession.PathOf(go).EndsWith(OptionButton)).ToList();
-    }
-
-    // A click on one of several objects that share a path, as the Player's click does it.
-    private void Press(GameObject target)
-    {
-        EngineHost.MouseButtonDown(0);
-        HostInput.PointerDown(target, PointerEventData.InputButton.Left);
-        Run("wait 1");
-        EngineHost.MouseButtonUp(0);
-        HostInput.PointerUp(target);
-        Run("wait 5");
-    }
-
-    private static long Count(string item)
-    {
-        return GameState.Instance.inventory.GetItemCount(item);
+        string path = PlayerSession.PathOf(target);
+        int n = PlayerSession.ActiveObjects().Where(go => PlayerSession.PathOf(go) == path).ToList().IndexOf(target) + 1;
+        Run("click " + path + "#" + n);
     }
 
     // ---------------------------------------------------------------- 33: random events
@@ -115,11 +90,11 @@ public class EventJobsTests : GameTest
         Assert.True(trader.IsActive());
         Run("wait 60");
         // The warning icons share one path: the trader's is the one showing its sprite.
-        Press(PlayerSession.ActiveObjects().Single(go => go.name == "iconImage" && go.transform.parent.parent.name == "grid"
+        Click(PlayerSession.ActiveObjects().Single(go => go.name == "iconImage" && go.transform.parent.parent.name == "grid"
             && go.GetComponent<UnityEngine.UI.Image>().sprite.name == "warning_randomevent").transform.parent.gameObject);
         Assert.Equal("Trader", Shown(Screen(), EventPanel + "titleLabel"));
 
-        Press(OptionButtons()[1]);
+        Run("click " + OptionButton + "#2");
         Assert.Equal("Trader Leaves", Shown(Screen(), EventPanel + "titleLabel"));
         Assert.Equal(3, Count("scraps"));
         Assert.Equal(medicine, Count("medicine"));

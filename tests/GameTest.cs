@@ -28,6 +28,29 @@ public abstract class GameTest : IDisposable
         return string.Join("\n", commands.Select(c => Player.Run(c)).Where(o => o.Length > 0));
     }
 
+    /// <summary>The active UI, as the Player's screen command prints it.</summary>
+    protected string Screen()
+    {
+        return Run("screen");
+    }
+
+    /// <summary>Opens the debug console (Ctrl+`), types each command with Return and closes it.</summary>
+    protected void Console(params string[] commands)
+    {
+        Run("key LeftControl+BackQuote");
+        foreach (string command in commands)
+        {
+            Assert.DoesNotContain("error", Run("type commandInput " + command));
+        }
+        Run("key LeftControl+BackQuote");
+    }
+
+    /// <summary>The count of the item in the stock.</summary>
+    protected static long Count(string itemId)
+    {
+        return GameState.Instance.inventory.GetItemCount(itemId);
+    }
+
     /// <summary>Boots from the splash scene to the main menu.</summary>
     protected void Boot()
     {

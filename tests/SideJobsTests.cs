@@ -32,19 +32,8 @@ public class SideJobsTests : GameTest, IDisposable
 
     private void NewGame()
     {
-        Boot();
-        Run("click newButton", "click startButton", "wait 120");
-    }
-
-    /// <summary>Opens the console (Ctrl+`) and types each command with Return.</summary>
-    private void Console(params string[] commands)
-    {
-        Run("key LeftControl+BackQuote");
-        foreach (string command in commands)
-        {
-            Assert.DoesNotContain("error", Run("type commandInput " + command));
-        }
-        Run("key LeftControl+BackQuote");
+        StartNewGame("1234");
+        Run("wait 110");
     }
 
     /// <summary>Analytics are set up once per run of the game; a test that checks them starts from a fresh run.</summary>

@@ -279,8 +279,7 @@ public class StartJobsTests : GameTest
         EngineHost.Logged += listen;
         try
         {
-            Boot();
-            Run("click newButton", "type seed " + typed, "click startButton", "wait 10");
+            StartNewGame(typed);
         }
         finally
         {

@@ -16,16 +16,6 @@ public class WorldJobsTests : GameTest
     private static Region Base { get { return GameState.Instance.regions.BaseRegion; } }
     private static List<Survivor> BaseSurvivors { get { return Base.survivors.AllSurvivors.ToList(); } }
 
-    private void Console(string command)
-    {
-        Run("key LeftControl+BackQuote", "type commandInput " + command, "key LeftControl+BackQuote");
-    }
-
-    private string Screen()
-    {
-        return Run("screen");
-    }
-
     private void WaitUntil(Func<bool> done, int maxFrames, int step = 30)
     {
         for (int frames = 0; frames < maxFrames && !done(); frames += step)

@@ -46,7 +46,7 @@ namespace Player
         public string Run(string command)
         {
             List<string> words = Split(command);
-            if (words.Count == 0 || words[0].StartsWith("#"))
+            if (words.Count == 0)
             {
                 return "";
             }
@@ -86,9 +86,9 @@ namespace Player
                 case "type":
                     return TypeInto(Arg(args, 0, "target"), string.Join(" ", args.Skip(1)));
                 case "mouse":
-                    return Mouse(ParseFloat(Arg(args, 0, "x")), ParseFloat(Arg(args, 1, "y")), 0);
+                    return Mouse(ParseFloat(Arg(args, 0, "x")), ParseFloat(Arg(args, 1, "y")), PointerEventData.InputButton.Left);
                 case "rmouse":
-                    return Mouse(ParseFloat(Arg(args, 0, "x")), ParseFloat(Arg(args, 1, "y")), 1);
+                    return Mouse(ParseFloat(Arg(args, 0, "x")), ParseFloat(Arg(args, 1, "y")), PointerEventData.InputButton.Right);
                 case "uidrag":
                     return UiDrag(Reachable(FindOrFail(Arg(args, 0, "target"))), ParseFloat(Arg(args, 1, "dx")), ParseFloat(Arg(args, 2, "dy")));
                 case "drag":
@@ -110,17 +110,17 @@ namespace Player
 
         private string Click(GameObject target, PointerEventData.InputButton button)
         {
-            int mouseButton = button == PointerEventData.InputButton.Right ? 1 : 0;
             // The path before the click: a button that loads another scene leaves no object to name.
             string path = PathOf(target);
-            PressOnUi(target, button, mouseButton);
+            PressOnUi(target, button);
             Frames(SettleFrames);
             return (button == PointerEventData.InputButton.Right ? "right-clicked " : "clicked ") + path;
         }
 
-        // The button goes down over the object in one frame and up in the next, as a real click does.
-        private void PressOnUi(GameObject target, PointerEventData.InputButton button, int mouseButton)
+        // The button goes down over the object (null: off the UI) in one frame and up in the next, as a real click does.
+        private void PressOnUi(GameObject target, PointerEventData.InputButton button)
         {
+            int mouseButton = button == PointerEventData.InputButton.Right ? 1 : 0;
             EngineHost.MouseButtonDown(mouseButton);
             HostInput.PointerDown(target, button);
             Frame();
@@ -189,7 +189,7 @@ namespace Player
             {
                 throw new CommandException(PathOf(target) + " is not an input field");
             }
-            PressOnUi(target, PointerEventData.InputButton.Left, 0);
+            PressOnUi(target, PointerEventData.InputButton.Left);
             if (!field.isFocused)
             {
                 Frames(SettleFrames);
@@ -204,17 +204,11 @@ namespace Player
         }
 
         // The pointer moves to the point in one frame (off the UI), then the button goes down and up.
-        private string Mouse(float x, float y, int mouseButton)
+        private string Mouse(float x, float y, PointerEventData.InputButton button)
         {
-            PointerEventData.InputButton button = mouseButton == 1 ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
             MoveMouse(x, y);
             Frame();
-            EngineHost.MouseButtonDown(mouseButton);
-            HostInput.PointerDown(null, button);
-            Frame();
-            EngineHost.MouseButtonUp(mouseButton);
-            HostInput.PointerUp(null);
-            Frame();
+            PressOnUi(null, button);
             Frames(SettleFrames);
             return "";
         }
@@ -223,20 +217,7 @@ namespace Player
         private string UiDrag(GameObject target, float dx, float dy)
         {
             Vector3 start = Input.mousePosition;
-            EngineHost.MouseButtonDown(0);
-            HostInput.PointerDown(target, PointerEventData.InputButton.Left);
-            Frame();
-            for (int i = 1; i <= DragFrames; i++)
-            {
-                float t = (float)i / DragFrames;
-                EngineHost.SetMousePosition(start + new Vector3(dx * t, dy * t, 0f));
-                HostInput.PointerDrag();
-                Frame();
-            }
-            EngineHost.MouseButtonUp(0);
-            HostInput.PointerUp(target);
-            Frame();
-            Frames(SettleFrames);
+            DragPointer(target, t => start + new Vector3(dx * t, dy * t, 0f));
             return "dragged " + PathOf(target);
         }
 
@@ -244,21 +225,27 @@ namespace Player
         {
             MoveMouse(x1, y1);
             Frame();
+            DragPointer(null, t => WorldToScreen(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t));
+            return "";
+        }
+
+        // The left button goes down over the object (null: off the UI), the pointer moves to screenAt(t) for t up to 1
+        // over DragFrames frames, and the button goes up.
+        private void DragPointer(GameObject target, Func<float, Vector3> screenAt)
+        {
             EngineHost.MouseButtonDown(0);
-            HostInput.PointerDown(null, PointerEventData.InputButton.Left);
+            HostInput.PointerDown(target, PointerEventData.InputButton.Left);
             Frame();
             for (int i = 1; i <= DragFrames; i++)
             {
-                float t = (float)i / DragFrames;
-                EngineHost.SetMousePosition(WorldToScreen(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t));
+                EngineHost.SetMousePosition(screenAt((float)i / DragFrames));
                 HostInput.PointerDrag();
                 Frame();
             }
             EngineHost.MouseButtonUp(0);
-            HostInput.PointerUp(null);
+            HostInput.PointerUp(target);
             Frame();
             Frames(SettleFrames);
-            return "";
         }
 
         private void MoveMouse(float x, float y)
@@ -428,7 +415,7 @@ namespace Player
 
         /// <summary>
         /// The first active object (in hierarchy order) whose path is target or ends with "/target"; else the first
-        /// that shows the text target (a Text or an InputField), matched exactly, then ignoring case.
+        /// that shows the text target (a Text or an InputField).
         /// </summary>
         public GameObject FindTarget(string target)
         {
@@ -446,16 +433,8 @@ namespace Player
             {
                 return match;
             }
-            foreach (StringComparison comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
-            {
-                match = objects.Where(go => go.GetComponents<Text>().Any(t => t.enabled && string.Equals(t.text.Trim(), target, comparison))
-                    || go.GetComponents<InputField>().Any(f => string.Equals(f.text.Trim(), target, comparison))).Skip(skip).FirstOrDefault();
-                if (match != null)
-                {
-                    return match;
-                }
-            }
-            return null;
+            return objects.Where(go => go.GetComponents<Text>().Any(t => t.enabled && t.text.Trim() == target)
+                || go.GetComponents<InputField>().Any(f => f.text.Trim() == target)).Skip(skip).FirstOrDefault();
         }
 
         /// <summary>The object's path in the hierarchy, e.g. "Canvas/MainMenu/newButton".</summary>

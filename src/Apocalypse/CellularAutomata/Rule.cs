@@ -18,14 +18,8 @@ namespace Apocalypse.CellularAutomata
         // The type of neighbour that is counted.
         private int neighbourType;
 
-        // The comparison made on the neighbour count: '>', '<' or '=' for exact.
-        private char comparison;
-
-        // Whether the comparison also holds when the count equals the limit.
-        private bool orEqual;
-
-        // The neighbour count the comparison is made against.
-        private int limit;
+        // The condition on the neighbour count, checked by ConfigUtils.CheckCondition.
+        private string condition;
 
         // The chance that a matching cell changes.
         private float chance;
@@ -40,19 +34,7 @@ namespace Apocalypse.CellularAutomata
             cellType = int.Parse(match[0].Trim());
             neighbourType = int.Parse(match[1].Trim());
 
-            string condition = result[0].Trim();
-            comparison = '=';
-            if (condition.StartsWith(">") || condition.StartsWith("<"))
-            {
-                comparison = condition[0];
-                condition = condition.Substring(1);
-                if (condition.StartsWith("e"))
-                {
-                    orEqual = true;
-                    condition = condition.Substring(1);
-                }
-            }
-            limit = int.Parse(condition);
+            condition = result[0].Trim();
 
             resultType = int.Parse(result[1].Trim());
             chance = result.Length > 2 ? float.Parse(result[2].Trim()) : 1f;
@@ -70,21 +52,7 @@ namespace Apocalypse.CellularAutomata
             int count;
             neighbourCounts.TryGetValue(neighbourType, out count);
 
-            bool holds;
-            switch (comparison)
-            {
-                case '>':
-                    holds = orEqual ? count >= limit : count > limit;
-                    break;
-                case '<':
-                    holds = orEqual ? count <= limit : count < limit;
-                    break;
-                default:
-                    holds = count == limit;
-                    break;
-            }
-
-            if (!holds)
+            if (!ConfigUtils.CheckCondition(count, condition))
             {
                 return false;
             }

@@ -10,11 +10,6 @@ namespace Steamworks
 		{
 			m_AppId = value;
 		}
-
-		public override string ToString()
-		{
-			return m_AppId.ToString();
-		}
 	}
 
 	/// <summary>A game id; for a plain Steam app it is the app id.</summary>
@@ -30,11 +25,6 @@ namespace Steamworks
 		public static explicit operator ulong(CGameID that)
 		{
 			return that.m_GameID;
-		}
-
-		public override string ToString()
-		{
-			return m_GameID.ToString();
 		}
 	}
 

@@ -4,11 +4,9 @@ namespace Steamworks
 	public static class SteamUtils
 	{
 		/// <summary>The app id the in-memory client reports: Steam's public test app, since no real app is running.</summary>
-		internal static readonly AppId_t AppId = new AppId_t(480);
-
 		public static AppId_t GetAppID()
 		{
-			return AppId;
+			return new AppId_t(480);
 		}
 	}
 }

@@ -9,16 +9,13 @@ namespace Vectrosity
 	{
 		private readonly GameObject lineObject;
 
-		private VectorLine(string name, Color color, Vector3[] points)
+		private VectorLine(string name, Vector3[] points)
 		{
 			lineObject = new GameObject(name);
 			// Vectrosity draws 3D lines with a mesh renderer on the line's own object.
 			lineObject.AddComponent<LineRenderer>();
-			this.color = color;
 			points3 = new List<Vector3>(points);
 		}
-
-		public Color color { get; set; }
 
 		/// <summary>The line's points, in the space of <see cref="drawTransform"/> when that is set.</summary>
 		public List<Vector3> points3 { get; set; }
@@ -42,7 +39,7 @@ namespace Vectrosity
 		/// <summary>Makes a 3D line with the given points, which stays drawn as they change.</summary>
 		public static VectorLine SetLine3D(Color color, params Vector3[] points)
 		{
-			return new VectorLine("Line", color, points);
+			return new VectorLine("Line", points);
 		}
 
 		/// <summary>Destroys the line's object and clears the reference.</summary>

@@ -77,15 +77,13 @@ namespace UnityEngine
             return copy;
         }
 
-        static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
-
         /// <summary>Copies the fields of one object to another of the same type, field by field up the class chain.</summary>
         static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map, int depth)
         {
             for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
                  && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform); t = t.BaseType)
             {
-                bool engine = IsEngineType(t);
+                bool engine = Filler.IsEngineType(t);
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
                     if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: parts of a GameObject; MonoBehaviours get the
 // engine's messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, ...) and run coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -14,23 +13,13 @@ namespace UnityEngine
 
         public Transform transform { get { return go?.transform; } }
 
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-
-        public bool CompareTag(string tag) { return go.CompareTag(tag); }
-
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
 
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
@@ -85,12 +74,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToArray())
                 if (c.methodName == methodName) Coroutines.Stop(c);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.root == routine) Coroutines.Stop(c);
         }
 
         public void StopAllCoroutines()

@@ -34,7 +34,6 @@ namespace UnityEngine
         internal static readonly List<SceneEntry> sceneTable = new List<SceneEntry>();
         internal static SceneEntry activeScene;
         internal static string pendingScene;
-        internal const int DontDestroyOnLoadHandle = -1;
 
         internal static bool quitRequested;
         internal static GameObject mouseOverObject;
@@ -75,7 +74,6 @@ namespace UnityEngine
                 return;
             }
             go.isData = dataDepth > 0 || Deferring;
-            go.sceneHandle = activeScene != null ? activeScene.buildIndex : 0;
             objects.Add(go);
         }
 
@@ -317,10 +315,7 @@ namespace UnityEngine
         internal static void ParentChanged(Transform t, GameObject oldRoot)
         {
             if (t.parentTransform == null && oldRoot != null && oldRoot != t.go)
-            {
                 t.go.dontDestroyOnLoad = oldRoot.dontDestroyOnLoad;
-                t.go.sceneHandle = oldRoot.sceneHandle;
-            }
         }
 
         internal static int RootSiblingIndex(Transform t)
@@ -349,7 +344,6 @@ namespace UnityEngine
         internal static void ScheduleDestroy(Object obj)
         {
             if (obj.destroyed || pendingDestroy.Contains(obj)) return;
-            if (obj is GameObject go) go.destroyScheduled = true;
             pendingDestroy.Add(obj);
         }
 
@@ -445,8 +439,6 @@ namespace UnityEngine
             }
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.transform.parentTransform == null && !go.dontDestroyOnLoad) DestroyNow(go);
-            foreach (GameObject go in objects)
-                if (go.dontDestroyOnLoad) go.sceneHandle = DontDestroyOnLoadHandle;
             activeScene = entry;
             buildingScene = true;
             deferred = new List<Component>();

@@ -77,9 +77,6 @@ namespace UnityEngine
             Engine.RunFrame();
         }
 
-        /// <summary>All live scene objects (including inactive ones and DontDestroyOnLoad ones), in creation order.</summary>
-        public static IEnumerable<GameObject> AllGameObjects { get { return Engine.AllGameObjects(); } }
-
         /// <summary>The live objects without a parent, in sibling order.</summary>
         public static IEnumerable<GameObject> RootGameObjects
         {
@@ -94,7 +91,7 @@ namespace UnityEngine
 
         // ---- input (takes effect at the next RunFrame)
 
-        /// <summary>The key is down for the next frame and released after it (GetKeyDown, then GetKeyUp the frame after).</summary>
+        /// <summary>The key is down for the next frame and released after it.</summary>
         public static void PressKey(KeyCode key) { Input.SetKey(key, true, true); }
 
         public static void HoldKey(KeyCode key) { Input.SetKey(key, true, false); }
@@ -102,20 +99,14 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { Input.SetKey(key, false, false); }
 
         /// <summary>Mouse button (0 left, 1 right, 2 middle) goes down and stays down until MouseButtonUp.</summary>
-        public static void MouseButtonDown(int button) { Input.SetButton(button, true, false); }
+        public static void MouseButtonDown(int button) { Input.SetButton(button, true); }
 
-        public static void MouseButtonUp(int button) { Input.SetButton(button, false, false); }
-
-        /// <summary>The button is down for the next frame only (released the frame after).</summary>
-        public static void ClickMouseButton(int button) { Input.SetButton(button, true, true); }
+        public static void MouseButtonUp(int button) { Input.SetButton(button, false); }
 
         /// <summary>Input.mousePosition, in screen pixels (origin bottom left; Screen.width x Screen.height).</summary>
         public static void SetMousePosition(Vector3 screenPosition) { Input.SetMousePosition(screenPosition); }
 
         /// <summary>Input.GetAxis(name) returns the value for the next frame only.</summary>
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
-
-        /// <summary>Sends OnApplicationFocus(focus) to every active script.</summary>
-        public static void SetApplicationFocus(bool focus) { Engine.SendToAll("OnApplicationFocus", focus); }
     }
 }

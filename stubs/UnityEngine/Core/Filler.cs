@@ -23,7 +23,7 @@ namespace UnityEngine
         const int MaxDepth = 6;
         static int depth;
 
-        static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
+        internal static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
         internal static bool IsSerialized(FieldInfo f)
         {
@@ -99,14 +99,7 @@ namespace UnityEngine
                 return Resources.Prefab(type, name);
             if (type == typeof(GameObject)) return NewChild(owner, name).gameObject;
             if (typeof(Component).IsAssignableFrom(type)) return ComponentFor(type, name, owner, used);
-            if (typeof(Object).IsAssignableFrom(type))
-            {
-                Type concrete = Engine.ConcreteType(type, name);
-                if (concrete == null) return null;
-                Object asset = (Object)Activator.CreateInstance(concrete, true);
-                asset.name = name;
-                return asset;
-            }
+            if (typeof(Object).IsAssignableFrom(type)) return Resources.Placeholder(type, name);
             if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)
                 && !(type.Namespace ?? "").StartsWith("System")
                 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

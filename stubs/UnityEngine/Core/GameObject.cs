@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject: a named node holding components, a transform, a tag and an active state.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -15,8 +14,6 @@ namespace UnityEngine
         internal bool isData;
         /// <summary>A placeholder prefab (an asset): not in the scene, its scripts get no messages.</summary>
         internal bool isAsset;
-        internal int sceneHandle;
-        internal bool destroyScheduled;
         private string _tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -51,8 +48,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return _tag == tag; }
 
-        public Scene scene { get { return new Scene(sceneHandle); } }
-
         public void SetActive(bool value)
         {
             if (active == value) return;
@@ -74,13 +69,6 @@ namespace UnityEngine
             return Engine.FindGameObject(name);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.AllGameObjects())
-                if (go.activeInHierarchy && go.tag == tag) return go;
-            return null;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)Engine.AddComponent(this, typeof(T));
@@ -94,11 +82,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return (T)(object)Engine.GetComponent(this, typeof(T), true);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return Engine.GetComponent(this, type, true);
         }
 
         public T[] GetComponents<T>()

@@ -10,10 +10,8 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3];
         static readonly bool[] buttonsLastFrame = new bool[3];
-        static readonly bool[] buttonsReleaseAfterFrame = new bool[3];
         static readonly bool[] buttonsDown = new bool[3];
         static readonly bool[] buttonsUp = new bool[3];
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
@@ -21,9 +19,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            held.Clear(); heldLastFrame.Clear(); releaseAfterFrame.Clear(); down.Clear(); up.Clear();
+            held.Clear(); heldLastFrame.Clear(); releaseAfterFrame.Clear(); down.Clear();
             for (int i = 0; i < 3; i++)
-                buttons[i] = buttonsLastFrame[i] = buttonsReleaseAfterFrame[i] = buttonsDown[i] = buttonsUp[i] = false;
+                buttons[i] = buttonsLastFrame[i] = buttonsDown[i] = buttonsUp[i] = false;
             axes.Clear();
             _mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); // the pointer starts at the centre of the screen
         }
@@ -36,11 +34,7 @@ namespace UnityEngine
             if (pressed && oneFrame) releaseAfterFrame.Add(key);
         }
 
-        internal static void SetButton(int button, bool pressed, bool oneFrame)
-        {
-            buttons[button] = pressed;
-            if (pressed && oneFrame) buttonsReleaseAfterFrame[button] = true;
-        }
+        internal static void SetButton(int button, bool pressed) { buttons[button] = pressed; }
 
         internal static void SetMousePosition(Vector3 position) { _mousePosition = position; }
 
@@ -48,9 +42,8 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            down.Clear(); up.Clear();
+            down.Clear();
             foreach (KeyCode k in held) if (!heldLastFrame.Contains(k)) down.Add(k);
-            foreach (KeyCode k in heldLastFrame) if (!held.Contains(k)) up.Add(k);
             heldLastFrame.Clear();
             heldLastFrame.UnionWith(held);
             for (int i = 0; i < 3; i++)
@@ -65,11 +58,6 @@ namespace UnityEngine
         {
             foreach (KeyCode k in releaseAfterFrame) held.Remove(k);
             releaseAfterFrame.Clear();
-            for (int i = 0; i < 3; i++)
-            {
-                if (buttonsReleaseAfterFrame[i]) buttons[i] = false;
-                buttonsReleaseAfterFrame[i] = false;
-            }
             axes.Clear();
         }
 
@@ -80,8 +68,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key); }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static bool anyKey
         {

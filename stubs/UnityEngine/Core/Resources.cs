@@ -67,6 +67,12 @@ namespace UnityEngine
                 return new TextAsset(File.ReadAllText(file)) { name = name };
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return Prefab(type, name, path);
+            return Placeholder(type, name);
+        }
+
+        /// <summary>A blank asset of the type (for an abstract one, the subclass the name names) named `name`.</summary>
+        internal static Object Placeholder(Type type, string name)
+        {
             Type assetType = Engine.ConcreteType(type, name);
             if (assetType == null) return null;
             Object asset = (Object)Activator.CreateInstance(assetType, true);

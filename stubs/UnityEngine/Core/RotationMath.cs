@@ -5,12 +5,10 @@ namespace UnityEngine
 {
     internal static class RotationMath
     {
-        public static Quaternion Identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
         public static Quaternion Normalize(Quaternion q)
         {
             float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-            if (m < 1e-6f) return Identity;
+            if (m < 1e-6f) return Quaternion.identity;
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
@@ -28,22 +26,11 @@ namespace UnityEngine
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }
 
-        public static Vector3 Rotate(Quaternion q, Vector3 v)
-        {
-            return q * v;
-        }
-
-        static Quaternion Axis(float x, float y, float z, float degrees)
-        {
-            double half = degrees * Math.PI / 360.0;
-            float s = (float)Math.Sin(half);
-            return new Quaternion(x * s, y * s, z * s, (float)Math.Cos(half));
-        }
-
         public static Quaternion Euler(Vector3 e)
         {
             // Unity applies Z, then X, then Y: q = qy * qx * qz.
-            return Mul(Mul(Axis(0, 1, 0, e.y), Axis(1, 0, 0, e.x)), Axis(0, 0, 1, e.z));
+            return Mul(Mul(Quaternion.AngleAxis(e.y, Vector3.up), Quaternion.AngleAxis(e.x, new Vector3(1f, 0f, 0f))),
+                Quaternion.AngleAxis(e.z, Vector3.forward));
         }
 
         public static Vector3 ToEuler(Quaternion q)
@@ -79,7 +66,7 @@ namespace UnityEngine
         {
             a = a.normalized; b = b.normalized;
             float d = Vector3.Dot(a, b);
-            if (d > 0.999999f) return Identity;
+            if (d > 0.999999f) return Quaternion.identity;
             if (d < -0.999999f)
             {
                 Vector3 axis = Vector3.Cross(new Vector3(1, 0, 0), a);

@@ -10,7 +10,7 @@ namespace UnityEngine
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         internal Vector3 localPos = new Vector3(0f, 0f, 0f);
-        internal Quaternion localRot = RotationMath.Identity;
+        internal Quaternion localRot = Quaternion.identity;
         internal Vector3 localScl = new Vector3(1f, 1f, 1f);
 
         internal Transform() { }
@@ -76,24 +76,24 @@ namespace UnityEngine
 
         public Vector3 right
         {
-            get { return RotationMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); }
+            get { return rotation * new Vector3(1f, 0f, 0f); }
             set { rotation = RotationMath.FromTo(new Vector3(1f, 0f, 0f), value); }
         }
 
         public Vector3 forward
         {
-            get { return RotationMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); }
+            get { return rotation * new Vector3(0f, 0f, 1f); }
             set { rotation = RotationMath.FromTo(new Vector3(0f, 0f, 1f), value); }
         }
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            return position + RotationMath.Rotate(rotation, Vector3.Scale(lossyScale, point));
+            return position + rotation * Vector3.Scale(lossyScale, point);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
-            Vector3 local = RotationMath.Rotate(RotationMath.Inverse(rotation), point - position);
+            Vector3 local = RotationMath.Inverse(rotation) * (point - position);
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
@@ -155,7 +155,7 @@ namespace UnityEngine
         void Translate(Vector3 translation, Space relativeTo)
         {
             if (relativeTo == Space.World) position = position + translation;
-            else position = position + RotationMath.Rotate(rotation, translation);
+            else position = position + rotation * translation;
         }
 
         public void Translate(float x, float y, float z, Space relativeTo)

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public enum CursorMode
 	{
-		Auto = 0,
-		ForceSoftware = 1
+		Auto = 0
 	}
 }

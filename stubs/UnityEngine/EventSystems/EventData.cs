@@ -8,17 +8,6 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-            currentEventSystem = eventSystem;
-        }
-
-        public EventSystem currentEventSystem { get; private set; }
-
-        public GameObject selectedObject
-        {
-            get { return currentEventSystem == null ? null : currentEventSystem.currentSelectedGameObject; }
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -28,10 +17,6 @@ namespace UnityEngine.EventSystems
             Left = 0,
             Right = 1,
             Middle = 2
-        }
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-        {
         }
 
         public InputButton button { get; set; }
@@ -44,9 +29,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Screen position where the button went down.</summary>
         public Vector2 pressPosition { get; set; }
-
-        /// <summary>The object the pointer is over.</summary>
-        public GameObject pointerEnter { get; set; }
 
         /// <summary>The object that received the press (and gets the up and click).</summary>
         public GameObject pointerPress { get; set; }

@@ -21,15 +21,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return systems.Count > 0 ? systems[0] : null; }
-            set
-            {
-                int index = systems.IndexOf(value);
-                if (index >= 0)
-                {
-                    systems.RemoveAt(index);
-                    systems.Insert(0, value);
-                }
-            }
         }
 
         public GameObject currentSelectedGameObject
@@ -44,7 +35,7 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
+            SetSelectedGameObject(selected, new BaseEventData());
         }
 
         /// <summary>Deselects the selected object and selects the new one, each told through its select handlers.</summary>
@@ -102,7 +93,7 @@ namespace UnityEngine.EventSystems
             }
             if ((object)pointerEnter != null && !HostInput.ReceivesPointer(pointerEnter))
             {
-                HostInput.HandlePointerExitAndEnter(this, HostInput.CreatePointerData(this, PointerEventData.InputButton.Left), null);
+                HostInput.HandlePointerExitAndEnter(this, HostInput.CreatePointerData(PointerEventData.InputButton.Left), null);
             }
             HostInput.Process();
         }

@@ -38,12 +38,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>The UI object the pointer is over, or null when it is over the world.</summary>
-        public static GameObject PointerOver
-        {
-            get { return EventSystem.current == null ? null : EventSystem.current.pointerEnter; }
-        }
-
         /// <summary>
         /// Whether a pointer can reach the object: it is active, and no CanvasGroup on it or its parents stops
         /// raycasts.
@@ -80,7 +74,7 @@ namespace UnityEngine.EventSystems
             {
                 return;
             }
-            PointerEventData data = system.pressData ?? CreatePointerData(system, PointerEventData.InputButton.Left);
+            PointerEventData data = system.pressData ?? CreatePointerData(PointerEventData.InputButton.Left);
             data.position = Input.mousePosition;
             data.delta = data.position - system.lastPosition;
             system.lastPosition = data.position;
@@ -106,10 +100,9 @@ namespace UnityEngine.EventSystems
             }
             DoPointerMove(target);
 
-            PointerEventData data = CreatePointerData(system, button);
+            PointerEventData data = CreatePointerData(button);
             data.eligibleForClick = true;
             data.pressPosition = data.position;
-            data.pointerEnter = target;
 
             GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(target);
             if (selectHandler != system.currentSelectedGameObject)
@@ -261,12 +254,11 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
-        internal static PointerEventData CreatePointerData(EventSystem system, PointerEventData.InputButton button)
+        internal static PointerEventData CreatePointerData(PointerEventData.InputButton button)
         {
-            PointerEventData data = new PointerEventData(system);
+            PointerEventData data = new PointerEventData();
             data.button = button;
             data.position = Input.mousePosition;
-            data.pointerEnter = system.pointerEnter;
             return data;
         }
 
@@ -284,7 +276,6 @@ namespace UnityEngine.EventSystems
                 if (newEnterTarget == null)
                 {
                     system.pointerEnter = null;
-                    data.pointerEnter = null;
                     return;
                 }
             }
@@ -309,7 +300,6 @@ namespace UnityEngine.EventSystems
             }
 
             system.pointerEnter = newEnterTarget;
-            data.pointerEnter = newEnterTarget;
             for (Transform t = newEnterTarget.transform; t != null && t.gameObject != commonRoot; t = t.parent)
             {
                 ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);

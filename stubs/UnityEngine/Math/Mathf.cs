@@ -11,30 +11,11 @@ namespace UnityEngine
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
 
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
-
-		public static float Min(params float[] values)
-		{
-			if (values.Length == 0)
-			{
-				return 0f;
-			}
-			float min = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] < min)
-				{
-					min = values[i];
-				}
-			}
-			return min;
-		}
 
 		public static int Min(params int[] values)
 		{
@@ -63,23 +44,6 @@ namespace UnityEngine
 				return 0f;
 			}
 			float max = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > max)
-				{
-					max = values[i];
-				}
-			}
-			return max;
-		}
-
-		public static int Max(params int[] values)
-		{
-			if (values.Length == 0)
-			{
-				return 0;
-			}
-			int max = values[0];
 			for (int i = 1; i < values.Length; i++)
 			{
 				if (values[i] > max)

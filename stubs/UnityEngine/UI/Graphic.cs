@@ -13,12 +13,6 @@ namespace UnityEngine.UI
             get { return m_Color; }
             set { m_Color = value; }
         }
-
-        /// <summary>The texture shown; a graphic without one shows Unity's white texture.</summary>
-        public virtual Texture mainTexture
-        {
-            get { return Texture2D.whiteTexture; }
-        }
     }
 
     public abstract class MaskableGraphic : Graphic

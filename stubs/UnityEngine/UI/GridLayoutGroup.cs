@@ -13,8 +13,7 @@ namespace UnityEngine.UI
         public enum Constraint
         {
             Flexible = 0,
-            FixedColumnCount = 1,
-            FixedRowCount = 2
+            FixedColumnCount = 1
         }
 
         private Vector2 m_CellSize = new Vector2(100f, 100f);
@@ -23,12 +22,11 @@ namespace UnityEngine.UI
         public Vector2 cellSize
         {
             get { return m_CellSize; }
-            set { m_CellSize = value; }
         }
 
-        public Vector2 spacing { get; set; }
+        public Vector2 spacing { get; }
 
-        public Constraint constraint { get; set; }
+        public Constraint constraint { get; }
 
         /// <summary>Columns or rows of a fixed grid; at least 1.</summary>
         public int constraintCount

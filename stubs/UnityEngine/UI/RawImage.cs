@@ -14,9 +14,9 @@ namespace UnityEngine.UI
         }
 
         /// <summary>The texture set, else Unity's white texture.</summary>
-        public override Texture mainTexture
+        public Texture mainTexture
         {
-            get { return texture != null ? texture : base.mainTexture; }
+            get { return texture != null ? texture : Texture2D.whiteTexture; }
         }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public ColorBlock colors
         {
             get { return m_Colors; }
-            set { m_Colors = value; }
         }
 
         /// <summary>Switching it off drops the selection if this control holds it.</summary>
@@ -78,16 +77,11 @@ namespace UnityEngine.UI
         /// <summary>Called when the control becomes the selected object.</summary>
         public virtual void OnSelect(BaseEventData eventData)
         {
-            hasSelection = true;
         }
 
         /// <summary>Called when the control stops being the selected object.</summary>
         public virtual void OnDeselect(BaseEventData eventData)
         {
-            hasSelection = false;
         }
-
-        [field: System.NonSerialized]
-        protected bool hasSelection { get; private set; }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Slider: a value between minValue and maxValue (0..1 unless set); setting a new value
-// fires onValueChanged.
+// Stand-in for UnityEngine.UI.Slider: a value between 0 and 1 (Unity's default range); setting a new value fires
+// onValueChanged.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -11,17 +11,14 @@ namespace UnityEngine.UI
         }
 
         private SliderEvent m_OnValueChanged = new SliderEvent();
-        private float m_MinValue = 0f;
-        private float m_MaxValue = 1f;
         private float m_Value;
 
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
-        /// <summary>Kept within minValue..maxValue.</summary>
+        /// <summary>Kept within 0..1.</summary>
         public virtual float value
         {
             get { return m_Value; }
@@ -30,7 +27,7 @@ namespace UnityEngine.UI
 
         private void Set(float input)
         {
-            float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            float newValue = Mathf.Clamp01(input);
             if (m_Value == newValue)
             {
                 return;

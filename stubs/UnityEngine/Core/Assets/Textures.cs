@@ -1,9 +1,5 @@
 // Stand-ins for UnityEngine.Sprite, Texture, Texture2D, RenderTexture and MovieTexture. Nothing is drawn: textures
-// keep their size and pixels (blank unless loaded); a movie placeholder has no frames, so it has finished as soon as it plays.
-using System;
-using System.IO;
-using System.IO.Compression;
-
+// keep their size only; a movie placeholder has no frames, so it has finished as soon as it plays.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -11,31 +7,23 @@ namespace UnityEngine
         internal int texWidth = 100;
         internal int texHeight = 100;
 
-        public int width { get { return texWidth; } set { texWidth = value; } }
+        public int width { get { return texWidth; } }
 
-        public int height { get { return texHeight; } set { texHeight = value; } }
+        public int height { get { return texHeight; } }
     }
 
     public sealed class Texture2D : Texture
     {
-        /// <summary>RGBA, 4 bytes a pixel, rows top to bottom; null = all transparent black.</summary>
-        private byte[] pixels;
-
         static Texture2D white;
 
         public Texture2D() { }
 
-        /// <summary>A 4 x 4 all-white texture.</summary>
+        /// <summary>Unity's 4 x 4 white texture.</summary>
         public static Texture2D whiteTexture
         {
             get
             {
-                if (white == null)
-                {
-                    white = new Texture2D(4, 4) { name = "UnityWhite" };
-                    white.pixels = new byte[4 * 4 * 4];
-                    for (int i = 0; i < white.pixels.Length; i++) white.pixels[i] = 255;
-                }
+                if (white == null) white = new Texture2D(4, 4) { name = "UnityWhite" };
                 return white;
             }
         }
@@ -48,16 +36,14 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
-        /// <summary>Reads a PNG or JPEG: the texture takes the image's size (and a PNG's pixels when 8-bit RGB/RGBA).</summary>
+        /// <summary>Reads a PNG or JPEG: the texture takes the image's size.</summary>
         public bool LoadImage(byte[] data)
         {
             if (data == null) return false;
-            if (ImageCodec.TryReadPng(data, out int w, out int h, out byte[] rgba)
-                || ImageCodec.TryReadJpegSize(data, out w, out h))
+            if (ImageCodec.TryReadPngSize(data, out int w, out int h) || ImageCodec.TryReadJpegSize(data, out w, out h))
             {
                 texWidth = w;
                 texHeight = h;
-                pixels = rgba;
                 return true;
             }
             return false;
@@ -68,14 +54,16 @@ namespace UnityEngine
 
         public void Apply() { }
 
+        /// <summary>A blank image of the texture's size (nothing is drawn).</summary>
         public byte[] EncodeToPNG()
         {
-            return ImageCodec.WritePng(texWidth, texHeight, pixels);
+            return ImageCodec.WritePng(texWidth, texHeight);
         }
 
+        /// <summary>A blank image of the texture's size (nothing is drawn).</summary>
         public byte[] EncodeToJPG()
         {
-            return ImageCodec.WriteJpeg(texWidth, texHeight, pixels);
+            return ImageCodec.WriteJpeg(texWidth, texHeight);
         }
     }
 

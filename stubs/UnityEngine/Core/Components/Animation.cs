@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         internal readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        internal readonly HashSet<string> triggers = new HashSet<string>();
         private bool _applyRootMotion;
         private float _speed = 1f;
         private RuntimeAnimatorController _controller;
@@ -37,11 +36,7 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { ints[name] = value; }
 
-        public void SetTrigger(string name)
-        {
-            triggers.Add(name);
-            Play(name);
-        }
+        public void SetTrigger(string name) { Play(name); }
 
         /// <summary>Seconds (scaled time, times speed) a triggered state lasts.</summary>
         internal const float StateLength = 0.25f;
@@ -67,7 +62,6 @@ namespace UnityEngine
                 if (a.nextState != null)
                 {
                     a.ExitState();
-                    a.triggers.Remove(a.nextState);
                     a.stateBehaviours = BehavioursOf(a.nextState);
                     a.nextState = null;
                     a.stateTime = 0f;

@@ -44,14 +44,11 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         private float _startLifetime = 5f;
-        private bool _playing;
 
         public float startLifetime { get { return _startLifetime; } set { _startLifetime = value; } }
 
-        public bool isPlaying { get { return _playing; } }
+        public void Play() { }
 
-        public void Play() { _playing = true; }
-
-        public void Stop() { _playing = false; }
+        public void Stop() { }
     }
 }

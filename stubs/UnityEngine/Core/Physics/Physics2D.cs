@@ -10,11 +10,8 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         internal Collider2D hitCollider;
-        internal Vector2 hitPoint;
 
         public Collider2D collider { get { return hitCollider; } }
-
-        public Vector2 point { get { return hitPoint; } }
     }
 
     public class Collider2D : Behaviour
@@ -85,7 +82,7 @@ namespace UnityEngine
                 if (c.enabledFlag && c.Contains(point)) hits.Add(c);
             }
             return hits.OrderBy(c => c.transform.position.z)
-                .Select(c => new RaycastHit2D { hitCollider = c, hitPoint = point })
+                .Select(c => new RaycastHit2D { hitCollider = c })
                 .ToArray();
         }
     }

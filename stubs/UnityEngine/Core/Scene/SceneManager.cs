@@ -11,13 +11,10 @@ namespace UnityEngine.SceneManagement
             this.handle = handle;
         }
 
-        public int buildIndex { get { return handle; } }
-
         public string name
         {
             get
             {
-                if (handle == Engine.DontDestroyOnLoadHandle) return "DontDestroyOnLoad";
                 foreach (Engine.SceneEntry s in Engine.sceneTable)
                     if (s.buildIndex == handle) return s.name;
                 return null;
