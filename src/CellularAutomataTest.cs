@@ -103,13 +103,13 @@ public class CellularAutomataTest : MonoBehaviour
 		{
 			for (int i = 0; i < iterations; i++)
 			{
-				// A paused step still uses up one of the run's iterations.
+				// A paused step waits until unpaused, so it uses up none of the run's iterations.
 				yield return new WaitForSeconds(updateInterval);
-				if (paused)
+				while (paused)
 				{
-					continue;
+					yield return null;
 				}
-				automata.Simulate(run, false);
+				automata.Simulate(run, false, 1);
 				UpdateMap();
 			}
 			if (!StartNextRun())

@@ -153,7 +153,7 @@ public class HealTask : TaskBase
         get
         {
             // Parsed from the config on every read.
-            return float.Parse(ConfigUtils.GeneralConfig.GetValue(ConfigConstants.HealPerMedicine));
+            return float.Parse(ConfigUtils.GeneralConfig.GetValue(ConfigConstants.HealPerSecondMedicine));
         }
     }
 }

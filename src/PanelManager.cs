@@ -552,8 +552,10 @@ public class PanelManager : MonoBehaviour
         else if (curInfo == null) {
             // A non-info panel is hidden, not closed, and is reopened when the info panel closes.
             PanelBaseScript currentPanel = openPanel;
+            bool unpause = currentPanel.unpauseOnClose;
             panel.onClose = () => {
                 OpenPanel(currentPanel);
+                currentPanel.unpauseOnClose = unpause;
             };
             HidePanel();
             OpenPanel(panel);

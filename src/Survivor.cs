@@ -1125,15 +1125,12 @@ public class Survivor : Creature, ICombatant, IIdentifiable, IInfoSlab, IDisplay
 		}
 	}
 
-	/// <summary>
-	/// Nutrition here is added without clamping to MaxNutrition, unlike the Nutrition setter.
-	/// </summary>
 	public void EatFood( Inventory foods )
 	{
 		foreach( InventoryItemStack stack in foods.Contents )
 		{
 			float nut = stack.Item.GetPropertyValue<float>( ConfigConstants.PropertyNutrition, 0f );
-			nutrition += nut * stack.Count;
+			nutrition = Mathf.Min( nutrition + nut * stack.Count, MaxNutrition );
 			string text = string.Format( "-{0}", stack.Count );
 			GameManager.Instance.FeedbackSpawner.CreateIconFeedback( text, ConfigUtils.RedColor, this.Region, WorldPosition + Vector2.up, stack.Item.Sprite );
 		}

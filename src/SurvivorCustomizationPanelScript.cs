@@ -324,6 +324,7 @@ public class SurvivorCustomizationPanelScript : WindowPanelBaseScript
 		}
 
 		survivor.Rename(newName);
+		titleLabel.text = newName;
 		dirtyFlag = true;
 
 		RefreshDisplay();
@@ -366,6 +367,7 @@ public class SurvivorCustomizationPanelScript : WindowPanelBaseScript
 		// The whole appearance may change, so the survivor is marked dirty without comparing old
 		// and new values.
 		survivor.RandomizeAppearance();
+		Initialize(survivor);
 		dirtyFlag = true;
 		RefreshDisplay();
 	}

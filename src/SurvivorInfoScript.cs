@@ -163,6 +163,7 @@ public class SurvivorInfoScript : WindowPanelBaseScript
     private void DisplayChanged()
     {
         nameField.text = survivor.Name;
+        titleLabel.text = survivor.Name;
 
         healthSlider.Initialize(0, survivor.MaxHealth, ConfigUtils.RedGreenBarColors);
         energySlider.Initialize(0, survivor.MaxEnergy, ConfigUtils.RedGreenBarColors);

@@ -252,7 +252,7 @@ public class Taskforce : ISelectable, IContainer<Survivor>
 		}
 
 		GameState.Instance.inventory.AddItems(inventory);
-		memberUids.Clear();
+		ClearMembers();
 		NotificationCenter.InfoLog(string.Format("Taskforce {0} returned", id));
 	}
 

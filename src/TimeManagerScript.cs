@@ -144,13 +144,12 @@ public class TimeManagerScript : MonoBehaviour
             GameState.Instance.achievementsManager.SetAchievementProgress(AchievementsManager.AchievementIdSurvive2, newDay - 1);
             GameState.Instance.achievementsManager.DayPassed();
 
-            // Logs only the highest milestone reached so far, so it can be logged again on each
-            // later day change.
-            if (newDay >= 20)
+            // Each milestone is logged once, when that day is completed.
+            if (newDay - 1 == 20)
                 AnalyticsManager.Instance.LogDayComplete(20);
-            else if (newDay >= 5)
+            else if (newDay - 1 == 5)
                 AnalyticsManager.Instance.LogDayComplete(5);
-            else if (newDay >= 1)
+            else if (newDay - 1 == 1)
                 AnalyticsManager.Instance.LogDayComplete(1);
                 
         }

@@ -98,6 +98,9 @@ public class BaseJobs2Tests : GameTest
         Run("click doneButton");
         Assert.Equal(2, Count("medicine"));
         Assert.True(GameState.Instance.tasks.HasTaskOfType<HealTask>(ConfigConstants.TaskGroupNeeds, Survivor("Hank")));
+        // At one health a game minute, 300 frames (20 game minutes, the walk included) heal only part of the 50.
+        Run("wait 300");
+        Assert.True(Survivor("Hank").Health < 90f);
         Run("wait 600");
         Assert.Equal(90f, Survivor("Hank").Health, 1);
         Assert.False(GameState.Instance.tasks.HasTaskOfType<HealTask>(ConfigConstants.TaskGroupNeeds, Survivor("Hank")));
@@ -156,6 +159,12 @@ public class BaseJobs2Tests : GameTest
         Assert.NotEqual(hair, hank.HairPrefab);
         Assert.Single(Lines("SurvivorHudPanel/listGameObject/items/SurvivorPanelSlabPrefab (" + hank.Id + ")/survivorName: text \"Henry\""));
         Assert.Single(Lines("SurvivorInfo/nameField: input \"Henry\""));
+        Assert.Single(Lines("SurvivorInfo/titleLabel: text \"Henry\""));
+        Assert.Single(Lines("survivorCustomizer/titleLabel: text \"Henry\""));
+
+        // Random shows the new hair in its selector.
+        Run("click randomButton");
+        Assert.Single(Lines("survivorCustomizer/hairSelection/valueLabel: text \"" + (System.Array.IndexOf(hank.Type.HairPrefabs, hank.HairPrefab) + 1) + "\""));
     }
 
     [Fact]

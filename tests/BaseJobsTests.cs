@@ -212,7 +212,10 @@ public class BaseJobsTests : GameTest
 
         s[0].Nutrition = 25f;
         s[1].Energy = 15f;
-        Run("wait 300");
+        // Just after the meal: fed up to the maximum, not past it.
+        Run("wait 30");
+        Assert.InRange(s[0].Nutrition, 90f, s[0].MaxNutrition);
+        Run("wait 270");
         Assert.True(s[0].Nutrition > 25f);
         Assert.True(Count("berries") + Count("cannedfood") < food);
         Assert.Equal(bed.BasePosition, s[1].MapPosition);

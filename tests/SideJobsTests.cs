@@ -1,6 +1,7 @@
 // The jobs beside play (JOBS.md 37, 38, 40, 42, 44): the debug console and debug keys, achievements, analytics, mods
 // and the cellular automata test scene, each played through the Player's start.
 using System;
+using Apocalypse.CellularAutomata;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -173,6 +174,14 @@ public class SideJobsTests : GameTest, IDisposable
 
         Console("perform research tools");
         Assert.Contains(logs, l => l.StartsWith("Google Analytics event:") && l.Contains("'tools'"));
+
+        // Into days 2, 3 and 5 (a minute before each): only day 1 is a completed milestone.
+        foreach (int minute in new[] { 1439, 2879, 5759 })
+        {
+            Console("set time " + minute);
+            Run("wait 30");
+        }
+        Assert.Contains("label 'Day 1'", Assert.Single(logs, l => l.Contains("'Game Day Complete'")));
     }
 
     [Fact]
@@ -236,5 +245,18 @@ public class SideJobsTests : GameTest, IDisposable
 
         Run("key Space", "wait 130");
         Assert.Equal(first, CellColors());
+
+        // Unpaused, the remaining steps run: the scene ends on what the generator's runs make of the start grid.
+        Run("key Space", "wait 250");
+        Color[] palette = { Color.black, Color.green, Color.white };
+        CellularAutomata expected = new CellularAutomata(50, 50, new Dictionary<int, float>());
+        for (int i = 0; i < start.Length; i++)
+        {
+            expected.Map[i / 50, i % 50] = Array.IndexOf(palette, start[i]);
+        }
+        ConfigEntity runs = ConfigParser.GetInstance("Generator").GetConfig("automata.runs");
+        expected.Simulate(runs.GetChild("1"));
+        expected.Simulate(runs.GetChild("2"));
+        Assert.Equal(expected.Map.Cast<int>().Select(c => palette[c]), CellColors());
     }
 }

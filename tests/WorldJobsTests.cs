@@ -155,12 +155,15 @@ public class WorldJobsTests : GameTest
         Equip(team[1], "weaponSlab", "pistol");
         Equip(team[0], "armorSlab", "kevlarvest");
         Equip(team[1], "armorSlab", "kevlarvest");
+        // A detour to the pistol's info: Done still undoes the panel's pause.
+        Run("rclick \"MissionLaunchSlabPrefab (" + team[0].Uid + ")/weaponSlab\"", "click itemInfoPanel/closeButton");
         Assert.Contains("missionLaunchPanel/doneButton", Screen());
         Assert.Contains("missionLaunchPanel/foodCostsList/items/ItemSlabPrefab (cannedfood)", Screen());
 
         float food = GameState.Instance.inventory.SumProperty("nutrition");
         long scraps = GameState.Instance.inventory.GetItemCount("scraps");
         Run("click doneButton", "wait 5");
+        Assert.False(GameManager.Instance.TimeManager.IsPaused);
         Assert.True(GameState.Instance.inventory.SumProperty("nutrition") < food);
         Assert.Single(BaseSurvivors);
         Taskforce taskforce = World.taskforces.Contents.Single();
@@ -226,6 +229,7 @@ public class WorldJobsTests : GameTest
         Assert.Contains(scout, BaseSurvivors);
         Assert.False(World.GetTile(12, 10).Scouted);
         Assert.Contains("Taskforce 1 recalled", Screen());
+        Assert.DoesNotContain("TaskforceInfo/listGameObject/items/SurvivorPanelSlabPrefab", Screen());
     }
 
     [Fact]
