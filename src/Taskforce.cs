@@ -94,11 +94,6 @@ public class Taskforce : ISelectable, IContainer<Survivor>
 		get { return new Vector3(position.x, position.y, 0); }
 	}
 
-	public bool IsReturning
-	{
-		get { return returning; }
-	}
-
 	// A taskforce has no commands of its own; it is recalled from its info panel.
 	public IEnumerable<IContextCommand> Commands
 	{

@@ -1,4 +1,4 @@
-// The base jobs of the second half of issue 11 (JOBS.md 22-28 and 41): crafting, research, info panels, healing,
+// More base jobs: crafting, research, info panels, healing,
 // inventory and resource bar, equipment, the survivor sheet, object updates and effects, each played through the
 // Player's start.
 using System.Linq;

@@ -1,4 +1,4 @@
-// The base jobs of the first half of issue 11 (JOBS.md 12-21): camera and map display, selecting, tile commands and
+// The base jobs: camera and map display, selecting, tile commands and
 // tasks, area actions, the task list, priorities, needs, moving survivors, building and destroying, each played
 // through the Player's start.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 33-36: random events and their choices, costs and step actions; awareness and the attack it brings; the current
+// The event jobs: random events and their choices, costs and step actions; awareness and the attack it brings; the current
 // mission; help pages and tutorials; log, popups, warnings and floating texts. Events are reached through the debug
 // console (Ctrl+` then "start event X"), as DebugConsole offers.
 using System;

@@ -22,10 +22,12 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
     }
 
-    /// <summary>Runs Player commands in order and returns all that they printed.</summary>
+    /// <summary>Runs Player commands in order and returns all that they printed; an "error: ..." reply fails the test.</summary>
     protected string Run(params string[] commands)
     {
-        return string.Join("\n", commands.Select(c => Player.Run(c)).Where(o => o.Length > 0));
+        string[] replies = commands.Select(c => Player.Run(c)).ToArray();
+        Assert.DoesNotContain(replies, r => r.StartsWith("error: "));
+        return string.Join("\n", replies.Where(o => o.Length > 0));
     }
 
     /// <summary>The active UI, as the Player's screen command prints it.</summary>
@@ -40,7 +42,7 @@ public abstract class GameTest : IDisposable
         Run("key LeftControl+BackQuote");
         foreach (string command in commands)
         {
-            Assert.DoesNotContain("error", Run("type commandInput " + command));
+            Run("type commandInput " + command);
         }
         Run("key LeftControl+BackQuote");
     }

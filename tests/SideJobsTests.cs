@@ -1,4 +1,4 @@
-// The jobs beside play (JOBS.md 37, 38, 40, 42, 44): the debug console and debug keys, achievements, analytics, mods
+// The jobs beside play: the debug console and debug keys, achievements, analytics, mods
 // and the cellular automata test scene, each played through the Player's start.
 using System;
 using System.Collections.Generic;
@@ -48,7 +48,6 @@ public class SideJobsTests : GameTest, IDisposable
             .OrderBy(r => r.transform.position.x).ThenBy(r => r.transform.position.y).Select(r => r.color).ToArray();
     }
 
-    // Job 40
     [Fact]
     public void DebugConsoleCommandsChangeTheGame()
     {
@@ -106,13 +105,11 @@ public class SideJobsTests : GameTest, IDisposable
         WithDataFolder("Game", () =>
         {
             NewGame();
-            Assert.True(GameManager.DEBUG);
             Run("key F8", "wait 5");
             Assert.Contains(logs, l => l.Contains("Launching event: basedefense"));
         });
     }
 
-    // Job 37
     [Fact]
     public void DaysSurvivedUnlockAndStoreTheSteamAchievement()
     {
@@ -120,18 +117,22 @@ public class SideJobsTests : GameTest, IDisposable
         Callback<UserAchievementStored_t>.Create(a => stored.Add(a.m_rgchAchievementName));
         NewGame();
         Console("reset steam stats");
-        bool achieved;
-        SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive1, out achieved);
-        Assert.False(achieved);
 
         // One game minute before day 8: seven days survived (agoodstart needs 7, weshallnotfall 30).
         Console("set time 10079");
         Run("wait 90");
 
+        bool achieved;
         SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive1, out achieved);
         Assert.True(achieved);
         Assert.Contains(AchievementsManager.AchievementIdSurvive1, stored);
         SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive2, out achieved);
+        Assert.False(achieved);
+
+        // Reset, then the change to day 7: six days survived are one short.
+        Console("reset steam stats", "set time 8639");
+        Run("wait 90");
+        SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive1, out achieved);
         Assert.False(achieved);
     }
 
@@ -160,7 +161,6 @@ public class SideJobsTests : GameTest, IDisposable
         Assert.True(achieved);
     }
 
-    // Job 38
     [Fact]
     public void ScreensAndGameEventsAreSentToAnalytics()
     {
@@ -179,17 +179,12 @@ public class SideJobsTests : GameTest, IDisposable
     public void AnalyticsSendNothingWithTheDevSerial()
     {
         ResetAnalytics();
-        WithDataFolder("Game", () =>
-        {
-            Boot();
-            Assert.Equal("dev", ConfigUtils.Serial);
-        });
+        WithDataFolder("Game", Boot);
         Assert.True(AnalyticsManager.Instance.Initialized);
         Assert.DoesNotContain(logs, l => l.StartsWith("Google Analytics"));
         ResetAnalytics();
     }
 
-    // Job 42
     [Fact]
     public void ModsAddToTheConfigAndBringTheirSprites()
     {
@@ -220,7 +215,6 @@ public class SideJobsTests : GameTest, IDisposable
         });
     }
 
-    // Job 44
     [Fact]
     public void CellularAutomataSceneRunsTheGeneratorRulesAndPausesOnSpace()
     {

@@ -1,4 +1,4 @@
-// Jobs from the start (JOBS.md 1-11, 39, 43): boot, main menu, new game, saves, settings, key bindings, game menu,
+// Jobs from the start: boot, main menu, new game, saves, settings, key bindings, game menu,
 // time control, game over and the idle restart, played through the Player's commands; then the rules they rest on.
 using System;
 using System.IO;
@@ -137,6 +137,11 @@ public class StartJobsTests : GameTest
         Assert.False(File.Exists(SavePath("Savegame2.game")));
         Assert.DoesNotContain("Savegame2.game", list);
         Assert.Contains("SaveGameSlabPrefab (Savegame1.game)", list);
+
+        // On the title screen the list is built again without the deleted slot.
+        Run("key Escape", "key Escape", "click quitButton", "click positiveButton", "wait 10", "click continueButton",
+            "click SaveGameSlabPrefab (Savegame1.game)/deleteButton", "click positiveButton");
+        Assert.DoesNotContain("Savegame1.game", Screen());
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Jobs 29-32 (shared/JOBS.md): the world map and scouting, missions and taskforces, tactical combat, and the defense
+// The world jobs: the world map and scouting, missions and taskforces, tactical combat, and the defense
 // and rescue events, played through the game's own scripts as the Player drives them.
 using System;
 using System.Collections.Generic;
@@ -219,13 +219,12 @@ public class WorldJobsTests : GameTest
         Run("mouse " + marker.x + " " + marker.y);
         Assert.Contains("TaskforceInfo", Screen());
         Run("click recallButton");
-        Assert.True(taskforce.IsReturning);
+        Assert.Contains("Taskforce 1 recalled", Screen());
 
         Run("click Speed8");
         WaitUntil(() => BaseSurvivors.Count == 3, 3000);
         Assert.Contains(scout, BaseSurvivors);
         Assert.False(World.GetTile(12, 10).Scouted);
-        Assert.Contains("Taskforce 1 recalled", Screen());
     }
 
     [Fact]
@@ -310,7 +309,7 @@ public class WorldJobsTests : GameTest
         Assert.True(wolf.StatusEffects.Contains("stunned"));
 
         // First aid on a wounded ally.
-        CombatUnit patient = combat.Survivors.OrderBy(u => u.Combatant.Health).First();
+        CombatUnit patient = combat.GetCombatUnit(survivors[2]);
         patient.Combatant.Health = 20;
         ClickTile(medic.WorldPosition.x, medic.WorldPosition.y);
         Assert.Contains("MainButtonSlabPrefab (ability_firstaid)", Screen());
@@ -318,7 +317,7 @@ public class WorldJobsTests : GameTest
         ClickTile(patient.WorldPosition.x, patient.WorldPosition.y);
         AbilityType firstAid = survivors[1].Abilities.Single();
         WaitUntil(() => !medic.IsAbilityAvailable(firstAid), 900, 10);
-        Assert.True(patient.Combatant.Health >= 50 || patient.Combatant.Health <= 0);
+        Assert.InRange(patient.Combatant.Health, 50f, 60f);
 
         wolf.Combatant.Health = 1;
         WaitUntil(() => !GameManager.Instance.IsCombatMode, 3000);
@@ -332,10 +331,9 @@ public class WorldJobsTests : GameTest
     public void WatchtowerTakesOnlyARangedSurvivorAndGivesItsBonuses()
     {
         StartFast();
-        Console("add item pistol 2");
+        Console("add item pistol 1");
         List<Survivor> survivors = BaseSurvivors;
         survivors[0].EquipItem(Slot("weapon"), Item("pistol"));
-        survivors[2].EquipItem(Slot("weapon"), Item("pistol"));
         Console("spawn object watchtower 14 16");
         Console("spawn creature werewolf 2 2");
         Run("click notificationDisplayPanel/closeButton");
@@ -343,7 +341,6 @@ public class WorldJobsTests : GameTest
         TowerRegionObject tower = (TowerRegionObject)Base.GetTile(MapPosition.Position(14, 16)).RegionObject;
         CombatUnit guard = combat.GetCombatUnit(survivors[0]);
         CombatUnit unarmed = combat.GetCombatUnit(survivors[1]);
-        CombatUnit shooter = combat.GetCombatUnit(survivors[2]);
 
         // Without a ranged weapon the order to the tower is refused with a log line.
         Vector2 unarmedAt = unarmed.WorldPosition;
@@ -364,8 +361,8 @@ public class WorldJobsTests : GameTest
         Assert.False(survivors[0].IsVisible);
         Assert.Equal(MapPosition.Position(14, 16), survivors[0].MapPosition);
         Assert.Equal(range + tower.TowerType.BonusRange, survivors[0].Range);
-        CombatStatusEffects effects = CombatUnit.GetSpecialStatusEffects(shooter, guard, survivors[2].MapPosition, survivors[0].MapPosition, Base);
-        Assert.Equal(Formulas.GetHitChance(shooter, guard, tower.TowerType.BonusCover, 0, false, effects), shooter.GetHitChance(guard), 4);
+        // Selected up there, its hit chance over the werewolf counts the tower's cover (19% without it).
+        Assert.Contains("Combatant Werewolf/hitChanceLabel: text \"20%\"", Screen());
     }
 
     // The event's popup closed, then the Defense Preparations list (Escape does not close it; Done does).
@@ -482,7 +479,6 @@ public class WorldJobsTests : GameTest
 
         Taskforce taskforce = World.taskforces.Contents.Single();
         Assert.Equal(team, taskforce.Members);
-        Assert.True(taskforce.IsReturning);
         Run("click Speed8");
         WaitUntil(() => BaseSurvivors.Count == 3, 3000);
         Assert.Equal(3, BaseSurvivors.Count);

@@ -1,18 +1,15 @@
-// Stand-in for UnityEngine.Application: the data folder, frame-rate setting, URLs opened and the quit request the host reads.
+// Stand-in for UnityEngine.Application: the data folder, frame-rate setting and the quit request the host reads.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
     public static class Application
     {
-        internal static readonly List<string> openedUrls = new List<string>();
         static int _targetFrameRate = -1;
 
         internal static void Reset()
         {
-            openedUrls.Clear();
             _targetFrameRate = -1;
         }
 
@@ -35,9 +32,9 @@ namespace UnityEngine
             set { _targetFrameRate = value; }
         }
 
+        /// <summary>No browser here: nothing opens.</summary>
         public static void OpenURL(string url)
         {
-            openedUrls.Add(url);
         }
 
         public static void Quit()

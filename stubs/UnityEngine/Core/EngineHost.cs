@@ -86,9 +86,6 @@ namespace UnityEngine
         /// <summary>True once a script has called Application.Quit().</summary>
         public static bool QuitRequested { get { return Engine.quitRequested; } }
 
-        /// <summary>The URLs scripts opened with Application.OpenURL, oldest first.</summary>
-        public static IReadOnlyList<string> OpenedUrls { get { return Application.openedUrls; } }
-
         // ---- input (takes effect at the next RunFrame)
 
         /// <summary>The key is down for the next frame and released after it.</summary>
@@ -105,8 +102,5 @@ namespace UnityEngine
 
         /// <summary>Input.mousePosition, in screen pixels (origin bottom left; Screen.width x Screen.height).</summary>
         public static void SetMousePosition(Vector3 screenPosition) { Input.SetMousePosition(screenPosition); }
-
-        /// <summary>Input.GetAxis(name) returns the value for the next frame only.</summary>
-        public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
     }
 }

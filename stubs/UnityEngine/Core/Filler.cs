@@ -1,6 +1,6 @@
 // Engine-internal: stands in for the scene and prefab data that would fill a script's serialized fields.
 // When a script component is created, each field Unity would serialize (public or [SerializeField], not static,
-// not [NonSerialized]) that is still null is filled as a wired scene would fill it (DESIGN.md):
+// not [NonSerialized]) that is still null is filled as a wired scene would fill it:
 //   component type -> an existing one in the loaded scene (not for a prefab, and not one made as another script's field;
 //                     else in the object's own hierarchy), else a new child named
 //                     after the field holding that component (engine component types such as Text, Image, Button,

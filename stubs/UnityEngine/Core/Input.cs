@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys, mouse buttons, mouse position and axes, as set by the host (EngineHost)
+// Stand-in for UnityEngine.Input: keys, mouse buttons and mouse position, as set by the host (EngineHost)
 // before each frame. "Down"/"Up" are true for the one frame in which the state changed.
 using System.Collections.Generic;
 
@@ -14,7 +14,6 @@ namespace UnityEngine
         static readonly bool[] buttonsLastFrame = new bool[3];
         static readonly bool[] buttonsDown = new bool[3];
         static readonly bool[] buttonsUp = new bool[3];
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Vector3 _mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 
         internal static void Reset()
@@ -22,7 +21,6 @@ namespace UnityEngine
             held.Clear(); heldLastFrame.Clear(); releaseAfterFrame.Clear(); down.Clear();
             for (int i = 0; i < 3; i++)
                 buttons[i] = buttonsLastFrame[i] = buttonsDown[i] = buttonsUp[i] = false;
-            axes.Clear();
             _mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); // the pointer starts at the centre of the screen
         }
 
@@ -37,8 +35,6 @@ namespace UnityEngine
         internal static void SetButton(int button, bool pressed) { buttons[button] = pressed; }
 
         internal static void SetMousePosition(Vector3 position) { _mousePosition = position; }
-
-        internal static void SetAxis(string name, float value) { axes[name] = value; }
 
         internal static void BeginFrame()
         {
@@ -58,7 +54,6 @@ namespace UnityEngine
         {
             foreach (KeyCode k in releaseAfterFrame) held.Remove(k);
             releaseAfterFrame.Clear();
-            axes.Clear();
         }
 
         // ---- script side
@@ -85,11 +80,10 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && buttonsUp[button]; }
 
-        /// <summary>The value the host set for this frame (e.g. the scroll wheel), else 0.</summary>
+        /// <summary>Always 0: no command of the host moves an axis (e.g. the scroll wheel).</summary>
         public static float GetAxis(string axisName)
         {
-            float v;
-            return axes.TryGetValue(axisName, out v) ? v : 0f;
+            return 0f;
         }
     }
 }
