@@ -119,8 +119,8 @@ public class ConnectivityTester {
     }
 
     /// <summary>
-    /// Flood fill over four-way neighbours from the first passable tile in column-major order,
-    /// skipping removed tiles.
+    /// Flood fill over four-way neighbours from the first passable, unremoved tile in column-major
+    /// order, skipping removed tiles.
     /// </summary>
     private int CountConnectedTiles(IEnumerable<RegionTile> removedTiles) {
         ConnectivityTesterNode.runNumber++;
@@ -128,29 +128,29 @@ public class ConnectivityTester {
         int xxx;
         int yyy = 0;
         
+        // Removed tiles are stamped with the new run number before the start tile is chosen, so
+        // stale stamps from earlier runs are ignored.
+        foreach (RegionTile tile in removedTiles) {
+            graph[tile.position.x, tile.position.y].removed = ConnectivityTesterNode.runNumber;
+        }
+
         // When a column holds no passable tile the inner loop leaves yyy at SizeY, so the next
         // check must not index with it.
         for (xxx = 0; xxx < region.SizeX; xxx++) {
             yyy = 0;
             for (; yyy < region.SizeY; yyy++) {
-                if (graph[xxx, yyy].passable) {
+                if (graph[xxx, yyy].passable && graph[xxx, yyy].removed != ConnectivityTesterNode.runNumber) {
                     break;
                 }
             }
 
-            if (xxx >= region.SizeX) {
+            if (yyy >= region.SizeY) {
                 continue;
             }
 
             if (graph[xxx, yyy].passable) {
                 break;
             }
-        }
-
-        // Removed tiles are stamped with the new run number before the fill, so stale stamps from
-        // earlier runs are ignored.
-        foreach (RegionTile tile in removedTiles) {
-            graph[tile.position.x, tile.position.y].removed = ConnectivityTesterNode.runNumber;
         }
 
         Stack<ConnectivityTesterNode> stack = new Stack<ConnectivityTesterNode>(region.SizeX * region.SizeY);

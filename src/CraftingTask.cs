@@ -22,6 +22,14 @@ public class CraftingTask : GenericTask
 		get { return EntityTypeGetter<CraftingType>.GetEntityType(craftingTypeId); }
 	}
 
+	/// <summary>
+	/// Crafts are made in the order of the crafting priorities.
+	/// </summary>
+	public override long Priority
+	{
+		get { return GameState.Instance.craftingPriorities.IndexOf(craftingTypeId); }
+	}
+
 	public override bool LimitOneTaskOnObject
 	{
 		get { return CraftingType.CraftingStations != null; }

@@ -111,6 +111,8 @@ public class EffectManager {
 	
 	public void EffectUpdated(ActiveEffect effect) {
 		if(effect.Expires) {
+			// An updated effect is already listed; it is listed once, at its new end time.
+			expiringEffects.Remove(effect);
 			expiringEffects.Add(effect);
 			
 			// Stable ordering by end time is what lets Simulate check only the front.

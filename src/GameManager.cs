@@ -315,7 +315,7 @@ public class GameManager : MonoBehaviour
 		// ring has 8 * d tiles. The walk starts at (1-d, d) and goes along the top edge toward +x,
 		// then down the right edge, back along the bottom, and up the left edge. For example, with
 		// d = 2 and steps = 3 it visits (-1,2), (0,2), (1,2) and ends at (2,2).
-		int steps = UnityEngine.Random.Range(0, hellgateDistance * 2 * 4 + 1);
+		int steps = UnityEngine.Random.Range(0, hellgateDistance * 2 * 4);
 		int hellgateX = 1 - hellgateDistance;
 		int hellgateY = hellgateDistance;
 		// Each branch checks for a corner before turning, so the walk follows the ring's edge
@@ -983,6 +983,10 @@ public class GameManager : MonoBehaviour
 
 	public void BackToTitle()
 	{
+		// The next game starts unpaused, and no Update runs on the cleared game state before the
+		// scene changes.
+		Time.timeScale = 1f;
+		enabled = false;
 		CleanupBeforeLoad();
 		SceneManager.LoadScene("MainMenuScene");
 	}

@@ -179,7 +179,7 @@ public class GridReorderDragSlotScript : MonoBehaviour, UnityEngine.EventSystems
         int xOffset = horizontal ? newOffset : newOffset * grid.constraintCount;
         int yOffset = horizontal ? newOtherOffset * grid.constraintCount : newOtherOffset;
 
-        int newIndex = Mathf.Clamp(xOffset + yOffset, 0, gridRectTransform.childCount);
+        int newIndex = Mathf.Clamp(xOffset + yOffset, 0, gridRectTransform.childCount - 1);
         return newIndex;
     }
 

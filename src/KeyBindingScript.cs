@@ -79,6 +79,11 @@ public class KeyBindingScript : MonoBehaviour
 	    KeyCode keyCode;
 	    while (true)
 	    {
+	        // Switching the row off (e.g. by choosing another row) ends the capture.
+	        if (!isActive)
+	        {
+	            yield break;
+	        }
 	        if (!Input.anyKeyDown)
 	        {
                 yield return null;

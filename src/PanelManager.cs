@@ -541,6 +541,8 @@ public class PanelManager : MonoBehaviour
             Debug.LogError("Can't handle info panel item type: " + item.GetType().ToString());
             return null;
         }
+        // A hidden panel may still hold a back link; a fresh chain starts without it.
+        panel.BackAction = null;
 
 		// no other panels is open, open the info as the main one
 		if (openPanel == null) {

@@ -76,7 +76,7 @@ public abstract class TaskBase : IIdentifiable, IDisplayName
 	/// <summary>
 	/// Lower values are assigned first: older tasks before newer ones.
 	/// </summary>
-	public long Priority
+	public virtual long Priority
 	{
 		get { return uid; }
 	}

@@ -1,7 +1,9 @@
 // The base jobs of the second half of issue 11 (JOBS.md 22-28 and 41): crafting, research, info panels, healing,
 // inventory and resource bar, equipment, the survivor sheet, object updates and effects, each played through the
 // Player's start.
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 public class BaseJobs2Tests : GameTest
@@ -30,7 +32,8 @@ public class BaseJobs2Tests : GameTest
     {
         NewGame();
         Console("add item metal 20", "spawn object workbench 12 12");
-        Run("key C", "click \"ItemSlabPrefab (leatherjacket)\"", "hold LeftShift", "click \"ItemSlabPrefab (cannedfood)\"", "release LeftShift");
+        // Ordered while paused, the canned food first.
+        Run("key Space", "key C", "hold LeftShift", "click \"ItemSlabPrefab (cannedfood)\"", "release LeftShift", "click \"ItemSlabPrefab (leatherjacket)\"", "key Space");
 
         // Costs are paid when ordered: 4 scraps for the jacket; Shift orders up to 5 canned food (4 berries and 1
         // metal each) and stops when the 10 berries run out after 2.
@@ -41,6 +44,8 @@ public class BaseJobs2Tests : GameTest
         Assert.Equal(4, GameState.Instance.productionInventory.GetItemCount("cannedfood"));
 
         Run("wait 1200");
+        // The jacket comes before canned food in the crafting priorities, so it is made first.
+        Assert.Equal(4, GameState.Instance.productionInventory.GetItemCount("cannedfood"));
         Assert.Equal(1, Count("leatherjacket"));
         Assert.Contains(Lines("LogPanel"), l => l.Contains("Crafted 1 x Leather Jacket"));
     }
@@ -82,6 +87,11 @@ public class BaseJobs2Tests : GameTest
         Run("key Backspace");
         Assert.Empty(Lines("researchInfoPanel/titleLabel"));
         Assert.Single(Lines("researchPanel/titleLabel: text \"Research\""));
+
+        // A new chain from another panel: Back returns to that panel, not to the old chain.
+        Run("rclick \"ResearchSlabPrefab (firearms)\"", "rclick \"ResearchUnlockSlabPrefab (pistol)\"", "rclick requiredWorkstationRightclickAction",
+            "click objectInfoPanel/closeButton", "key I", "rclick \"ItemSlabPrefab (wood)\"", "click backButton");
+        Assert.Single(Lines("inventoryPanel/titleLabel: text \"Inventory\""));
     }
 
     [Fact]
@@ -163,7 +173,7 @@ public class BaseJobs2Tests : GameTest
     {
         NewGame();
         Region region = GameState.Instance.regions.BaseRegion;
-        Console("spawn object farmplot 12 12", "set effect heatwave 30");
+        Console("spawn object farmplot 12 12", "set effect heatwave 30", "set effect heatwave 30");
         EffectManager effects = GameState.Instance.effectManager;
         Assert.Equal(2f, effects.GetMultiplier("drinkrate"), 3);
         Run("wait 120");
@@ -172,7 +182,8 @@ public class BaseJobs2Tests : GameTest
         float growth = region.GetTile(12, 12).RegionObject.GetAttribute("growth");
         Assert.True(growth > 0f);
         region.GetTile(12, 12).RegionObject.SetAttribute("growth", "99.9");
-        Run("wait 450");
+        // The effect set twice is listed once, so its end does not stop the game.
+        Assert.True(Task.Run(() => Run("wait 450")).Wait(TimeSpan.FromMinutes(2)));
         Assert.Equal("ripecrop", region.GetTile(12, 12).RegionObject.Type.Id);
         // The 30 game minutes of the heatwave are over.
         Assert.False(effects.Contains("heatwave"));
@@ -203,6 +214,8 @@ public class BaseJobs2Tests : GameTest
         // Dragging a slab in the priorities list reorders the crafts.
         Run("key Backspace", "click prioritiesButton", "uidrag \"CraftingPrioritySlabPrefab (medicine)\" -200 0");
         Assert.Equal("medicine", GameState.Instance.craftingPriorities[0]);
+        Run("uidrag \"CraftingPrioritySlabPrefab (medicine)\" 3000 -3000");
+        Assert.Equal("medicine", GameState.Instance.craftingPriorities.Last());
     }
 
     [Fact]

@@ -262,6 +262,10 @@ public class BaseJobsTests : GameTest
         Assert.Equal("bed", tile.RegionObject.Type.Id);
         Assert.Contains("sprite object_bed", Run("at " + At(tile)));
         Assert.Contains("Bed built", Log);
+
+        // A wall on the first passable tile of the map blocks nothing.
+        Run("key B", "click BuildSlabPrefab (wall)", "mouse 0.5 0.5");
+        Assert.IsType<ConstructionObject>(Base.GetTile(0, 0).RegionObject);
     }
 
     [Fact]

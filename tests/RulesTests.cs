@@ -1,7 +1,7 @@
-// Rules the jobs rest on, below what the Player shows: path finding and path smoothing, the stock (Inventory) and
-// costs checked against it, skill levels, map generation (clusters and the minimums a base map must meet), the
-// cellular automata rules, and the config tree. Classes that need game state run in a started game; the rest stand
-// alone.
+// Rules the jobs rest on, below what the Player shows: path finding and path smoothing, whether blocked tiles split
+// the base, the stock (Inventory) and costs checked against it, skill levels, map generation (clusters and the
+// minimums a base map must meet), the cellular automata rules, and the config tree. Classes that need game state run
+// in a started game; the rest stand alone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,6 +131,17 @@ public class RulesTests : GameTest
         {
             Assert.True(region.CanWalkBetween(smooth[i - 1], smooth[i]));
         }
+    }
+
+    [Fact]
+    public void Connectivity_StartsInTheNextColumnWhenTheFirstIsAllWall()
+    {
+        Region region = NewRegion("rules-connectivity");
+        for (int y = 0; y < 9; y++)
+        {
+            region.objects.AddRegionGenerationObject(ObjectType("wall"), P(0, y));
+        }
+        Assert.True(new ConnectivityTester(region).IsGraphConnectedWithout(new List<RegionTile>()));
     }
 
     // ------------------------------------------------------------------ the stock and costs

@@ -161,8 +161,10 @@ public class StartJobsTests : GameTest
     {
         Boot();
         // Pause is the ninth row (the rows share one path).
-        Run("click settingsbutton", "click controlsButton", "click keyBindingSlabPrefab(Clone)/toggle#9", "key P");
+        Run("click settingsbutton", "click controlsButton", "click keyBindingSlabPrefab(Clone)/toggle#8", "click keyBindingSlabPrefab(Clone)/toggle#9", "key P");
         Assert.Equal("P", Child(KeyBindingRow("Pause"), "selectedKeyLabel").GetComponent<Text>().text);
+        // Back (the eighth row, switched off by choosing Pause) keeps its key.
+        Assert.Equal(KeyCode.Backspace, KeyBindingUtils.GetKeycode(KeyId.Back));
         Restart();
         StartNewGame(Seed, boot: false);
         Run("key Space");
@@ -187,8 +189,14 @@ public class StartJobsTests : GameTest
         Assert.False(GameManager.Instance.TimeManager.IsPaused);
         Run("click GameMenuButton/button", "click quitButton");
         Assert.Contains("titleLabel: text \"Quit Game\"", Run("screen"));
+        string log = "";
+        Action<LogType, string> listen = (type, message) => log += message + "\n";
+        EngineHost.Logged += listen;
         Run("click positiveButton", "wait 5");
+        EngineHost.Logged -= listen;
         Assert.StartsWith("scene MainMenuScene", Run("screen"));
+        // No frame of the game runs after its state was cleared.
+        Assert.DoesNotContain("No such region", log);
     }
 
     [Fact]
@@ -234,6 +242,7 @@ public class StartJobsTests : GameTest
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameOverScript>());
         Run("seconds 6");
         Assert.Equal("MainMenuScene", EngineHost.ActiveSceneName);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
@@ -265,8 +274,11 @@ public class StartJobsTests : GameTest
         StartNewGame(Seed, boot: false);
         Assert.Equal(first, MapFingerprint());
         Restart();
-        StartNewGame("777", boot: false);
+        StartNewGame("98", boot: false);
         Assert.NotEqual(first, MapFingerprint());
+        // The hellgate stands on the ring hellgatedistance (6) around the base in the middle of the world map.
+        MapPosition gate = GameState.Instance.regions.WorldRegion.objects.GetObjectsOfType("hellgate").Single().BasePosition;
+        Assert.Equal(6, Math.Max(Math.Abs(gate.x - 10), Math.Abs(gate.y - 10)));
     }
 
     [Theory]

@@ -67,7 +67,11 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key); }
 
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        // As in Unity, the mouse key codes stand for the mouse buttons.
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return down.Contains(key) || key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2 && buttonsDown[key - KeyCode.Mouse0];
+        }
 
         public static bool anyKey
         {
