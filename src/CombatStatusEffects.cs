@@ -73,7 +73,7 @@ public class CombatStatusEffects {
 		// Reapplying an existing id only refreshes its timer; the stored instance is kept.
 		if(Contains(effect.Type.Id)) {
 			// Updated an existing effect.
-			EffectUpdated(effect);
+			EffectUpdated(effects[effect.Type.Id]);
 			
 			return;
 		}
@@ -136,9 +136,9 @@ public class CombatStatusEffects {
 	
 	private void EffectUpdated(StatusEffect effect) {
 		if(effect.Expires) {
-			// Added without a duplicate check, so a refreshed effect can appear more than once,
-			// with both entries keyed to the same new end time.
-			expiringEffects.Add(effect);
+			if(!expiringEffects.Contains(effect)) {
+				expiringEffects.Add(effect);
+			}
 
 			// Effect may have just been updated.
 			combatEndTime[effect] = combatManager.CombatTime + effect.Duration;

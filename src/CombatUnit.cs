@@ -153,15 +153,15 @@ public class CombatUnit : IIdentifiable, IStateOwner<CombatUnit>
 		}
 	}
 	/// <summary>
-	/// Unlike the other stats, defense scales by the absolute value of the effect rather than by a
-	/// multiplier.
+	/// Unlike the other stats, defense adds the absolute value of the effect rather than scaling by
+	/// a multiplier.
 	/// </summary>
 	public float Defense
 	{
 		get
 		{
-			float defenseMultiplier = StatusEffects.GetAbsoluteValue(ConfigConstants.PropertyDefense);
-			return combatant.Defense * defenseMultiplier;
+			float defenseBonus = StatusEffects.GetAbsoluteValue(ConfigConstants.PropertyDefense);
+			return combatant.Defense + defenseBonus;
 		}
 	}
 	public bool Incapacitated
@@ -537,6 +537,10 @@ public class CombatUnit : IIdentifiable, IStateOwner<CombatUnit>
 		{
 			float rand = UnityEngine.Random.value;
 			hits = rand <= hitChance && hitChance > 0;
+			if (hits)
+			{
+				missCorrection += 1;
+			}
 		}
 		else
 		{

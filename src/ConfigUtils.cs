@@ -156,11 +156,7 @@ public static class ConfigUtils
     public static float TimeFactorSimulationWalkAdjust { get { return GetConfigCachedValue<float>(39, ConfigConstants.ConfigFileGeneral, ConfigConstants.TimeFactorSimulationWalkAdjust); } }
     public static float TimeFactorCombatWalkAdjust { get { return GetConfigCachedValue<float>(40, ConfigConstants.ConfigFileGeneral, ConfigConstants.TimeFactorCombatWalkAdjust); } }
 
-    /// <summary>
-    /// This reads the same path as TimeFactorCombatWalkAdjust (index 40) but parses it as int under
-    /// index 41, so both properties depend on that one config entry.
-    /// </summary>
-    public static int EnemyAiFrameFrequency { get { return GetConfigCachedValue<int>(41, ConfigConstants.ConfigFileGeneral, ConfigConstants.TimeFactorCombatWalkAdjust); } }
+    public static int EnemyAiFrameFrequency { get { return GetConfigCachedValue<int>(41, ConfigConstants.ConfigFileGeneral, ConfigConstants.EnemyAiFrameFrequency); } }
 
     public static string[] ModList
     {

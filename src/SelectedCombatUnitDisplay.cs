@@ -152,6 +152,9 @@ public class SelectedCombatUnitDisplay : MonoBehaviour {
 	private void UpdateTargetDisplay() {
 		// Only one selected unit gets its target shown and followed; with zero or several, the
 		// indicator is hidden.
+		foreach (var unit in selectedUnits) {
+			unit.targetChanged -= targetDisplay.TargetSet;
+		}
 		if (selectedUnits.Count == 1) {
 			targetDisplay.TargetSet(selectedUnits[0].CurrentTarget);
 			selectedUnits[0].targetChanged += targetDisplay.TargetSet;

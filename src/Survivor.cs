@@ -1360,9 +1360,8 @@ public class Survivor : Creature, ICombatant, IIdentifiable, IInfoSlab, IDisplay
 
 	/// <summary>
 	/// The main slot supplies a base value, or emptyValue when nothing is equipped or the item
-	/// lacks the property. Other slots then add their value flatly. The tired penalty is applied to
-	/// the base and again to the total, so at zero energy a base of 50 with nothing added gives 50
-	/// × 0.4 × 0.4 = 8.
+	/// lacks the property. Other slots then add their value flatly. The tired penalty is applied
+	/// once, to the total, so at zero energy a base of 50 with nothing added gives 50 × 0.4 = 20.
 	/// </summary>
 	private float GetEquipmentProperty( string mainSlotId, string property, float emptyValue, bool reduceOnTired )
 	{
@@ -1370,11 +1369,11 @@ public class Survivor : Creature, ICombatant, IIdentifiable, IInfoSlab, IDisplay
 		ItemType item = GetEquippedItem( mainSlotId );
 		if( item == null || !item.Properties.ContainsKey( property ) )
 		{
-			computed = GetEffectsModifiedValue( emptyValue, reduceOnTired );
+			computed = emptyValue;
 		}
 		else
 		{
-			computed = GetEffectsModifiedValue( float.Parse( item.Properties[ property ] ), reduceOnTired );
+			computed = float.Parse( item.Properties[ property ] );
 		}
 
 		foreach( ItemType slotItem in GetEquippedItems ( mainSlotId ) )

@@ -280,6 +280,20 @@ public class RulesTests : GameTest
         Assert.True(RegionGenerator.ValidateMinimums(GameState.Instance.regions.BaseRegion, "Generator"));
     }
 
+    // GameManager.CreateEnemies asks each combat map for enemy groups 8 tiles apart: every map has room for two.
+    [Fact]
+    public void CombatMaps_HaveEnemyStartsForTwoGroupsEightTilesApart()
+    {
+        IEnumerable<string> maps = Enumerable.Range(1, GameManager.combatMapsCount).Select(i => "CombatMap" + i).Concat(new[] { "HellgateMap" });
+        Assert.All(maps, map =>
+        {
+            MapParser parser = MapParser.GetInstance(map);
+            MapPosition[] first = parser.GetEnemyPositions(4, 4, new List<MapPosition>(), 8f);
+            MapPosition[] second = parser.GetEnemyPositions(4, 4, first.ToList(), 8f);
+            Assert.True(first.All(a => second.All(b => Utils.GetDistanceMultiplied(a, b) >= 800)), map);
+        });
+    }
+
     [Fact]
     public void AutomataRules_ParseEachConditionAndChance_AndCountOnlyNeighboursInsideTheMap()
     {
@@ -357,5 +371,12 @@ public class RulesTests : GameTest
         Assert.True(ConfigUtils.CheckCondition(3f, "<e3"));
         Assert.True(ConfigUtils.CheckCondition(3f, "3"));
         Assert.All(Enumerable.Range(0, 50), i => Assert.InRange(ConfigUtils.GetRandomFromRangeInt("2-4"), 2, 4));
+    }
+
+    // tests/ModData/Game sets the combat walk speed to 1.5; the enemy AI's frame count (a whole number) has its own key.
+    [Fact]
+    public void Config_EnemyAiFrameFrequencyIsReadUnderItsOwnKey()
+    {
+        WithDataFolder("Game", () => Assert.Equal(1, ConfigUtils.EnemyAiFrameFrequency));
     }
 }

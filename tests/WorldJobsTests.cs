@@ -264,9 +264,11 @@ public class WorldJobsTests : GameTest
         Console("add item pistol 2");
         Console("add item grenade 1");
         Console("add item medkit 1");
+        Console("add item kevlarvest 1");
         List<Survivor> survivors = BaseSurvivors;
         survivors[0].EquipItem(Slot("weapon"), Item("pistol"));
         survivors[0].EquipItem(Slot("usable"), Item("grenade"));
+        survivors[0].EquipItem(Slot("armor"), Item("kevlarvest"));
         survivors[1].EquipItem(Slot("weapon"), Item("pistol"));
         survivors[1].EquipItem(Slot("usable"), Item("medkit"));
 
@@ -284,9 +286,22 @@ public class WorldJobsTests : GameTest
         string selected = Screen();
         Assert.Matches("Combatant Werewolf/hitChanceLabel: text \"\\d+%\"", selected);
         Assert.Contains("MainButtonSlabPrefab (ability_grenade)/shortcutLabel: text \"F1\"", selected);
+        // Over many shots the hits keep to the shown chance.
+        float chance = thrower.GetHitChance(wolf);
+        Assert.InRange(Enumerable.Range(0, 1000).Count(i => thrower.DoesHitTarget(wolf)) / 1000f, chance - 0.01f, chance + 0.01f);
+        // Out of energy the medic aims at 40% of its rested chance.
+        float rested = medic.GetHitChance(wolf);
+        survivors[1].Energy = 0;
+        Assert.Equal(rested * 0.4f, medic.GetHitChance(wolf), 4);
+        // With the medic shift-clicked in too (on its survivor slab), an attack order shows no target marker.
+        string medicSlab = "click \"SurvivorPanelSlabPrefab (" + survivors[1].Uid + ")\"";
+        Run("hold LeftShift", medicSlab, "release LeftShift");
+        RightClickAt(wolf.WorldPosition);
+        Assert.False(SelectedCombatUnitTargetDisplay.Instance.gameObject.activeSelf);
+        Run("hold LeftShift", medicSlab, "release LeftShift");
 
         // Move: a right-clicked tile.
-        Vector2 start = thrower.WorldPosition;
+        Vector2 start = RegionMapScript.ToWorldPosition(thrower.Combatant.MapPosition);
         Vector2 destination = new Vector2(start.x - 2, start.y);
         RightClickAt(destination);
         WaitUntil(() => thrower.WorldPosition == destination, 600, 10);
@@ -295,6 +310,8 @@ public class WorldJobsTests : GameTest
         // Attack: a right-clicked enemy becomes the target.
         RightClickAt(wolf.WorldPosition);
         Assert.Same(wolf, thrower.CurrentTarget);
+        // The vest's defense comes off the wolf's damage (even a hit from the flank stays below the bare damage).
+        Assert.True(Formulas.GetDamage(wolf, thrower) < wolf.Damage);
 
         // Grenade (F1, then the target tile) once the enemy stands fighting: it hurts and stuns what is around the tile,
         // and the grenade is used up.
@@ -308,6 +325,13 @@ public class WorldJobsTests : GameTest
         Assert.False(thrower.IsAbilityAvailable(grenade));
         Assert.True(wolf.Combatant.Health <= wolfHealth - 20);
         Assert.True(wolf.StatusEffects.Contains("stunned"));
+
+        // A second stun (as a second grenade gives it) refreshes the first: it lasts its full time from then on.
+        Run("wait 30");
+        float refreshed = combat.CombatTime;
+        wolf.StatusEffects.AddEffect(new StatusEffect("stunned", 5));
+        WaitUntil(() => !wolf.StatusEffects.Contains("stunned"), 900, 5);
+        Assert.True(combat.CombatTime >= refreshed + 5);
 
         // First aid on a wounded ally.
         CombatUnit patient = combat.Survivors.OrderBy(u => u.Combatant.Health).First();
