@@ -296,12 +296,6 @@ public class WorldJobsTests : GameTest
         float rested = medic.GetHitChance(wolf);
         survivors[1].Energy = 0;
         Assert.Equal(rested * 0.4f, medic.GetHitChance(wolf), 4);
-        // With the medic shift-clicked in too (on its survivor slab), an attack order shows no target marker.
-        string medicSlab = "click \"SurvivorPanelSlabPrefab (" + survivors[1].Uid + ")\"";
-        Run("hold LeftShift", medicSlab, "release LeftShift");
-        RightClickAt(wolf.WorldPosition);
-        Assert.False(SelectedCombatUnitTargetDisplay.Instance.gameObject.activeSelf);
-        Run("hold LeftShift", medicSlab, "release LeftShift");
 
         // Move: a right-clicked tile.
         Vector2 start = RegionMapScript.ToWorldPosition(thrower.Combatant.MapPosition);
@@ -339,6 +333,8 @@ public class WorldJobsTests : GameTest
         // First aid on a wounded ally.
         CombatUnit patient = combat.GetCombatUnit(survivors[2]);
         patient.Combatant.Health = 20;
+        // The pointer left at the screen's edge scrolled the view away: look at the patient again.
+        Camera.main.transform.position = new Vector3(patient.WorldPosition.x, patient.WorldPosition.y, -10f);
         ClickTile(medic.WorldPosition.x, medic.WorldPosition.y);
         Assert.Contains("MainButtonSlabPrefab (ability_firstaid)", Screen());
         Run("key F1", "wait 2");
@@ -346,6 +342,10 @@ public class WorldJobsTests : GameTest
         AbilityType firstAid = survivors[1].Abilities.Single();
         WaitUntil(() => !medic.IsAbilityAvailable(firstAid), 900, 10);
         Assert.InRange(patient.Combatant.Health, 50f, 60f);
+        // With the thrower shift-clicked in too (on its survivor slab), an attack order shows no target marker.
+        Run("hold LeftShift", "click \"SurvivorPanelSlabPrefab (" + survivors[0].Uid + ")\"", "release LeftShift");
+        RightClickAt(wolf.WorldPosition);
+        Assert.False(SelectedCombatUnitTargetDisplay.Instance.gameObject.activeSelf);
 
         wolf.Combatant.Health = 1;
         WaitUntil(() => !GameManager.Instance.IsCombatMode, 3000);
