@@ -2,6 +2,7 @@
 // inventory and resource bar, equipment, the survivor sheet, object updates and effects, each played through the
 // Player's start.
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class BaseJobs2Tests : GameTest
@@ -82,6 +83,10 @@ public class BaseJobs2Tests : GameTest
         Run("key Backspace");
         Assert.Empty(Lines("researchInfoPanel/titleLabel"));
         Assert.Single(Lines("researchPanel/titleLabel: text \"Research\""));
+
+        // An item that can't be crafted shows no crafting controls (none kept from the item before).
+        Run("key I", "rclick \"ItemSlabPrefab (cannedfood)\"", "rclick \"CostSlabPrefab (berries)\"");
+        Assert.EndsWith("(hidden)", Lines("itemInfoPanel/").Single(l => l.Contains("/autoCraftToggle:")));
     }
 
     [Fact]
@@ -138,6 +143,7 @@ public class BaseJobs2Tests : GameTest
         Assert.Null(hank.Weapon);
         Assert.Equal(1, Count("knife"));
         Assert.Equal(unarmed, hank.Damage);
+        Assert.Empty(Lines("SurvivorInfo/weaponSlab/itemImage: image item_knife"));
     }
 
     [Fact]
@@ -156,6 +162,11 @@ public class BaseJobs2Tests : GameTest
         Assert.NotEqual(hair, hank.HairPrefab);
         Assert.Single(Lines("SurvivorHudPanel/listGameObject/items/SurvivorPanelSlabPrefab (" + hank.Id + ")/survivorName: text \"Henry\""));
         Assert.Single(Lines("SurvivorInfo/nameField: input \"Henry\""));
+
+        // The shirt colour follows the picker's hue slider.
+        string shirt = Lines("survivorCustomizer/shirtImage").Single();
+        Run("click shirtColorSelection/button", "uidrag hueSlider 20 0");
+        Assert.NotEqual(shirt, Lines("survivorCustomizer/shirtImage").Single());
     }
 
     [Fact]
@@ -188,10 +199,10 @@ public class BaseJobs2Tests : GameTest
         Console("spawn object workbench 12 12");
         Run("key C", "rclick \"ItemSlabPrefab (leatherjacket)\"", "click autoCraftToggle", "type autoCraftMin 2");
         // A minimum above the maximum raises the maximum; the stock (0) is below 2, so 2 are ordered.
-        Assert.Single(Lines("itemInfoPanel/autoCraftMax: input \"2\""));
+        Assert.Single(Lines("itemInfoPanel/craftingArea/autoCraftMax: input \"2\""));
         Assert.Equal(2, GameState.Instance.productionInventory.GetItemCount("leatherjacket"));
         Assert.Equal(6, Count("scraps"));
-        Assert.Single(Lines("itemInfoPanel/craftButton: button (not interactable)"));
+        Assert.Single(Lines("itemInfoPanel/craftingArea/craftButton: button (not interactable)"));
 
         // With autocraft off an order can be cancelled, which gives its costs back.
         Run("click autoCraftToggle", "click cancelCraftButton");
@@ -265,9 +276,13 @@ public class BaseJobs2Tests : GameTest
         Assert.Equal("leatherjacket", Survivor("Hank").Armor.Id);
         Assert.True(Survivor("Hank").Defense > 0f);
 
-        // An empty name is not taken.
+        // An empty name is not taken: the field gets the name back and the survivor is not edited (closing the panel
+        // leaves the figure on the map as it was).
+        GameObject figure = GameObject.Find("Combatant Hank");
         Run("click customizeButton", "type nameInput \"\"");
-        Assert.Equal("Hank", Survivor("Hank").Name);
         Assert.Single(Lines("survivorCustomizer/nameInput: input \"Hank\""));
+        Run("click survivorCustomizer/closeButton");
+        Assert.Equal("Hank", Survivor("Hank").Name);
+        Assert.Same(figure, GameObject.Find("Combatant Hank"));
     }
 }

@@ -71,6 +71,7 @@ public class BaseJobsTests : GameTest
         zoom = camera.orthographicSize;
         Run("hold RightBracket", "wait 10", "release RightBracket");
         Assert.True(camera.orthographicSize < zoom);
+        Vector3 panned = camera.transform.position;
 
         Run("key M");
         Assert.Equal("world", GameManager.Instance.DisplayedRegion.Id);
@@ -78,6 +79,12 @@ public class BaseJobsTests : GameTest
         Run("key M");
         Assert.Equal(Base.Id, GameManager.Instance.DisplayedRegion.Id);
         Assert.Contains("Tile (", Run("at " + At(Base.GetTile(Survivors[0].MapPosition))));
+        Assert.True((panned - camera.transform.position).magnitude < 1f);
+
+        // Wherever the pointer was, a click on the middle of the minimap shows the middle of the base.
+        Run("mouse " + At(Base.GetTile(Survivors[0].MapPosition)), "click minimapImage", "wait 60");
+        Vector2 middle = (Vector2)RegionMapScript.ToWorldPosition(Base.SizeX - 1, Base.SizeY - 1) / 2f;
+        Assert.True((middle - (Vector2)camera.transform.position).magnitude < 0.1f);
     }
 
     [Fact]

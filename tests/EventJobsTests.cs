@@ -23,7 +23,7 @@ public class EventJobsTests : GameTest
         else
         {
             Boot();
-            Run("click newButton", "type seed 1234", "click enableTutorials", "click startButton");
+            Run("click newButton", "type seed 1234", "click startButton");
         }
         Run("wait 50");
     }

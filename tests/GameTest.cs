@@ -58,14 +58,14 @@ public abstract class GameTest : IDisposable
         Run("key Escape", "wait 120");
     }
 
-    /// <summary>Boots (unless already on the main menu) and starts a new game at normal difficulty with the seed.</summary>
+    /// <summary>Boots (unless already on the main menu) and starts a new game at normal difficulty with the seed, tutorials off.</summary>
     protected void StartNewGame(string seed, bool boot = true)
     {
         if (boot)
         {
             Boot();
         }
-        Run("click newButton", "type seed " + seed, "click startButton", "wait 10");
+        Run("click newButton", "type seed " + seed, "click enableTutorials", "click startButton", "wait 10");
     }
 
     /// <summary>

@@ -58,7 +58,8 @@ public class SideJobsTests : GameTest, IDisposable
         long stone = inventory.GetItemCount("stone");
         int survivors = GameManager.Instance.DisplayedRegion.survivors.Count;
 
-        Console("add item wood 7", "add item all 3", "spawn survivor man 10 10", "set time 600", "set hud");
+        // A line that no command takes leaves the console taking input.
+        Console("no such command", "add item wood 7", "add item all 3", "spawn survivor man 10 10", "set time 600", "set hud");
 
         Assert.Equal(wood + 10, inventory.GetItemCount("wood"));
         Assert.Equal(stone + 3, inventory.GetItemCount("stone"));
@@ -131,6 +132,7 @@ public class SideJobsTests : GameTest, IDisposable
         SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive1, out achieved);
         Assert.True(achieved);
         Assert.Contains(AchievementsManager.AchievementIdSurvive1, stored);
+        Assert.Contains("Steam achievement stored: " + AchievementsManager.AchievementIdSurvive1, logs);
         SteamUserStats.GetAchievement(AchievementsManager.AchievementIdSurvive2, out achieved);
         Assert.False(achieved);
     }

@@ -54,7 +54,7 @@ public class StartJobsTests : GameTest
     public void NewGame_CasualWithSeedAndTutorials_StartsTheBaseWithSurvivorsAndItems()
     {
         Boot();
-        Run("click newButton", "click casualDifficulty/toggle", "type seed " + Seed, "click enableTutorials", "click startButton", "wait 30");
+        Run("click newButton", "click casualDifficulty/toggle", "type seed " + Seed, "click startButton", "wait 30");
         string screen = Run("screen");
         Assert.StartsWith("scene RegionScene", screen);
         Assert.Contains("text \"00:00: Game Started\"", screen);
@@ -160,8 +160,8 @@ public class StartJobsTests : GameTest
     public void KeyBindings_ChangedOnTheTitleScreenAreStoredObeyedAndReset()
     {
         Boot();
-        // Pause is the ninth row (the rows share one path).
-        Run("click settingsbutton", "click controlsButton", "click keyBindingSlabPrefab(Clone)/toggle#9", "key P");
+        // Pause is the ninth row (the rows share one path); a mouse click while it waits is not taken for a key.
+        Run("click settingsbutton", "click controlsButton", "click keyBindingSlabPrefab(Clone)/toggle#9", "mouse 0 0", "key P");
         Assert.Equal("P", Child(KeyBindingRow("Pause"), "selectedKeyLabel").GetComponent<Text>().text);
         Restart();
         StartNewGame(Seed, boot: false);
@@ -242,6 +242,7 @@ public class StartJobsTests : GameTest
         WithDataFolder("Kiosk", () =>
         {
             StartNewGame(Seed);
+            Assert.DoesNotContain("restartButton", Run("screen"));
             Run("seconds 2.5");
             Assert.Contains("inactiveText: text \"Game will restart in... 3\"", Run("screen"));
             Run("seconds 3.5");
@@ -269,8 +270,9 @@ public class StartJobsTests : GameTest
         Assert.NotEqual(first, MapFingerprint());
     }
 
+    // Two new games with the seed field emptied (or not a number) start with random seeds, each its own.
     [Theory]
-    [InlineData("", "Seed: ")]
+    [InlineData("\"\"", "")]
     [InlineData("not-a-seed", "Invalid seed")]
     public void AnEmptyOrInvalidSeedStartsWithARandomOne(string typed, string logged)
     {
@@ -280,6 +282,9 @@ public class StartJobsTests : GameTest
         try
         {
             StartNewGame(typed);
+            Assert.Equal(typed.Trim('"'), MainMenuScript.seed);
+            Restart();
+            StartNewGame(typed, boot: false);
         }
         finally
         {
@@ -287,7 +292,9 @@ public class StartJobsTests : GameTest
         }
         Assert.Equal("RegionScene", EngineHost.ActiveSceneName);
         Assert.Contains(logged, log);
-        Assert.DoesNotContain("Seed: 0\n", log);
+        string[] seeds = log.Split('\n').Where(l => l.StartsWith("Seed: ")).ToArray();
+        Assert.Equal(2, seeds.Distinct().Count());
+        Assert.DoesNotContain("Seed: 0", seeds);
         Assert.Equal(3, BaseRegion.survivors.AllSurvivors.Count());
     }
 
@@ -312,7 +319,7 @@ public class StartJobsTests : GameTest
     public void TutorialsOff_NoHelpOpensByItself()
     {
         Boot();
-        Run("click newButton", "type seed " + Seed);
+        Run("click newButton", "type seed " + Seed, "click enableTutorials");
         Assert.False(UnityEngine.Object.FindObjectOfType<NewGamePanelScript>().GetComponentsInChildren<Toggle>().Single(t => t.name == "enableTutorials").isOn);
         Run("click startButton", "wait 10");
         Assert.DoesNotContain("helpPanel", Run("key M", "screen"));

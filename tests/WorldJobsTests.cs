@@ -35,9 +35,10 @@ public class WorldJobsTests : GameTest
         Run("rmouse " + (worldPosition.x + 0.5f) + " " + (worldPosition.y + 0.5f));
     }
 
+    // After the camera's slide to the team at the start of combat, so each click lands on the unit's tile.
     private void SelectUnits(IEnumerable<CombatUnit> units)
     {
-        Run("hold LeftShift");
+        Run("wait 60", "hold LeftShift");
         foreach (CombatUnit unit in units)
         {
             ClickTile(unit.WorldPosition.x, unit.WorldPosition.y);
@@ -368,11 +369,12 @@ public class WorldJobsTests : GameTest
         Assert.Equal(Formulas.GetHitChance(shooter, guard, tower.TowerType.BonusCover, 0, false, effects), shooter.GetHitChance(guard), 4);
     }
 
-    // The event's popup closed, then the Defense Preparations list (Escape does not close it; Done does).
+    // The event's popup closed, then the Defense Preparations list (no close button, Escape does not close it; Done does).
     private void PrepareDefense()
     {
         Run("click randomEventPanel/closeButton");
         Assert.Contains("defenseLaunchPanel/titleLabel: text \"Defense Preparations\"", Screen());
+        Assert.DoesNotContain("defenseLaunchPanel/closeButton", Screen());
         Run("key Escape");
         Assert.Contains("defenseLaunchPanel/titleLabel: text \"Defense Preparations\"", Screen());
     }

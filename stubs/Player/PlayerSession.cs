@@ -117,9 +117,11 @@ namespace Player
             return (button == PointerEventData.InputButton.Right ? "right-clicked " : "clicked ") + path;
         }
 
-        // The button goes down over the object (null: off the UI) in one frame and up in the next, as a real click does.
+        // The pointer moves onto the object (null: it stays, off the UI) and the button goes down there in one frame and
+        // up in the next, as a real click does.
         private void PressOnUi(GameObject target, PointerEventData.InputButton button)
         {
+            PointerOn(target);
             int mouseButton = button == PointerEventData.InputButton.Right ? 1 : 0;
             EngineHost.MouseButtonDown(mouseButton);
             HostInput.PointerDown(target, button);
@@ -216,6 +218,7 @@ namespace Player
         // A UI object pressed, dragged by (dx, dy) screen pixels and released over itself (it moves with the pointer).
         private string UiDrag(GameObject target, float dx, float dy)
         {
+            PointerOn(target);
             Vector3 start = Input.mousePosition;
             DragPointer(target, t => start + new Vector3(dx * t, dy * t, 0f));
             return "dragged " + PathOf(target);
@@ -246,6 +249,15 @@ namespace Player
             HostInput.PointerUp(target);
             Frame();
             Frames(SettleFrames);
+        }
+
+        // A UI object's position under a canvas is its screen point (the canvases cover the screen).
+        private static void PointerOn(GameObject target)
+        {
+            if (target != null && target.GetComponentInParent<Canvas>() != null)
+            {
+                EngineHost.SetMousePosition(target.transform.position);
+            }
         }
 
         private void MoveMouse(float x, float y)
@@ -315,6 +327,10 @@ namespace Player
                 if (image.enabled)
                 {
                     parts.Append(" image ").Append(image.sprite != null ? image.sprite.name : "(none)");
+                    if (!image.color.Equals(Color.white))
+                    {
+                        parts.Append(" color ").Append(image.color);
+                    }
                 }
             }
             foreach (RawImage image in go.GetComponents<RawImage>())

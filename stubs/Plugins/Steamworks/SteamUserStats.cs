@@ -1,6 +1,6 @@
-// Stands in for Steamworks.NET's SteamUserStats: the in-memory Steam client's achievements for this run.
-// Like Steam, it accepts achievement changes only once the current stats have been received, and answers
-// requests with callbacks (see SteamAPI.RunCallbacks).
+// Stands in for Steamworks.NET's SteamUserStats: the in-memory Steam client's achievements for this run (each one
+// stored is one log line). Like Steam, it accepts achievement changes only once the current stats have been
+// received, and answers requests with callbacks (see SteamAPI.RunCallbacks).
 using System.Collections.Generic;
 
 namespace Steamworks
@@ -43,8 +43,8 @@ namespace Steamworks
 		}
 
 		/// <summary>
-		/// Sends the changes: a UserAchievementStored_t for each newly unlocked achievement, then a UserStatsStored_t,
-		/// on a later frame. False before the current stats are received.
+		/// Sends the changes: a UserAchievementStored_t (and a log line) for each newly unlocked achievement, then a
+		/// UserStatsStored_t, on a later frame. False before the current stats are received.
 		/// </summary>
 		public static bool StoreStats()
 		{
@@ -54,6 +54,7 @@ namespace Steamworks
 			}
 			foreach (string name in unstored)
 			{
+				UnityEngine.Debug.Log("Steam achievement stored: " + name);
 				SteamAPI.Queue(new UserAchievementStored_t { m_nGameID = GameID, m_rgchAchievementName = name, m_nCurProgress = 0, m_nMaxProgress = 0 });
 			}
 			unstored.Clear();

@@ -4,8 +4,8 @@
 //   component type -> an existing one in the loaded scene (not for a prefab, and not one made as another script's field;
 //                     else in the object's own hierarchy), else a new child named
 //                     after the field holding that component (engine component types such as Text, Image, Button,
-//                     SpriteRenderer or Transform always get their own new child; Camera, Canvas and EventSystem are
-//                     looked up like script types);
+//                     SpriteRenderer or Transform always get their own new child, an Image with a blank placeholder
+//                     sprite; Camera, Canvas and EventSystem are looked up like script types);
 //   GameObject     -> a new child named after the field;
 //   a field named "...prefab" (a GameObject or component passed to Instantiate) -> a placeholder prefab, not in the scene,
 //                     as Resources.Load gives;
@@ -145,6 +145,8 @@ namespace UnityEngine
             Transform child = NewChild(owner, name);
             Component part = Engine.AddComponent(child.go, concrete);
             if (part != null) fieldParts.AddOrUpdate(part, owner);
+            // An image shows the art the prefab holds: missing art is a blank placeholder.
+            if (part is UI.Image image) image.sprite = (Sprite)Resources.Placeholder(typeof(Sprite), name);
             return part;
         }
 

@@ -65,9 +65,10 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return _mousePosition; } }
 
-        public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key); }
+        // The mouse buttons are keys Mouse0..Mouse2 too.
+        public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key) || GetMouseButton(key - KeyCode.Mouse0); }
 
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key) || GetMouseButtonDown(key - KeyCode.Mouse0); }
 
         public static bool anyKey
         {

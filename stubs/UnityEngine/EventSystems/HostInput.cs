@@ -203,7 +203,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>Types text into the selected InputField if it has the focus.</summary>
+        /// <summary>Types text into the selected InputField if it has the focus; no text deletes what the field holds.</summary>
         public static void TypeText(string text)
         {
             pending.Enqueue(() =>
@@ -212,6 +212,10 @@ namespace UnityEngine.EventSystems
                 if (field == null)
                 {
                     return;
+                }
+                if (text.Length == 0)
+                {
+                    field.text = "";
                 }
                 foreach (char c in text)
                 {

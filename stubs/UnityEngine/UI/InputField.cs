@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.UI.InputField: a single-line text box. Selecting it gives it the focus; typed characters
-// replace the text at first (all of it is selected on focus, as in Unity) and are then appended; Return or losing
-// the selection ends the edit (onEndEdit). Setting text fires onValueChanged. The host types through
+// Stand-in for UnityEngine.UI.InputField: a single-line text box. Selecting or clicking it gives it the focus; typed
+// characters replace the text at first (all of it is selected on focus, as in Unity) and are then appended; Return or
+// losing the selection ends the edit (onEndEdit). Setting text fires onValueChanged. The host types through
 // EventSystems.HostInput.
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -73,6 +73,16 @@ namespace UnityEngine.UI
         {
             base.OnSelect(eventData);
             ActivateInputField();
+        }
+
+        /// <summary>A left click gives the field the focus, also while it is still the selected object.</summary>
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            if (eventData.button == PointerEventData.InputButton.Left && !m_AllowInput)
+            {
+                ActivateInputField();
+            }
         }
 
         public override void OnDeselect(BaseEventData eventData)

@@ -1,10 +1,12 @@
 // Stand-in for UnityEngine.UI.Slider: a value between 0 and 1 (Unity's default range); setting a new value fires
-// onValueChanged.
+// onValueChanged. A press or drag with the left button sets the value from the pointer's place across the slider,
+// left to right.
+using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         public class SliderEvent : UnityEvent<float>
         {
@@ -34,6 +36,24 @@ namespace UnityEngine.UI
             }
             m_Value = newValue;
             m_OnValueChanged.Invoke(newValue);
+        }
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            OnDrag(eventData);
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsInteractable())
+            {
+                return;
+            }
+            RectTransform rect = (RectTransform)transform;
+            Vector2 localPoint;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out localPoint);
+            Set((localPoint.x - rect.rect.x) / rect.rect.width);
         }
     }
 }
