@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using UnityEngine;
 using Xunit;
 
 public class BaseJobs2Tests : GameTest
@@ -92,6 +93,9 @@ public class BaseJobs2Tests : GameTest
         Run("rclick \"ResearchSlabPrefab (firearms)\"", "rclick \"ResearchUnlockSlabPrefab (pistol)\"", "rclick requiredWorkstationRightclickAction",
             "click objectInfoPanel/closeButton", "key I", "rclick \"ItemSlabPrefab (wood)\"", "click backButton");
         Assert.Single(Lines("inventoryPanel/titleLabel: text \"Inventory\""));
+        // An item that can't be crafted shows no crafting controls (none kept from the item before).
+        Run("rclick \"ItemSlabPrefab (cannedfood)\"", "rclick \"CostSlabPrefab (berries)\"");
+        Assert.EndsWith("(hidden)", Lines("itemInfoPanel/").Single(l => l.Contains("/autoCraftToggle:")));
     }
 
     [Fact]
@@ -151,6 +155,7 @@ public class BaseJobs2Tests : GameTest
         Assert.Null(hank.Weapon);
         Assert.Equal(1, Count("knife"));
         Assert.Equal(unarmed, hank.Damage);
+        Assert.Empty(Lines("SurvivorInfo/weaponSlab/itemImage: image item_knife"));
     }
 
     [Fact]
@@ -175,6 +180,11 @@ public class BaseJobs2Tests : GameTest
         // Random shows the new hair in its selector.
         Run("click randomButton");
         Assert.Single(Lines("survivorCustomizer/hairSelection/valueLabel: text \"" + (System.Array.IndexOf(hank.Type.HairPrefabs, hank.HairPrefab) + 1) + "\""));
+
+        // The shirt colour follows the picker's hue slider.
+        string shirt = Lines("survivorCustomizer/shirtImage").Single();
+        Run("click shirtColorSelection/button", "uidrag hueSlider 20 0");
+        Assert.NotEqual(shirt, Lines("survivorCustomizer/shirtImage").Single());
     }
 
     [Fact]
@@ -208,10 +218,10 @@ public class BaseJobs2Tests : GameTest
         Console("spawn object workbench 12 12");
         Run("key C", "rclick \"ItemSlabPrefab (leatherjacket)\"", "click autoCraftToggle", "type autoCraftMin 2");
         // A minimum above the maximum raises the maximum; the stock (0) is below 2, so 2 are ordered.
-        Assert.Single(Lines("itemInfoPanel/autoCraftMax: input \"2\""));
+        Assert.Single(Lines("itemInfoPanel/craftingArea/autoCraftMax: input \"2\""));
         Assert.Equal(2, GameState.Instance.productionInventory.GetItemCount("leatherjacket"));
         Assert.Equal(6, Count("scraps"));
-        Assert.Single(Lines("itemInfoPanel/craftButton: button (not interactable)"));
+        Assert.Single(Lines("itemInfoPanel/craftingArea/craftButton: button (not interactable)"));
 
         // With autocraft off an order can be cancelled, which gives its costs back.
         Run("click autoCraftToggle", "click cancelCraftButton");
@@ -287,9 +297,13 @@ public class BaseJobs2Tests : GameTest
         Assert.Equal("leatherjacket", Survivor("Hank").Armor.Id);
         Assert.True(Survivor("Hank").Defense > 0f);
 
-        // An empty name is not taken.
+        // An empty name is not taken: the field gets the name back and the survivor is not edited (closing the panel
+        // leaves the figure on the map as it was).
+        GameObject figure = GameObject.Find("Combatant Hank");
         Run("click customizeButton", "type nameInput \"\"");
-        Assert.Equal("Hank", Survivor("Hank").Name);
         Assert.Single(Lines("survivorCustomizer/nameInput: input \"Hank\""));
+        Run("click survivorCustomizer/closeButton");
+        Assert.Equal("Hank", Survivor("Hank").Name);
+        Assert.Same(figure, GameObject.Find("Combatant Hank"));
     }
 }

@@ -60,13 +60,10 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return _mousePosition; } }
 
-        public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key); }
+        // The mouse buttons are keys Mouse0..Mouse2 too.
+        public static bool GetKey(KeyCode key) { return heldLastFrame.Contains(key) || GetMouseButton(key - KeyCode.Mouse0); }
 
-        // As in Unity, the mouse key codes stand for the mouse buttons.
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return down.Contains(key) || key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2 && buttonsDown[key - KeyCode.Mouse0];
-        }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key) || GetMouseButtonDown(key - KeyCode.Mouse0); }
 
         public static bool anyKey
         {

@@ -16,6 +16,7 @@ namespace UnityEngine
 			m_Height = height;
 		}
 
+		public float x { get { return m_XMin; } }
 		public float width { get { return m_Width; } }
 		public float height { get { return m_Height; } }
 
