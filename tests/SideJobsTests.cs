@@ -1,11 +1,11 @@
 // The jobs beside play: the debug console and debug keys, achievements, analytics, mods
 // and the cellular automata test scene, each played through the Player's start.
 using System;
-using Apocalypse.CellularAutomata;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Apocalypse.CellularAutomata;
 using Player;
 using Steamworks;
 using UnityEngine;
