@@ -96,6 +96,8 @@ public class BaseJobs2Tests : GameTest
         // An item that can't be crafted shows no crafting controls (none kept from the item before).
         Run("rclick \"ItemSlabPrefab (cannedfood)\"", "rclick \"CostSlabPrefab (berries)\"");
         Assert.EndsWith("(hidden)", Lines("itemInfoPanel/").Single(l => l.Contains("/autoCraftToggle:")));
+        Assert.EndsWith("(hidden)", Lines("itemInfoPanel/").Single(l => l.Contains("/costsTitle/textObj:")));
+        Assert.All(Lines("itemInfoPanel/").Where(l => l.Contains("/costsList/")), l => Assert.EndsWith("(hidden)", l));
     }
 
     [Fact]
