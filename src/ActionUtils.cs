@@ -121,7 +121,7 @@ public static class ActionUtils
 				var otherParams = new object[actionParams.Length - i];
 				for (int j = i; j < actionParams.Length; j++)
 				{
-					otherParamsStr += actionParams[j].GetType().ToString() + ", ";
+					otherParamsStr += actionParams[j] == null ? "null, " : actionParams[j].GetType().ToString() + ", ";
 					otherParams[j - i] = actionParams[j];
 				}
 				result[i] = otherParams;
