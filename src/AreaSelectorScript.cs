@@ -103,7 +103,7 @@ public abstract class AreaSelectorScript : MonoBehaviour
             }
 
             // Clicks over UI elements do not start a selection.
-            if (IsTileSelectionStarted() && !EventSystem.current.IsPointerOverGameObject())
+            if (mapMousePosition != null && IsTileSelectionStarted() && !EventSystem.current.IsPointerOverGameObject())
                 StartTileSelected(mapMousePosition);
 
             if (ShouldStopSelection())
