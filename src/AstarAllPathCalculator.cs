@@ -252,10 +252,11 @@ public class AstarAllPathCalculator {
         int distance = distances[currentX, currentY] + GetEdgeCost(currentX, currentY, x, y);
         if (distance < distances[x, y]) {
             // Only the first discovery inserts the tile into the heap. A later, cheaper distance
-            // changes the array but not the heap priority, so the tile is extracted at its
-            // first-recorded priority.
+            // updates its heap priority too.
             if (distances[x, y] == Int32.MaxValue)
                 openNodes.Insert(GetPositionId(x, y), distance);
+            else
+                openNodes.Update(GetPositionId(x, y), distance);
             distances[x, y] = distance;
             parentsX[x, y] = currentX;
             parentsY[x, y] = currentY;
