@@ -47,6 +47,10 @@ public class CombatUnit : IIdentifiable, IStateOwner<CombatUnit>
 	private HashSet<CombatUnit> attackedBy = new HashSet<CombatUnit>();
 	private Dictionary<AbilityType, int> abilityUses = new Dictionary<AbilityType, int>();
 
+	private class CoroutineHost : MonoBehaviour
+	{
+	}
+
 	public CombatUnit(CombatantScript combatantScript, CombatManager combatManager)
 	{
 		this.combatManager = combatManager;
@@ -59,7 +63,7 @@ public class CombatUnit : IIdentifiable, IStateOwner<CombatUnit>
 
 		// A dedicated GameObject runs this unit's coroutines, so Destroy must remove it to stop
 		// both loops.
-		coroutineRunner = new GameObject("CombatUnit-" + combatant.Name).AddComponent<MonoBehaviour>();
+		coroutineRunner = new GameObject("CombatUnit-" + combatant.Name).AddComponent<CoroutineHost>();
 		coroutineRunner.StartCoroutine(MainLoop());
 		coroutineRunner.StartCoroutine(VisibilityLoop());
 
