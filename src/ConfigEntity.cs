@@ -52,10 +52,10 @@ public class ConfigEntity {
                 if (parentsToRemove.Count > 0)
                 {
                     string parents = null;
-                    // Removing by stored index shifts later entries, and only the last "parents"
+                    // Removed from the end so stored indices stay valid, and only the last "parents"
                     // value is kept.
-                    foreach (int r in parentsToRemove) {
-                        parents = entries[r].Value;
+                    foreach (int r in Enumerable.Reverse(parentsToRemove)) {
+                        if (parents == null) { parents = entries[r].Value; }
                         entries.RemoveAt(r);
                     }
                     string[] parentKeys = parents.Split(new char[] { ',' });
