@@ -78,8 +78,9 @@ public class ConfigParser {
             }
             if ( commentedLines || line.Trim().Length == 0 || line.Trim()[0] == '#') { continue; }
 
-            // A line without "=" gives only one cell, so reading cells[1] throws.
+            // A line without "=" gives only one cell and is skipped.
             var cells = line.Split("="[0], 2);
+            if (cells.Length < 2) { Debug.LogWarning("Config line without '=' in " + fileName + ": " + line); continue; }
             entries.Add(new KeyValuePair<string, string>(cells[0].Trim(), cells[1].Trim()));
         }
 
