@@ -166,9 +166,11 @@ public class EffectManager {
 			}
 		}
 		
-		// The disable-on-update key itself also passes through this loop, so its value must parse
-		// as a float.
+		// The disable-on-update key is skipped in this loop, since its value is an id list.
 		foreach(string key in effect.Effects.Keys) {
+			if(key == ConfigConstants.EffectDisableOnUpdate) {
+				continue;
+			}
 			if(!multipliers.ContainsKey(key)) {
 				multipliers[key] = 1f;
 				absoluteValues[key] = 0f;
