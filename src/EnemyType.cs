@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -60,15 +61,15 @@ public class EnemyType : TypeBase {
 		IconSprite = entity.HasChild(ConfigConstants.PropertyIcon) ? entity.GetValue (ConfigConstants.PropertyIcon) : "enemy_icon_" + id;
 		Name = entity.GetValue (ConfigConstants.PropertyName);
 		
-		Damage = float.Parse (entity.GetValue (ConfigConstants.PropertyDamage));
-		Range = float.Parse (entity.GetValue (ConfigConstants.PropertyRange));
-		AttackSpeed = float.Parse (entity.GetValue (ConfigConstants.PropertyAttackSpeed));
-		Accuracy = float.Parse (entity.GetValue (ConfigConstants.PropertyAccuracy));
+		Damage = float.Parse (entity.GetValue (ConfigConstants.PropertyDamage), CultureInfo.InvariantCulture);
+		Range = float.Parse (entity.GetValue (ConfigConstants.PropertyRange), CultureInfo.InvariantCulture);
+		AttackSpeed = float.Parse (entity.GetValue (ConfigConstants.PropertyAttackSpeed), CultureInfo.InvariantCulture);
+		Accuracy = float.Parse (entity.GetValue (ConfigConstants.PropertyAccuracy), CultureInfo.InvariantCulture);
 		// Evasion and defense are optional and default to 0; damage, range, attack speed, accuracy
 		// and health are required and throw if missing.
-		Evasion = float.Parse (entity.GetValueOrDefault (ConfigConstants.PropertyEvade, "0"));
-		Defense = float.Parse (entity.GetValueOrDefault (ConfigConstants.PropertyDefense, "0"));
-		BaseHealth = float.Parse (entity.GetValue (ConfigConstants.PropertyHealth));
+		Evasion = float.Parse (entity.GetValueOrDefault (ConfigConstants.PropertyEvade, "0"), CultureInfo.InvariantCulture);
+		Defense = float.Parse (entity.GetValueOrDefault (ConfigConstants.PropertyDefense, "0"), CultureInfo.InvariantCulture);
+		BaseHealth = float.Parse (entity.GetValue (ConfigConstants.PropertyHealth), CultureInfo.InvariantCulture);
 
 		Loot = Utils.GetInventoryFromConfig (entity, ConfigConstants.PropertyLoot);
 
@@ -80,13 +81,13 @@ public class EnemyType : TypeBase {
 
 		// All three difficulty values are scaled by the same factor so they stay comparable to
 		// each other.
-		DifficultyValue = float.Parse (entity.GetValue (ConfigConstants.PropertyDifficultyValue)) * ConfigUtils.DifficultyEnemyValue;
-		MinDifficulty = float.Parse (entity.GetValue (ConfigConstants.PropertyMinimumDifficulty)) * ConfigUtils.DifficultyEnemyValue;
+		DifficultyValue = float.Parse (entity.GetValue (ConfigConstants.PropertyDifficultyValue), CultureInfo.InvariantCulture) * ConfigUtils.DifficultyEnemyValue;
+		MinDifficulty = float.Parse (entity.GetValue (ConfigConstants.PropertyMinimumDifficulty), CultureInfo.InvariantCulture) * ConfigUtils.DifficultyEnemyValue;
 		// With no maximum, float.MaxValue is used as an effectively unbounded ceiling before
 		// scaling.
-		MaxDifficulty = float.Parse (entity.GetValueOrDefault (ConfigConstants.PropertyMaximumDifficulty, float.MaxValue.ToString())) * ConfigUtils.DifficultyEnemyValue;
-		WalkAnimationSpeedMultiplier = float.Parse (entity.GetValue (ConfigConstants.PropertyWalkAnimationSpeedMultiplier));
-		MaxSpeed = float.Parse (entity.GetValue (ConfigConstants.PropertyMaxSpeed));
+		MaxDifficulty = float.Parse (entity.GetValueOrDefault (ConfigConstants.PropertyMaximumDifficulty, float.MaxValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture) * ConfigUtils.DifficultyEnemyValue;
+		WalkAnimationSpeedMultiplier = float.Parse (entity.GetValue (ConfigConstants.PropertyWalkAnimationSpeedMultiplier), CultureInfo.InvariantCulture);
+		MaxSpeed = float.Parse (entity.GetValue (ConfigConstants.PropertyMaxSpeed), CultureInfo.InvariantCulture);
 		
 		// The description falls back to a text key built from the id; if no text is found, the key
 		// itself is returned.
