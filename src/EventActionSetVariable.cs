@@ -30,11 +30,11 @@ public class EventActionSetVariable : EventStepAction {
                 break;
             case "survivor":
                 var survivor = GetSurvivor(randomEvent, formula);
-                // The _uid entry is always written, -1 when there are no survivors; the name and
-                // pronoun entries are then left unset.
+                // The _uid entry is always written, -1 when there are no survivors; the name entry
+                // is then null and the pronoun entries are left unset.
                 randomEvent.eventData[var + "_uid"] = survivor == null ? -1 : survivor.Uid;
+                randomEvent.eventData[var] = survivor == null ? null : survivor.Name;
                 if (survivor != null) {
-                    randomEvent.eventData[var] = survivor.Name;
                     randomEvent.eventData[var + "_heshe"] = TextUtils.GetText(survivor.Type.IsMale ? "general.male.he" : "general.female.she");
                     randomEvent.eventData[var + "_hisher"] = TextUtils.GetText(survivor.Type.IsMale ? "general.male.his" : "general.female.her");
                     randomEvent.eventData[var + "_hesheC"] = Utils.CapitalizeWord(TextUtils.GetText(survivor.Type.IsMale ? "general.male.he" : "general.female.she"));
