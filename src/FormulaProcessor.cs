@@ -321,6 +321,10 @@ public abstract class FormulaComponent
 
         if (parts.Count == 1)
         {
+            // a single parenthesised group: parse its contents
+            if (parts[0] != formula.Trim())
+                return Parse(parts[0]);
+
             // constant or variable
             float constVal;
             // TryParse uses the current culture, so the decimal separator depends on the locale.
