@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Only the per-setting level names are serialized; multipliers are rebuilt from config on first
@@ -77,7 +78,7 @@ public class GameDifficulty {
 
     private float GetDifficultySetting(string level, string difficultySetting) {
         // The config value must parse as a float, or float.Parse throws.
-        return float.Parse(ConfigUtils.GeneralConfig.GetValue(ConfigConstants.Difficulty + "." + level + "." + difficultySetting));
+        return float.Parse(ConfigUtils.GeneralConfig.GetValue(ConfigConstants.Difficulty + "." + level + "." + difficultySetting), CultureInfo.InvariantCulture);
     }
 
     private string GetCommonDifficulty() {
