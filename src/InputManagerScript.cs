@@ -387,7 +387,7 @@ public class InputManagerScript : MonoBehaviour
         // The query is lazy and runs again for each listener. A listener is called once per KeyId
         // pressed this frame, so bindings that share a KeyCode produce several calls.
         var keyIds = ((KeyId[])Enum.GetValues(typeof (KeyId))).Where(x => Input.GetKeyDown(KeyBindingUtils.GetKeycode(x)));
-        foreach (var action in actions)
+        foreach (var action in new List<Action<KeyId>>(actions))
         {
             foreach(var keyId in keyIds)
             {
