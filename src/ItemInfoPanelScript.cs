@@ -161,9 +161,9 @@ public class ItemInfoPanelScript : InfoPanelBase<ItemType>
 		{
 			autoCraftMin.text = "9999";
 		}
-		// Empty counts as 0; text that is not a number makes long.Parse throw.
-		long min = string.IsNullOrEmpty(autoCraftMin.text) ? 0 : long.Parse(autoCraftMin.text);
-		long max = string.IsNullOrEmpty(autoCraftMax.text) ? 0 : long.Parse(autoCraftMax.text);
+		// Empty or non-numeric text counts as 0.
+		long min = ParseAutocraftValue(autoCraftMin.text);
+		long max = ParseAutocraftValue(autoCraftMax.text);
 		// The bounds keep min no greater than max: a higher min raises max to match.
 		if (min > max)
 		{
@@ -178,8 +178,8 @@ public class ItemInfoPanelScript : InfoPanelBase<ItemType>
 		{
 			autoCraftMax.text = "9999";
 		}
-		long min = string.IsNullOrEmpty(autoCraftMin.text) ? 0 : long.Parse(autoCraftMin.text);
-		long max = string.IsNullOrEmpty(autoCraftMax.text) ? 0 : long.Parse(autoCraftMax.text);
+		long min = ParseAutocraftValue(autoCraftMin.text);
+		long max = ParseAutocraftValue(autoCraftMax.text);
 		// A lower max pulls min down to match.
 		if (min > max)
 		{
@@ -191,10 +191,16 @@ public class ItemInfoPanelScript : InfoPanelBase<ItemType>
 	protected void SetAutoCraft()
     {
 		bool autoCraftOn = autoCraftToggle.isOn;
-		long autoCraftMinVal = string.IsNullOrEmpty(autoCraftMin.text) ? 0 : long.Parse(autoCraftMin.text);
-		long autoCraftMaxVal = string.IsNullOrEmpty(autoCraftMax.text) ? 0 : long.Parse(autoCraftMax.text);
+		long autoCraftMinVal = ParseAutocraftValue(autoCraftMin.text);
+		long autoCraftMaxVal = ParseAutocraftValue(autoCraftMax.text);
 		GameState.Instance.craftingManager.SetAutoCraft(this.crafting.Id, autoCraftOn, autoCraftMinVal, autoCraftMaxVal);
 
+	}
+
+	private static long ParseAutocraftValue(string text)
+	{
+		long value;
+		return long.TryParse(text, out value) ? value : 0;
 	}
 
 	protected void CraftClicked()
