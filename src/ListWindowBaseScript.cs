@@ -98,11 +98,11 @@ public abstract class ListWindowBaseScript<T, P> : WindowPanelBaseScript where T
     /// </summary>
     protected override void RefreshDisplay()
     {
-        bool activeInHierarchy = gameObject.activeInHierarchy;
+        bool activeSelf = gameObject.activeSelf;
         gameObject.SetActive(true);
         ListComponent.RefreshDisplay();
         ResizeWindow();
-        gameObject.SetActive(activeInHierarchy);
+        gameObject.SetActive(activeSelf);
     }
 
     protected virtual UnityEngine.Events.UnityAction GetOnClick(T item)
