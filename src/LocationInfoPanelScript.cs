@@ -71,6 +71,7 @@ public class LocationInfoPanelScript : WindowPanelBaseScript
 		{
 			ItemSlabScript slab = Instantiate<ItemSlabScript>(itemPrefab).GetComponent<ItemSlabScript>();
 			slab.transform.SetParent(lootGrid.transform);
+			slab.transform.localScale = Vector3.one;
 			slab.Initialize(item, null, itemProperties);
 		}
 	}
