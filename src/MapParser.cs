@@ -66,11 +66,11 @@ public class MapParser
             }
             else if (line.ToLower().StartsWith("objects."))
             {
-                // "objects.tree = 3,4" becomes the key "tree" with the value "3". Anything after
-                // the first comma is dropped, so each key keeps a single id here.
-                var objectParts = line.Trim(',').Split(',')[0].Trim().Split('=');
+                // "objects.tree = 3,4" becomes the key "tree" with the value "3,4". Empty fields
+                // are dropped, so each key keeps all of its ids here.
+                var objectParts = line.Trim().Trim(',').Split('=');
                 var objName = objectParts[0].Split('.')[1].Trim();
-                var objId = objectParts[1].Trim();
+                var objId = string.Join(",", objectParts[1].Split(',').Select(part => part.Trim()).Where(part => part.Length > 0).ToArray());
 
                 objectKeys[objName] = objId;
             }
@@ -273,11 +273,14 @@ public class MapParser
             innerRing = new List<MapPosition>(options.Cast<MapPosition>().
 				Where(position => Utils.GetDistanceMultiplied(firstPosition, position, 141) <= distance * 100));
             distance++;
-        } while (innerRing.Count < count);
+        } while (innerRing.Count < count && innerRing.Count < options.Count);
 
-        // Draws count distinct positions without replacement from the ring.
+        // Draws count distinct positions without replacement from the ring. When the map has
+        // fewer such positions than count, the draws start again on all of them.
         for (var i = 0; i < count; i++)
         {
+            if (innerRing.Count == 0)
+                innerRing = new List<MapPosition>(options);
             var index = UnityEngine.Random.Range(0, innerRing.Count);
             output[i] = innerRing[index];
             innerRing.RemoveAt(index);
