@@ -93,10 +93,11 @@ public class MinimapPanelScript : MonoBehaviour, IDragHandler, IPointerDownHandl
 		{
 			gameObject.SetActive(true);
 
-			// Centers the minimap camera on the region and fits its height to SizeY, so tall
-			// regions fill the texture vertically.
+			// Centers the minimap camera on the region and fits its size so the whole region
+			// lies inside the texture, whichever side is the limiting one.
 			minimapCamera.transform.position = new Vector3((float)region.SizeX / 2, (float)region.SizeY / 2, minimapCamera.transform.position.z);
-			minimapCamera.orthographicSize = (float)region.SizeY / 2;
+			float textureAspect = (float)minimapImage.mainTexture.width / (float)minimapImage.mainTexture.height;
+			minimapCamera.orthographicSize = Mathf.Max((float)region.SizeY / 2, (float)region.SizeX / 2 / textureAspect);
 			ResizeMinimap();
 		}
 	}
@@ -112,12 +113,15 @@ public class MinimapPanelScript : MonoBehaviour, IDragHandler, IPointerDownHandl
 		float cameraAspect = (float)minimapImage.mainTexture.width / (float)minimapImage.mainTexture.height;
 		float imageAspect = (float)region.SizeX / (float)region.SizeY;
 
-		// Crops the texture horizontally so it matches the region aspect; e.g. a 2:1 region on a
-		// 1:1 texture gives width 2 and shift -0.5.
+		// Crops the texture so it matches the region aspect; e.g. a 1:2 region on a 1:1 texture
+		// gives width 0.5 and shift 0.25, a 2:1 region gives height 0.5 and shift 0.25.
 		float i_c_aspect = imageAspect / cameraAspect;
 		float uv_shift = (1 - i_c_aspect) / 2f;
 
-		minimapImage.uvRect = new Rect(uv_shift, 0f, i_c_aspect, 1f);
+		if (i_c_aspect <= 1f)
+			minimapImage.uvRect = new Rect(uv_shift, 0f, i_c_aspect, 1f);
+		else
+			minimapImage.uvRect = new Rect(0f, (1f - 1f / i_c_aspect) / 2f, 1f, 1f / i_c_aspect);
 
 		float full_size = minimapContainer.rect.width;
 		Debug.Log("FullSize: " + full_size);
