@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class MissionType : TypeBase, IIdentifiable, IDisplayName, ITextAndSprite, IContextCommand
 {
@@ -82,7 +83,7 @@ public class MissionType : TypeBase, IIdentifiable, IDisplayName, ITextAndSprite
 		ActionStr = entity.GetValue (ConfigConstants.PropertyAction);
 
 		// A missing value means no awareness change, and zero adds no line to the description.
-		AwarenessChange = float.Parse(entity.GetValueOrDefault(ConfigConstants.PropertyAwarenessChange, "0"));
+		AwarenessChange = float.Parse(entity.GetValueOrDefault(ConfigConstants.PropertyAwarenessChange, "0"), CultureInfo.InvariantCulture);
 		if (AwarenessChange != 0f) {
 			// Positive values get an explicit plus sign, so 2.5 shows as "+2.5" and -1 as "-1".
 			Description += string.Format("\n\nAwareness: {0}", AwarenessChange > 0f ? "+" + AwarenessChange : AwarenessChange.ToString());
@@ -115,6 +116,10 @@ public class MissionType : TypeBase, IIdentifiable, IDisplayName, ITextAndSprite
 		RegionObject obj = (selectedEntity as RegionTile).WorldObject;
 		// Every requirement must pass; the first failing one sets the reason and stops the check.
 		foreach (var requirement in Requirements) {
+			if (obj == null) {
+				reason = "No object on tile";
+				return false;
+			}
 			float value = obj.GetAttribute (requirement.Key);
 			if (!ConfigUtils.CheckCondition(requirement.Key, value, requirement.Value, out reason)) {
 				return false;
