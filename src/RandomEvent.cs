@@ -80,7 +80,7 @@ public class RandomEvent {
         // The autosave runs while currentStepId still names the previous step.
         if (step.SaveOnStart && !saved)
         {
-            Utils.DebugTime("Autosaving on event {0} step {1}", Type.Id, CurrentStep.Id);
+            Utils.DebugTime("Autosaving on event {0} step {1}", Type.Id, currentStepId);
             saved = true;
             GameManager.Instance.AutoSave();
         }
