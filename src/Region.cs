@@ -507,7 +507,7 @@ public class Region
 		}
 		foreach (var tile in obj.Tiles)
 		{
-			if (!tile.IsPassable)
+			if (!tile.IsPassable && !this.impassableTiles.Contains(tile))
 			{
 				this.impassableTiles.Add(tile);
 			}
