@@ -137,5 +137,7 @@ public class RegionManager
 				GameState.Instance.allObjects.DeleteObject(obj);
 			}
 		}
+
+		regions.Remove(regionId);
 	}
 }
