@@ -402,8 +402,8 @@ public abstract class RegionObject : GameObjectBase
     {
         string[] spriteSet = Type.DynamicSprite.GetCurrentSprite(attributes);
         // The variant index is picked only once. If a later sprite set is shorter than the one it
-        // was picked from, the stored index is reused as it is.
-        if (spriteIndex < 0)
+        // was picked from, a new index is picked from the current set.
+        if (spriteIndex < 0 || spriteIndex >= spriteSet.Length)
             spriteIndex = UnityEngine.Random.Range(0, spriteSet.Length);
 
         return spriteSet[spriteIndex];
