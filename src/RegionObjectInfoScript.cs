@@ -34,6 +34,7 @@ public class RegionObjectInfoScript : WindowPanelBaseScript
         {
             EventDispatch.TriggerRegionObjectSelected(displayedObject, false);
         }
+        ClearSubscriptions();
         displayedTile = tile;
         displayedObject = obj;
 
