@@ -323,14 +323,11 @@ public class RegionTile : ISelectable
 			var visibilityValue = Mathf.Max(Visibility.Cast<KeyValuePair<object, float>>().Where(
 				vis => vis.Key is Survivor).Select(vis => vis.Value).ToArray());
 
-			// Reverse visibility, since darkness is the inverse of how much can be seen.
-			var darkness = (1 - visibilityValue);
-
 			// If visibility is 0.6 or above it's visible, otherwise if it has been seen it'll have a minimal darkening, else
 			// it's PURE BLACK.
-			darkness = darkness < visibilityThreshold ? 0 : 1;
-			// Darkness is snapped to 0 or 1, then capped by the seen amount. For example,
-			// visibility 0.5 gives darkness 0.5, which becomes 1, and a seen tile returns 0.6.
+			var darkness = visibilityValue >= visibilityThreshold ? 0 : 1;
+			// Darkness is 0 or 1, then capped by the seen amount. For example, visibility 0.5
+			// gives darkness 1, and a seen tile returns 0.6.
 			return Mathf.Min(darkness, seen ? seenDarkenAmount : 1);
 		}
 	}
