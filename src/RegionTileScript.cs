@@ -509,6 +509,10 @@ public class RegionTileScript : MonoBehaviour, IClickHandler, IRightClickHandler
         {
             renderer.color = (Color)obj.Tint;
         }
+        else
+        {
+            renderer.color = Color.white;
+        }
 
         // Remove unwanted instances
         foreach (var currentSprite in extraSpriteInstances.Keys.ToList())
