@@ -17,6 +17,8 @@ public class ResourcesPanelScript : MonoBehaviour
     [SerializeField]
     private ResourceSlabScript occultSlab;
 
+    private double foodNutrition;
+
     /// <summary>
     /// Per-hour use for one survivor: rate per time unit times hour length.
     /// </summary>
@@ -55,6 +57,7 @@ public class ResourcesPanelScript : MonoBehaviour
 
     private void Reset()
     {
+        foodNutrition = 0;
         // Food tooltip shows hours left: nutrition divided by hourly hunger and survivor count.
         foodSlab.Initialize(0, TextConstants.TooltipResourceFood,
             amount => Convert.ToInt64(amount / HungerPerHour / Utils.SurvivorCount));
@@ -80,8 +83,9 @@ public class ResourcesPanelScript : MonoBehaviour
     {
         if (item.Properties.ContainsKey(ConfigConstants.PropertyNutrition))
         {
-            // Food counts nutrition, not stacks: 3 items of nutrition 2.5 add 8 after rounding.
-            AddAmount(foodSlab, Convert.ToInt64(item.GetPropertyValue<float>(ConfigConstants.PropertyNutrition, 0f) * amount));
+            // Food counts nutrition, not stacks: the exact total is kept and rounded only for display.
+            foodNutrition += (double)item.GetPropertyValue<float>(ConfigConstants.PropertyNutrition, 0f) * amount;
+            foodSlab.SetAmount(Convert.ToInt64(foodNutrition));
         }
 
         if (item.Id == ConfigConstants.ItemWater)
