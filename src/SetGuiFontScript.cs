@@ -32,6 +32,8 @@ public class SetGuiFontScript : MonoBehaviour {
 	[SerializeField] private bool overrideFont = true;
 	[SerializeField] private bool overrideColor = true;
 	[SerializeField] private bool overrideOutline = true;
+	private int baseTextFontSize = -1;
+	private int baseMeshFontSize = -1;
 
 	
 	/// <summary>
@@ -119,8 +121,8 @@ public class SetGuiFontScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Applies everything from scratch on each call, but size and outline are added on top of the
-	/// current component state rather than reset.
+	/// Applies everything from scratch on each call, but outline is added on top of the current
+	/// component state rather than reset.
 	/// </summary>
 	private void SetFontValues() {
 		if(isTextMesh) {
@@ -136,10 +138,10 @@ public class SetGuiFontScript : MonoBehaviour {
 				mesh.GetComponent<Renderer>().sharedMaterial = font.material;
 				
 				if(fontSizesByFont.ContainsKey(fontName)) {
-					// The config size is an offset added to the current size, so calling
-					// SetFontType twice adds it twice; for example 14 plus an offset of 2 gives
-					// 16, then 18.
-					mesh.fontSize += fontSizesByFont[fontName];
+					if(baseMeshFontSize < 0) {
+						baseMeshFontSize = mesh.fontSize;
+					}
+					mesh.fontSize = baseMeshFontSize + fontSizesByFont[fontName];
 				}
 			}
 		} else {
@@ -152,7 +154,10 @@ public class SetGuiFontScript : MonoBehaviour {
 
 				string fontName = GetFontName(fontType);
 				if(fontSizesByFont.ContainsKey(fontName)) {
-					text.fontSize += fontSizesByFont[fontName];
+					if(baseTextFontSize < 0) {
+						baseTextFontSize = text.fontSize;
+					}
+					text.fontSize = baseTextFontSize + fontSizesByFont[fontName];
 				}
 
 				if(overrideOutline && outlineByFontType.ContainsKey(fontType)) {
