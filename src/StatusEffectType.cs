@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 public class StatusEffectType : TypeBase
 {
@@ -55,7 +56,7 @@ public class StatusEffectType : TypeBase
 			}
 			// The value is passed both raw and as a percentage, so 0.25 also yields "25"; "+-"
 			// becomes "-" so a template with a plus sign reads correctly for negative values.
-			string text = TextUtils.GetText(key, false, effect.Value, (float.Parse(effect.Value) * 100f).ToString()).Replace ("+-", "-");
+			string text = TextUtils.GetText(key, false, effect.Value, (float.Parse(effect.Value, CultureInfo.InvariantCulture) * 100f).ToString()).Replace ("+-", "-");
 			result.Append (text);
 		}
 		return result.ToString ();
