@@ -892,7 +892,7 @@ public class Survivor : Creature, ICombatant, IIdentifiable, IInfoSlab, IDisplay
 	/// <summary>
 	/// The state machine is created lazily on the first tick. A survivor standing on an impassable
 	/// tile is first sent to the nearest passable one. Needs are processed before the state
-	/// executes, and dying in SimulateNeeds does not stop the rest of this method.
+	/// executes, and dying in SimulateNeeds ends this method early.
 	/// </summary>
 	public void Simulate( float timePassed )
 	{
@@ -908,6 +908,8 @@ public class Survivor : Creature, ICombatant, IIdentifiable, IInfoSlab, IDisplay
 		}
 
 		SimulateNeeds( timePassed );
+		if( health <= 0f )
+			return;
 		Heal( HealRate * timePassed );
 
 		DispatchInfoDisplayChanged();
@@ -1004,7 +1006,7 @@ public class Survivor : Creature, ICombatant, IIdentifiable, IInfoSlab, IDisplay
 
 		abilities = null;
 
-		skills.EquipItem ( slotType, item );
+		skills.EquipItem ( slotType, GetEquippedItem( slotType.Id ) );
 		DispatchDisplayChanged();
 		DispatchInfoDisplayChanged();
 	}
