@@ -201,7 +201,10 @@ public class SurvivorSlabScript : SlabBase, IPointerEnterHandler, IEventSystemHa
 		{
 			healthSlider.Value = displayedObj.Health;
 		}
-		survivorName.text = displayedObj.Name;
+		if (survivorName != null)
+		{
+			survivorName.text = displayedObj.Name;
+		}
 		if (showIdle)
 		{
 			if (!displayedObj.IsIdle)
