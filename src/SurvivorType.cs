@@ -38,11 +38,11 @@ public class SurvivorType : TypeBase
 	}
 
 	/// <summary>
-	/// True when the model name contains "male" in any letter case.
+	/// True when the model name contains "male" but not "female", in any letter case.
 	/// </summary>
 	public bool IsMale
 	{
-		get { return ModelName.ToLower().Contains("male"); }
+		get { return ModelName.ToLower().Contains("male") && !ModelName.ToLower().Contains("female"); }
 	}
 
 	public string[] HairPrefabs
