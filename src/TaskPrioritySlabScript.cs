@@ -84,11 +84,16 @@ public class TaskPrioritySlabScript : SlabBase, IPointerEnterHandler, IEventSyst
 		{
 			button.onClick.AddListener(actions.onClick);
 		}
-		// active starts true, so one toggle marks groups missing from the survivor's priority list
-		// as inactive. Calling Initialize again on the same row would flip it back.
+		// active is reset to true, so one toggle marks groups missing from the survivor's priority list
+		// as inactive. Calling Initialize again on the same row gives the same result.
+		active = true;
 		if (!survivor.TaskGroupIdsByPriority.Contains(taskGroup.Type.Id))
 		{
 			ToggleActive();
+		}
+		else
+		{
+			RefreshActiveness();
 		}
 	}
 
