@@ -51,7 +51,10 @@ public class TileReservationManager {
 
     public void RemoveUnit(CombatUnit unit) {
         if (unitToPosition.ContainsKey(unit)) {
-            SetPositionToUnit(unitToPosition[unit], null);
+            MapPosition last = unitToPosition[unit];
+            if (positionToUnit.ContainsKey(last) && positionToUnit[last] == unit) {
+                SetPositionToUnit(last, null);
+            }
             unitToPosition.Remove(unit);
         }
         else {
