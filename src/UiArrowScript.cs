@@ -83,9 +83,9 @@ public class UiArrowScript : MonoBehaviour {
         if (origin == null || destination == null) {
             return;
         }
-        // sizeParent must be set and have a non-zero x scale; a scale of 0.5 gives a multiplier of
-        // 2.
-        sizeMultiplier = 1 / sizeParent.localScale.x;
+        // When set, sizeParent must have a non-zero x scale; a scale of 0.5 gives a multiplier of
+        // 2. Without it no scaling is applied.
+        sizeMultiplier = sizeParent != null ? 1 / sizeParent.localScale.x : 1f;
 
         Vector2 originSize = origin.rect.size;
         Vector2 bottomLeftOrigin = GetBottomLeft(origin);
