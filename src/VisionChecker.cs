@@ -104,13 +104,13 @@ public class VisionChecker {
             if (angle1 > angle2) {
                 // The larger angle is rounded up and the smaller down, so an edge spanning 15 to
                 // 32 degrees covers buckets 1 to 3.
-                start = Mathf.CeilToInt(angle1) / bucketSize;
+                start = Mathf.Min(Mathf.CeilToInt(angle1) / bucketSize, bucketCount - 1);
                 end = Mathf.FloorToInt(angle2) / bucketSize;
             }
             else
             {
                 end = Mathf.FloorToInt(angle1) / bucketSize;
-                start = Mathf.CeilToInt(angle2) / bucketSize;
+                start = Mathf.Min(Mathf.CeilToInt(angle2) / bucketSize, bucketCount - 1);
             }
             // A span of more than 18 buckets means the edge crosses straight up (0/360 degrees),
             // so it is stored at both ends instead of across the long way round, e.g. 350 to 5
