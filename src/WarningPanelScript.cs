@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Linq;
+using System.Globalization;
 
 /// <summary>
 /// Panel of warning icons, one slab per warning, each shown only while its isActive check returns
@@ -148,7 +149,7 @@ public class WarningPanelScript : MonoBehaviour
 			foodTypes = new Dictionary<string, float> ();
 			foreach (ItemType itemType in EntityTypeGetter<ItemType>.GetAllEntities()) {
 				if (itemType.Properties.ContainsKey("nutrition")) {
-					foodTypes [itemType.Id] = float.Parse (itemType.Properties ["nutrition"]);
+					foodTypes [itemType.Id] = float.Parse (itemType.Properties ["nutrition"], CultureInfo.InvariantCulture);
 				}
 			}
 		}
