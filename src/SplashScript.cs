@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,6 +20,8 @@ public class SplashScript : MonoBehaviour
 
     IEnumerator Start()
 	{
+        // The data is written with dot decimals, so numbers are read and written alike on every system.
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Debug.LogFormat("Judgment build {0}\nTime: {1}; UTC: {2}", ConfigUtils.VersionNumber, DateTime.Now, DateTime.UtcNow);
 
         judgmentObj.SetActive(false);
