@@ -136,6 +136,13 @@ public class BaseJobs2Tests : GameTest
         Assert.Single(Lines("inventoryPanel/listGameObject/items/ItemSlabPrefab (physics1)/countLabel: text \"3\""));
         Assert.Single(Lines("ResourcesPanel/scrapsSlab/count: text \"20\""));
         Assert.Single(Lines("ResourcesPanel/scienceSlab/count: text \"3\""));
+
+        // Closed, then opened while the HUD is off: it shows once the HUD is back.
+        Run("key I");
+        Console("set hud");
+        Run("key I");
+        Console("set hud");
+        Assert.Single(Lines("inventoryPanel/listGameObject/items/ItemSlabPrefab (scraps)/countLabel: text \"20\""));
     }
 
     [Fact]
@@ -224,6 +231,9 @@ public class BaseJobs2Tests : GameTest
         Assert.Equal(2, GameState.Instance.productionInventory.GetItemCount("leatherjacket"));
         Assert.Equal(6, Count("scraps"));
         Assert.Single(Lines("itemInfoPanel/craftingArea/craftButton: button (not interactable)"));
+        // Text that is no number counts as 0, as an empty field does.
+        Run("type autoCraftMax -");
+        Assert.Equal(0, GameState.Instance.craftingManager.GetAutocraftMax("leatherjacket"));
 
         // With autocraft off an order can be cancelled, which gives its costs back.
         Run("click autoCraftToggle", "click cancelCraftButton");

@@ -345,5 +345,9 @@ public class BaseJobsTests : GameTest
         Assert.Contains(s[0].Name + " starved to death.", log);
         Assert.True(s[1].Health < health);
         Assert.Equal(new[] { s[1], s[2] }, Survivors);
+        // The step a survivor dies in heals it no more.
+        s[1].Health = 0.045f;
+        s[1].Simulate(1f);
+        Assert.True(s[1].Health <= 0f);
     }
 }

@@ -194,6 +194,7 @@ public class EventJobsTests : GameTest
 
         Assert.Equal(1f, FormulaUtils.CalculateFormula("0.5 + day / 10", numbers));
         Assert.Equal(11f, FormulaUtils.CalculateFormula("(1 + 1) * day + 1", numbers));
+        Assert.Equal(12f, FormulaUtils.CalculateFormula("((day + 1) * 2)", numbers));
         Assert.True(FormulaUtils.CalculateCondition("steptime > delay", numbers, texts));
         Assert.False(FormulaUtils.CalculateCondition("steptime < delay", numbers, texts));
         Assert.True(FormulaUtils.CalculateCondition("[selectedoption] = \"trade\"", numbers, texts));

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Apocalypse.CellularAutomata;
 using UnityEngine;
 using Xunit;
@@ -302,6 +303,10 @@ public class RulesTests : GameTest
             MapPosition[] first = parser.GetEnemyPositions(4, 4, new List<MapPosition>(), 8f);
             MapPosition[] second = parser.GetEnemyPositions(4, 4, first.ToList(), 8f);
             Assert.True(first.All(a => second.All(b => Utils.GetDistanceMultiplied(a, b) >= 800)), map);
+            // More starts than a map has: they are drawn again, and no slot is left empty.
+            Task<MapPosition[]> many = Task.Run(() => parser.GetPlayerPositions(40));
+            Assert.True(many.Wait(5000), map);
+            Assert.DoesNotContain(null, many.Result);
         });
     }
 
@@ -342,6 +347,7 @@ public class RulesTests : GameTest
             new KeyValuePair<string, string>("animals.base.speed", "2"),
             new KeyValuePair<string, string>("animals.base.color", "red"),
             new KeyValuePair<string, string>("animals.base.loot.scraps", "3"),
+            new KeyValuePair<string, string>("animals.wolf.parents", "animals.none"),
             new KeyValuePair<string, string>("animals.wolf.parents", "animals.base"),
             new KeyValuePair<string, string>("animals.wolf.speed", "5"),
             new KeyValuePair<string, string>("animals.wolf.loot", "~null~"),

@@ -1,6 +1,8 @@
 // Jobs from the start: boot, main menu, new game, saves, settings, key bindings, game menu,
 // time control, game over and the idle restart, played through the Player's commands; then the rules they rest on.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -330,6 +332,26 @@ public class StartJobsTests : GameTest
         Assert.Equal("casual", custom.GetDifficultyLevel(GameDifficulty.DifficultySetting.Needs));
         Run("click startButton", "wait 5");
         Assert.Same(custom, GameState.Instance.difficulty);
+    }
+
+    // A system that writes decimals with a comma reads the data's dot decimals alike.
+    [Fact]
+    public void NewGame_OnACommaDecimalSystem_ReadsTheDataAlike()
+    {
+        CultureInfo system = CultureInfo.CurrentCulture;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Boot();
+            Run("click newButton", "click easyDifficulty/toggle", "type seed " + Seed, "click startButton", "wait 10");
+            Assert.Equal(0.8f, GameState.Instance.difficulty.GetDifficultyMultiplier(GameDifficulty.DifficultySetting.Needs));
+            Assert.Equal(1f, FormulaUtils.CalculateFormula("0.5 + day / 10", new Dictionary<string, float> { { "day", 5 } }));
+        }
+        finally
+        {
+            CultureInfo.DefaultThreadCurrentCulture = null;
+            CultureInfo.CurrentCulture = system;
+        }
     }
 
     [Fact]

@@ -177,6 +177,8 @@ public class WorldJobsTests : GameTest
         Run("click notificationDisplayPanel/closeButton");
         CombatManager combat = GameManager.Instance.CombatManager;
         Assert.Same(combat.Region, GameManager.Instance.DisplayedRegion);
+        // The minimap's camera takes in the whole combat map, wider than high.
+        Assert.Equal(combat.Region.SizeX / 2f, GameObject.Find("MinimapCamera").GetComponent<Camera>().orthographicSize);
         List<CombatUnit> enemies = combat.AllEnemies.ToList();
         // Weakened enemies keep the outcome from hanging on the dice.
         foreach (CombatUnit enemy in enemies)
@@ -290,6 +292,9 @@ public class WorldJobsTests : GameTest
         string selected = Screen();
         Assert.Matches("Combatant Werewolf/hitChanceLabel: text \"\\d+%\"", selected);
         Assert.Contains("MainButtonSlabPrefab (ability_grenade)/shortcutLabel: text \"F1\"", selected);
+        // Targeting begun with the pointer off the map: a click there picks nothing, and a right click still cancels.
+        Run("rmouse -3 -3", "key F1", "wait 2", "mouse -3 -3", "rmouse -3 -3");
+        Assert.False(UnityEngine.Object.FindObjectOfType<TargetSelectionManagerScript>().SelectionActive);
         // Over many shots the hits keep to the shown chance.
         float chance = thrower.GetHitChance(wolf);
         Assert.InRange(Enumerable.Range(0, 1000).Count(i => thrower.DoesHitTarget(wolf)) / 1000f, chance - 0.01f, chance + 0.01f);
