@@ -48,7 +48,7 @@ public class EventJobsTests : GameTest
         Run("click " + path + "#" + n);
     }
 
-    // ---------------------------------------------------------------- 33: random events
+    // ---------------------------------------------------------------- random events
 
     [Fact]
     public void EventChoicePaysItsCostsAndLeadsToTheNextStep()
@@ -209,7 +209,7 @@ public class EventJobsTests : GameTest
         Assert.False(FormulaUtils.CalculateCondition("day > 1 &", numbers, texts));
     }
 
-    // ---------------------------------------------------------------- 34: current mission
+    // ---------------------------------------------------------------- current mission
 
     [Fact]
     public void MissionButtonShowsTheScenarioMission()
@@ -232,7 +232,7 @@ public class EventJobsTests : GameTest
         Assert.Equal("Survive", Shown(Screen(), popup + "titleLabel"));
     }
 
-    // ---------------------------------------------------------------- 35: help and tutorials
+    // ---------------------------------------------------------------- help and tutorials
 
     [Fact]
     public void HelpIndexPagesAndBack()
@@ -277,7 +277,7 @@ public class EventJobsTests : GameTest
         Assert.Null(Shown(screen, HelpPanel + "titleLabel"));
     }
 
-    // ---------------------------------------------------------------- 36: log, popups, warnings, floating texts
+    // ---------------------------------------------------------------- log, popups, warnings, floating texts
 
     [Fact]
     public void LogWarningsAndFloatingTexts()

@@ -1,4 +1,4 @@
-// More base jobs: crafting, research, info panels, healing,
+// Base jobs on the panels: crafting, research, info panels, healing,
 // inventory and resource bar, equipment, the survivor sheet, object updates and effects, each played through the
 // Player's start.
 using System;
@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class BaseJobs2Tests : GameTest
+public class BasePanelJobsTests : GameTest
 {
     private void NewGame()
     {
@@ -29,7 +29,7 @@ public class BaseJobs2Tests : GameTest
     // ------------------------------------------------------------------ the jobs
 
     [Fact]
-    public void Job22_CraftingMakesItemsAtTheirStation()
+    public void CraftingMakesItemsAtTheirStation()
     {
         NewGame();
         Console("add item metal 20", "spawn object workbench 12 12");
@@ -52,7 +52,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job23_ResearchPaysCostsAndUnlocks()
+    public void ResearchPaysCostsAndUnlocks()
     {
         NewGame();
         Console("add item physics1 7");
@@ -70,7 +70,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job24_InfoPanelsAndTheBackChain()
+    public void InfoPanelsAndTheBackChain()
     {
         NewGame();
         Run("key R", "rclick \"ResearchSlabPrefab (firearms)\"");
@@ -101,7 +101,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job25_HealingAtTheInfirmaryUsesMedicine()
+    public void HealingAtTheInfirmaryUsesMedicine()
     {
         NewGame();
         Run("click Hank");
@@ -123,7 +123,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job26_InventoryPanelAndResourceBarFollowTheStock()
+    public void InventoryPanelAndResourceBarFollowTheStock()
     {
         NewGame();
         Run("key I");
@@ -146,7 +146,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job27_EquippingAndUnequippingChangesStats()
+    public void EquippingAndUnequippingChangesStats()
     {
         NewGame();
         Survivor hank = Survivor("Hank");
@@ -168,7 +168,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job28_SurvivorSheetCustomisationAndRename()
+    public void SurvivorSheetCustomisationAndRename()
     {
         NewGame();
         Survivor hank = Survivor("Hank");
@@ -197,7 +197,7 @@ public class BaseJobs2Tests : GameTest
     }
 
     [Fact]
-    public void Job41_ObjectUpdatesAndEffectsOverTime()
+    public void ObjectUpdatesAndEffectsOverTime()
     {
         NewGame();
         Region region = GameState.Instance.regions.BaseRegion;
