@@ -24,11 +24,11 @@ public class BaseJobsTests : GameTest
     }
 
     // The tile nearest to the survivors' start (the middle of the view) that holds an object of the type.
-    private static RegionTile NearestWith(string objectId, RegionTile not = null)
+    private static RegionTile NearestWith(string objectId, RegionTile excluding = null)
     {
         MapPosition centre = Survivors[0].MapPosition;
         return Base.AllTiles
-            .Where(t => t != not && t.RegionObject != null && t.RegionObject.Type.Id == objectId)
+            .Where(t => t != excluding && t.RegionObject != null && t.RegionObject.Type.Id == objectId)
             .OrderBy(t => Math.Abs(t.position.x - centre.x) + Math.Abs(t.position.y - centre.y))
             .First();
     }

@@ -117,10 +117,10 @@ public class StartJobsTests : GameTest
         string survivors = SurvivorNames();
         long water = GameState.Instance.inventory.GetItemCount("water");
         Run("wait 200", "key Escape", "click quitButton", "click positiveButton", "wait 10");
-        Assert.Equal("MainMenuScene", EngineHost.ActiveSceneName);
+        Assert.Equal(SceneNames.MainMenuScene, EngineHost.ActiveSceneName);
 
         Run("click continueButton", "click SaveGameSlabPrefab (Savegame1.game)/slotLabel", "wait 5");
-        Assert.Equal("RegionScene", EngineHost.ActiveSceneName);
+        Assert.Equal(SceneNames.RegionScene, EngineHost.ActiveSceneName);
         Assert.InRange(GameManager.Instance.TimeManager.GameTime, savedTime, savedTime + 2f);
         Assert.Equal(survivors, SurvivorNames());
         Assert.Equal(water, GameState.Instance.inventory.GetItemCount("water"));
@@ -248,7 +248,7 @@ public class StartJobsTests : GameTest
         Assert.False(GameManager.Instance.IsHudDisplayed);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameOverScript>());
         Run("seconds 6");
-        Assert.Equal("MainMenuScene", EngineHost.ActiveSceneName);
+        Assert.Equal(SceneNames.MainMenuScene, EngineHost.ActiveSceneName);
         Assert.Equal(1f, Time.timeScale);
     }
 
@@ -309,7 +309,7 @@ public class StartJobsTests : GameTest
         {
             EngineHost.Logged -= listen;
         }
-        Assert.Equal("RegionScene", EngineHost.ActiveSceneName);
+        Assert.Equal(SceneNames.RegionScene, EngineHost.ActiveSceneName);
         Assert.Contains(logged, log);
         string[] seeds = log.Split('\n').Where(l => l.StartsWith("Seed: ")).ToArray();
         Assert.Equal(2, seeds.Distinct().Count());
@@ -459,10 +459,10 @@ public class StartJobsTests : GameTest
     private static void MakeOlderVersion(string file)
     {
         BinaryFormatter formatter = new BinaryFormatter { Binder = new VersionDeserializationBinder() };
-        object version, slotData, data;
+        object slotData, data;
         using (Stream stream = File.OpenRead(SavePath(file)))
         {
-            version = formatter.Deserialize(stream);
+            formatter.Deserialize(stream);
             slotData = formatter.Deserialize(stream);
             data = formatter.Deserialize(stream);
         }

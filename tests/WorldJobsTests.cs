@@ -340,7 +340,7 @@ public class WorldJobsTests : GameTest
         CombatUnit patient = combat.GetCombatUnit(survivors[2]);
         patient.Combatant.Health = 20;
         // The pointer left at the screen's edge scrolled the view away: look at the patient again.
-        Camera.main.transform.position = new Vector3(patient.WorldPosition.x, patient.WorldPosition.y, -10f);
+        Camera.main.transform.position = new Vector3(patient.WorldPosition.x, patient.WorldPosition.y, ZPositions.Camera);
         ClickTile(medic.WorldPosition.x, medic.WorldPosition.y);
         Assert.Contains("MainButtonSlabPrefab (ability_firstaid)", Screen());
         Run("key F1", "wait 2");
