@@ -12,7 +12,7 @@ namespace Vectrosity
 		private VectorLine(string name, Vector3[] points)
 		{
 			lineObject = new GameObject(name);
-			// Vectrosity draws 3D lines with a mesh renderer on the line's own object.
+			// Vectrosity draws 3D lines with a renderer on the line's own object.
 			lineObject.AddComponent<LineRenderer>();
 			points3 = new List<Vector3>(points);
 		}
